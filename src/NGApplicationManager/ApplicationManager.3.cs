@@ -7,7 +7,6 @@ using System.Windows;
 using NGApplicationManager.Properties;
 using NGSolutionGlobals;
 using NGEmailClient;
-using NGReportGen;
 using NGScannerCommunication;
 using NGADFMachine;
 using NGStatistics;

@@ -11,11 +11,9 @@ namespace NGApplicationManager {
     using System.Text;
     using System.Windows;
     using System.Windows.Controls;
-    using NGSolutionGlobals.GlobalEnumerations;
+    using static NGSolutionGlobals.GlobalEnumerations;
     using System.Windows.Forms;
     using NGValidator;
-    using NGDLPCodec;
-    using NGUDICodec;
     using NGMDFCodec;
     using NGADFMachine;
 

@@ -8,17 +8,11 @@ using NGSolutionGlobals;
 using NGWebServiceManager;
 using NGScannerCommunication;
 using NGSFDManager;
-using NGServerService;
-using NGAbout;
 using NGReporter;
 using NGVendor;
 using System.Windows.Controls;
 using System.Windows.Documents;
 using NGStatistics;
-using Flexi_Script_Editor.UI;
-using NGZebraApp.dlgs;
-using NGDataAnalytics.ConfigurationWindow.UserControls;
-using NGEmail;
 
 namespace NGApplicationManager
 {

@@ -8,8 +8,6 @@ using NGSolutionGlobals;
 using NGSynapseCodec;
 using NGScannerCommunication;
 using System.Xml.Linq;
-using NGReportGen;
-using NGScannerCommunication.Properties;
 
 namespace NGApplicationManager
 {

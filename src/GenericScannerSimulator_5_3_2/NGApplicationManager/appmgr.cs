@@ -5,7 +5,6 @@ using System.IO;
 using NGVendor;
 using System.Windows.Documents;
 using System.Windows;
-using NGLogger;
 using NGSolutionGlobals;
 using System.Xml.XPath;
 using NGApplicationManager.Properties;
@@ -35,7 +34,7 @@ namespace NGApplicationManager
 
             try
             {
-                this.GetManager().RefreshScannerHexBuffers(ScannerObj);
+                GetManager().RefreshScannerHexBuffers(ScannerObj);
                 ApplicationResource _AppResource = GetManager()._AppResource;
 
                 BarcodeReportObj.InitBarcodeReport();
@@ -518,7 +517,7 @@ namespace NGApplicationManager
             {
 
                 //refresh scannner based on default dropdown list selection
-                this.GetManager().RefreshScannerHexBuffers(ScannerObj);
+                GetManager().RefreshScannerHexBuffers(ScannerObj);
 
                 try
                 {

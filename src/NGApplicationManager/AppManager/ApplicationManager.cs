@@ -11,12 +11,8 @@ using System.Windows.Markup;
 using System.Xml.Serialization;
 using System.Windows.Forms;
 
-using NGBarcodeTree;
 using NGSolutionGlobals;
 using NGSynapseCodec;
-using NGMULTICODEDataFormatting;
-using NGMULTICODERuleFormatting;
-using NGLCDChecksumRemoval;
 using NGEmailClient;
 using NGScannerCommunication;
 

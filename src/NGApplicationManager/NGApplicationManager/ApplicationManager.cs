@@ -10,22 +10,17 @@ using System.ServiceProcess;
 using System.Windows.Forms;
 
 
-using NGWebService;
-using NGReportGen;
 using NGWebServiceManager;
-using NGResourceManager;
 using NGStatistics;
 using NGSFDManager;
 using NGPluginManager;
 using NGScannerCommunication;
-using NGScannerCommunication.Model3578AIMServices;
 
 
 using NGSolutionGlobals;
 using System.Windows.Media.Imaging;
 using System.Windows;
 
-using WPFProgressWindow;
 
 using NGSynapseCodec;
 using NGMDFCodec;
@@ -38,7 +33,6 @@ using Microsoft.Win32;
 using NGDLParsingCodec;
 using NGVendor;
 using NGUDIParsingCodec;
-using NGSFDParsingTable;
 
 namespace NGApplicationManager
 {    

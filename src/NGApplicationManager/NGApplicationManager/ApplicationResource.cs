@@ -4,10 +4,10 @@ using System.Xml;
 using System.Collections.Generic;
 
 using NGSolutionGlobals;
+using NGApplicationManager.Properties;
 using System.IO;
 using System.Reflection;
 using System;
-using NGUtilityClasses;
 using NGPluginManager;
 
 namespace NGApplicationManager

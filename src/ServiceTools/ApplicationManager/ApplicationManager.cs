@@ -15,7 +15,6 @@ using NGDLParsingCodec;
 using NGMDFCodec;
 using NGSMSPackage;
 using NGUDIParsingCodec;
-using NGReportGen;
 using NGSynapseCodec;
 using NGStatistics;
 

@@ -9,8 +9,6 @@ using NGSolutionGlobals;
 using System.Windows; //Solution Editor project dependency for Clipboard
 using System.Windows.Controls; //Solution Builder, Solution Editor project dependency for ListView and TreeView objects
 using NGScannerCommunication;
-using NGParsingCodec;
-using PluginManager; //Plugin Manager project dependency for filehandler
 using System.Windows.Forms; //Include to be able to access Files/Folders browse dialogs
 using NGSynapseCodec;
 using NGEmailClient;

@@ -12,26 +12,17 @@ using System.Text.RegularExpressions;
 using System.Windows;
 using System.Collections.ObjectModel;
 using Microsoft.Win32;
-using Microsoft.Samples.DisplayingOuterXml;
 
 
 //import various namespaces
 using NGWebServiceManager;
 using NGReporter;
-using NGErrorHandler;
-using NGSMSHandler;
 using NGStatistics;
-using NGPluginManagement;
-using NGScannerDataLogger;
 using NGScannerCommunication;
-using NGLogger;
-using NGMailHandler;
-using NGMigrationManager;
 using NGSolutionGlobals;
 using NGSynapseCodec;
 using NGPluginManager;
 using NGVendor;
-using ZPL;
 
 namespace NGApplicationManager
 {

@@ -401,7 +401,7 @@ namespace NGApplicationManager
                             bool isFoundMatchingSMNFirmware = false;
                             foreach (ScannerPlugIn plugIn in compatiblePlugIn)
                             {
-                                if (ApplicationManager.CompareFirmware(scanner.Firmware, plugIn.LatestPlugIn.Firmware) != GlobalEnumerations.FirmwareCompareReturnCodes.Error)
+                                if (CompareFirmware(scanner.Firmware, plugIn.LatestPlugIn.Firmware) != GlobalEnumerations.FirmwareCompareReturnCodes.Error)
                                 {
                                     scanner.PlugIn.Name = plugIn.LatestPlugIn.Name;
                                     scanner.PlugIn.Family = plugIn.LatestPlugIn.Family;
@@ -487,8 +487,8 @@ namespace NGApplicationManager
                         }
                         else
                         {
-                            if (ApplicationManager.CompareFirmware(plugin.CompatiblePluginVersion.Firmware, plugin.LatestPlugIn.Firmware) == GlobalEnumerations.FirmwareCompareReturnCodes.SrcNewer
-                                || ApplicationManager.CompareFirmware(plugin.CompatiblePluginVersion.Firmware, plugin.LatestPlugIn.Firmware) == GlobalEnumerations.FirmwareCompareReturnCodes.FirmwareIdentical)
+                            if (CompareFirmware(plugin.CompatiblePluginVersion.Firmware, plugin.LatestPlugIn.Firmware) == GlobalEnumerations.FirmwareCompareReturnCodes.SrcNewer
+                                || CompareFirmware(plugin.CompatiblePluginVersion.Firmware, plugin.LatestPlugIn.Firmware) == GlobalEnumerations.FirmwareCompareReturnCodes.FirmwareIdentical)
                             {
                                 if (plugin.CompatiblePluginVersion.RSMVersion != plugin.LatestPlugIn.RSMVersion)
                                 {

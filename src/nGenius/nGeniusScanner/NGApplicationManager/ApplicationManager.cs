@@ -10,17 +10,11 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using NGSolutionGlobals;
 using NGReporter;
-using NGWebServiceManagement;
-using NGSolutionGlobals.NGSFDLauncher;
-using NGSolutionGlobals.NGSFDUILauncher;
 using System.Globalization;
-using NGSolutionGlobals.NGScannerCommunication;
 using System.Timers;
-using NGSolutionGlobals.NGDecoder;
 using NGVendor;
 using NGSynapseCodec;
 
-using NGSolutionGlobals.NGAFDMachine;
 
 
 namespace NGApplicationManager

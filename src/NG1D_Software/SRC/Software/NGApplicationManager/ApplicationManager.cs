@@ -8,22 +8,14 @@ using System.Net.Sockets;
 using System.Windows.Controls;
 using System.Windows;
 using System.Xml;
-using NGApparatusManager;
-using NGApplicationManager.ACT;
 using NGApplicationManager.Properties;
-using NGDeviceProtAccess;
 using NGEmailClient;
-using NGNotificationManager;
 using NGPluginManager;
-using NGReportGen;
 using NGScannerCommunication;
 using NGSMSPackage;
 using NGSolutionGlobals;
-using NGSolutionGlobals.Resources;
 using NGStatistics;
 using NGSynapseCodec;
-using NGTools;
-using NGUDIParsing;
 using NGVendor;
 using NGWebServiceManager;
 using Microsoft.Win32;
@@ -465,7 +457,7 @@ namespace NGApplicationManager
                 {
                     if (targetScanner.RawParameterDictionary.ContainsKey("392") || targetScanner.RawParameterDictionary.ContainsKey("235"))
                     {
-                        this.processADF(targetScanner);
+                        processADF(targetScanner);
                         if (targetScanner.RawParameterDictionary.ContainsKey("392"))
                         {
                             foreach (ADFRuleSet ruleSet in targetScanner.ADFParameterCat.RuleSets.Values)
@@ -482,7 +474,7 @@ namespace NGApplicationManager
                 {
                     if (targetScanner.RawParameterDictionary.ContainsKey("646"))
                     {
-                        this.processDLP(targetScanner);                        
+                        processDLP(targetScanner);                        
                             foreach (DLParsingRule DLRule in targetScanner.DLParsingParameterCat.Rules)
                                 DLRule.RuleName = NGApplicationManagerRes.Untitled; //To overwrite existing rule name existing on Desktop                       
                     }

@@ -5,23 +5,15 @@ using System.Windows;
 using System.Windows.Documents;
 using System.Xml.XPath;
 using Microsoft.Win32;
-using NGApplicationManager.Attributes;
 
-using NGEmail;
-using NGNetworkPackage;
-using NGNetworkServicePackage;
 using NGReporter;
 using NGSolutionGlobals;
 using NGSynapseCodec;
 using NGUDIParsingCodec;
 using NGDLParsingCodec;
 using NGVendor;
-using NGApplicationManager.Class;
 using System.ServiceProcess;
-using NGApplicationManager.Helper;
-using NGApplicationManager.NetworkCommunications;
 using NGScannerCommunication;
-using Plugin.Manager;
 
 namespace NGApplicationManager
 {

@@ -1,0 +1,8 @@
+using System;
+
+namespace NGADFMachine
+{
+    public class ADFRuleLibraryLoadingFailedException : Exception
+    {
+    }
+}

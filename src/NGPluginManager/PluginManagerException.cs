@@ -1,0 +1,9 @@
+using System;
+
+namespace NGPluginManager
+{
+    public class PluginManagerException : Exception
+    {
+        public ExceptionType ID { get; set; }
+    }
+}

@@ -1,0 +1,8 @@
+using System;
+
+namespace NGReporter
+{
+    public class BarcodeGenerator
+    {
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace NGReporter
+{
+    public class PaperType
+    {
+        public string PaperName { get; set; }
+    }
+}

@@ -1,0 +1,10 @@
+using System;
+
+namespace NGReporter
+{
+    public enum ReportOrientation
+    {
+        LANDSCAPE,
+        PORTRAIT
+    }
+}

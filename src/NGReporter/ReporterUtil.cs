@@ -1,0 +1,14 @@
+using System;
+
+namespace NGReporter
+{
+    public static class ReporterUtil
+    {
+        public static void LogError(string message, Exception exception)
+        {
+            throw new NotImplementedException();
+        }
+
+        public static bool LoggingEnabled { get; set; }
+    }
+}

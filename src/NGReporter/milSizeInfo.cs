@@ -1,0 +1,9 @@
+using System;
+
+namespace NGReporter
+{
+    public class milSizeInfo
+    {
+        public string desc;
+    }
+}

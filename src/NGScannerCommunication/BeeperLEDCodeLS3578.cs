@@ -1,0 +1,8 @@
+using System;
+
+namespace NGScannerCommunication
+{
+    public enum BeeperLEDCodeLS3578
+    {
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace NGScannerCommunication
+{
+    public class RSMScale
+    {
+        public string ConfigurationName { get; set; }
+    }
+}

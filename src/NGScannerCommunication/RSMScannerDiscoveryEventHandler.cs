@@ -1,0 +1,6 @@
+using System;
+
+namespace NGScannerCommunication
+{
+    public delegate void RSMScannerDiscoveryEventHandler(object sender, RSMScannerDiscoveryArgs e);
+}

@@ -1,0 +1,13 @@
+using System;
+
+namespace NGScannerCommunication
+{
+    public enum SPCIStatus
+    {
+        INPROGRESS,
+        NOCONNECTED,
+        NOSCANNERDETECTED,
+        OK,
+        UNEXPECTEDERRORDURINGINIT
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace NGSolutionGlobals
+{
+    public class ADFKeyCode
+    {
+        public int KeyCodeASCII { get; set; }
+    }
+}

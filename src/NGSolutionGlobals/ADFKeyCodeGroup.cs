@@ -1,0 +1,10 @@
+using System;
+using System.Collections.Generic;
+
+namespace NGSolutionGlobals
+{
+    public class ADFKeyCodeGroup
+    {
+        public Dictionary<string, ADFKeyCode> KeyCodes { get; set; }
+    }
+}

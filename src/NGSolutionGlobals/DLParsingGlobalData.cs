@@ -1,0 +1,11 @@
+using System;
+
+namespace NGSolutionGlobals
+{
+    public class DLParsingGlobalData
+    {
+        public bool SupportDateFormats { get; set; }
+
+        public bool SupportGenderOptions { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace NGSolutionGlobals
+{
+    public class DLParsingRule
+    {
+        public string RuleName { get; set; }
+    }
+}

@@ -1,0 +1,28 @@
+using System;
+
+namespace NGSolutionGlobals
+{
+    public enum DSLScannerJobErrorTypes
+    {
+        BTDisableAndConfig,
+        BTMultipleScanners,
+        ConfigFileInvalidMDF,
+        ConfigFileNotFound,
+        ConfigFilePasswordProtected,
+        DifferentPluginsRequired,
+        FailedToReadParameters,
+        InstallPlugin,
+        NoError,
+        PluginNotAvailable,
+        RefreshTree,
+        ScannerAlreadyLoading,
+        ScannerAlreadyRemoved,
+        ScannerFormatNotValid,
+        ScannersBusy,
+        ScannersCannotBeConfigured,
+        ScannersIncomaptible,
+        ScannersIncomaptibleDowngrade,
+        SomeBTScannersNotOfOneModel,
+        SomeBTScannersNotSelectedButTobeConfigured
+    }
+}

@@ -1,0 +1,16 @@
+using System;
+using System.Collections.Generic;
+
+namespace NGSolutionGlobals
+{
+    public class MDFAction
+    {
+        public List<string> CurrentStringValueList { get; set; }
+
+        public int CurrentValue { get; set; }
+
+        public string DataType { get; set; }
+
+        public string MDFTag { get; set; }
+    }
+}

@@ -1,0 +1,8 @@
+using System;
+
+namespace NGSolutionGlobals
+{
+    public class MetadataInformation
+    {
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace NGSolutionGlobals
+{
+    public class OfflineCascadedModel
+    {
+        public object Item { get; set; }
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace NGSolutionGlobals
+{
+    public class ParameterItem
+    {
+        public object Item { get; set; }
+
+        public GlobalEnumerations.NGItemTypes ItemType { get; set; }
+    }
+}

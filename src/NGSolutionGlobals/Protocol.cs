@@ -1,0 +1,9 @@
+using System;
+
+namespace NGSolutionGlobals
+{
+    public class Protocol
+    {
+        public string ID { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace NGSolutionGlobals
+{
+    public class UDIPauseSeperator
+    {
+        public int CurrentValue { get; set; }
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace NGSolutionGlobals
+{
+    public class WebDownloadStatusEventArgs : EventArgs
+    {
+        public WebDownloadStatusEventArgs(GlobalEnumerations.WebDownloadStates state)
+        {
+        }
+    }
+}

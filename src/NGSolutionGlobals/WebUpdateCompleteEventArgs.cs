@@ -1,0 +1,11 @@
+using System;
+
+namespace NGSolutionGlobals
+{
+    public class WebUpdateCompleteEventArgs : EventArgs
+    {
+        public WebUpdateCompleteEventArgs(GlobalEnumerations.WebUpdateCompleteReturnCodes returnCode)
+        {
+        }
+    }
+}

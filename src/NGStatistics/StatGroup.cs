@@ -1,0 +1,8 @@
+using System;
+
+namespace NGStatistics
+{
+    public class StatGroup
+    {
+    }
+}

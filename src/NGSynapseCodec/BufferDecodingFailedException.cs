@@ -1,0 +1,8 @@
+using System;
+
+namespace NGSynapseCodec
+{
+    public class BufferDecodingFailedException : Exception
+    {
+    }
+}

@@ -1,0 +1,12 @@
+using System;
+
+namespace NGWebServiceManager
+{
+    public enum DownloadStage
+    {
+        DownloadCancelled,
+        DownloadComplete,
+        DownloadFailed,
+        DownloadStarted
+    }
+}

@@ -1,0 +1,8 @@
+using System;
+
+namespace NGWebServiceManager
+{
+    public class ErrorEventArgs : EventArgs
+    {
+    }
+}

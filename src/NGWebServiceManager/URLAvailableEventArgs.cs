@@ -1,0 +1,11 @@
+using System;
+
+namespace NGWebServiceManager
+{
+    public class URLAvailableEventArgs : EventArgs
+    {
+        public string AvailableURL { get; set; }
+
+        public WebServiceQueryStatus URLAvailableStatus { get; set; }
+    }
+}

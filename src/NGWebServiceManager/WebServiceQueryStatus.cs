@@ -1,0 +1,10 @@
+using System;
+
+namespace NGWebServiceManager
+{
+    public enum WebServiceQueryStatus
+    {
+        TimedOut,
+        WebServiceQueryCompleted
+    }
+}

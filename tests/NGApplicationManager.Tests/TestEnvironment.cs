@@ -1,0 +1,45 @@
+using System;
+using System.IO;
+using Microsoft.Win32;
+using NGSolutionGlobals;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace NGApplicationManager.Tests
+{
+    /// <summary>
+    /// Points the library at folders of its own and starts it once, as the program does.
+    /// </summary>
+    public static class TestEnvironment
+    {
+        private static ApplicationManager _manager;
+
+        public static string Root { get; } = Path.Combine(Path.GetTempPath(), "ngam-tests-" + Guid.NewGuid().ToString("N"));
+
+        public static ApplicationManager Manager
+        {
+            get
+            {
+                if (_manager == null)
+                {
+                    string resources = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Resources");
+                    Paths.App = Path.Combine(Root, "App");
+                    Paths.ApplicationData = Path.Combine(Root, "AppData");
+                    Paths.Temp = Path.Combine(Root, "Temp");
+                    Paths.SystemTemp = Path.Combine(Root, "SystemTemp");
+                    Paths.ResourceFilePath = resources;
+                    foreach (string folder in new[] { Paths.App, Paths.ApplicationData, Paths.Temp, Paths.SystemTemp })
+                    {
+                        Directory.CreateDirectory(folder);
+                    }
+                    // the driver's installer writes its version where AppConfigInternal.xml looks for it
+                    Registry.SetValue(@"HKEY_CURRENT_USER\Software\CoreScanner", "Version", "3.5.0.0");
+                    _manager = ApplicationManager.GetManager();
+                    _manager.Init();
+                }
+                return _manager;
+            }
+        }
+    }
+}
