@@ -6,16 +6,16 @@ namespace NGScannerCommunication
     {
         ComException,
         CommunicationError,
-        OK,
         ProgrammingError,
         RSM_INV_ATTRIBUTE,
         RSM_NO_RESPONSE_COMPLETE,
         RSM_NO_RESPONSE_FAILED,
         RSM_SUCCESS,
-        SUCCESS,
         ScannerInexistant,
         ServiceNotAvailable,
-        Success,
-        SuccessNoChange
+        SuccessNoChange,
+        OK = RSM_SUCCESS,
+        SUCCESS = RSM_SUCCESS,
+        Success = RSM_SUCCESS
     }
 }

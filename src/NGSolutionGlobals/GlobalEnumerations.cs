@@ -123,10 +123,8 @@ namespace NGSolutionGlobals
             SCANNER_CONFIG,
             SDF,
             SFDCONFIG,
-            SFD_FILE,
             SMSPackage,
             STAT,
-            STATISTICS,
             Scan2Configuration,
             Scan2FlexiScript,
             Scan2PlugInConfiguration,
@@ -135,20 +133,22 @@ namespace NGSolutionGlobals
             ScannerSFDPackageFile,
             ScannerSMSPackageFile,
             ScannerStagingMachineUsbFile,
-            ScannerStatisticFile
+            ScannerStatisticFile,
+            SFD_FILE = Scan2PlugInConfiguration,
+            STATISTICS = Scan2Configuration
         }
 
         public enum FirmwareCompareReturnCodes
         {
-            Error,
-            FirmwareIdentical,
-            Harmful,
             INVALID_FIRMWARE_INPUT,
             NEWER_FIRMWARE_DETECTED,
             OK,
             OLDER_FIRMWARE_DETECTED,
-            SrcNewer,
-            WrongType
+            Error = INVALID_FIRMWARE_INPUT,
+            FirmwareIdentical = OK,
+            Harmful = NEWER_FIRMWARE_DETECTED,
+            SrcNewer = NEWER_FIRMWARE_DETECTED,
+            WrongType = INVALID_FIRMWARE_INPUT
         }
 
         public enum FirmwareDownloadCapabilities
@@ -171,7 +171,6 @@ namespace NGSolutionGlobals
             ACCESS_DENIED,
             ACCESS_RIGHTS_ERROR,
             AccessDenied,
-            BBCVERSIONINCOMPATIBLEWITHTHEAPPLICATION,
             Corrupted,
             Discontinued,
             DiscontinuedPlugin,
@@ -191,7 +190,6 @@ namespace NGSolutionGlobals
             FileInvaid,
             FileNotFound,
             FileToBigForDisk,
-            Found,
             INVALID_PATH,
             InUse,
             Invalid,
@@ -200,23 +198,25 @@ namespace NGSolutionGlobals
             InvalidPath,
             NOT_ENOUGH_SPACE,
             NO_DISK_SPACE,
-            NoError,
             NoSpace,
-            OK,
             OverwriteDenied,
             PluginDiscontinued,
             ProcessUsing,
             READONLY,
             ReadingFailed,
-            SUCCESS,
             SUCCESS_SHOW_PLUGIN_LIST,
-            Saved,
             ScannerNotConnected,
             Success,
             SystemRestartRequested,
             UNEXPECTED_ERROR,
             VersionMismatch,
-            WritingFailed
+            WritingFailed,
+            BBCVERSIONINCOMPATIBLEWITHTHEAPPLICATION = VersionMismatch,
+            Found = Success,
+            NoError = Success,
+            OK = Success,
+            SUCCESS = Success,
+            Saved = Success
         }
 
         public enum IncompatibleMDFInfo
@@ -413,7 +413,6 @@ namespace NGSolutionGlobals
             ADFProcessingError,
             BBCFileVersionIncompatible,
             CORRUPTED,
-            Connected,
             ERROR,
             FILE_NOT_AVAILABLE,
             FLEXI_SCRIPT_PROCESSING_FAILED,
@@ -439,12 +438,13 @@ namespace NGSolutionGlobals
             SCANNERSTATE_INVALID_PARAMETERS,
             SCANNERSTATE_INVALID_PLUGIN,
             SCANNER_READ_FROM_NG,
-            SCANNER_READ_NG,
             STATISTICS_NOT_SUPPORTED,
             SUCCESS,
             SYNAPSE_BUFFER_DECODING_FAILED,
             UnSupported,
-            UnknownScanner
+            UnknownScanner,
+            Connected = OK,
+            SCANNER_READ_NG = OK
         }
 
         public enum ScannerPluginFileTypes
@@ -498,12 +498,9 @@ namespace NGSolutionGlobals
         {
             All,
             AppUpdate,
-            Application,
-            PlugIn,
             PlugInsInstallation,
             PlugInsInstallationAndUpdate,
             PlugInsUpdate,
-            PluginsByFamily,
             PluginsByModel,
             PluginsByModelAndFirmware,
             RestoreBackup,
@@ -511,7 +508,10 @@ namespace NGSolutionGlobals
             WU_APP_UPDATE_FILE,
             WU_LANG_PACK,
             WU_NEW_PLUGIN,
-            WU_UPDATE_PLUGIN
+            WU_UPDATE_PLUGIN,
+            Application = AppUpdate,
+            PlugIn = PlugInsInstallationAndUpdate,
+            PluginsByFamily = PlugInsInstallation
         }
 
         public enum WebUpdateStages
