@@ -3,56 +3,79 @@ using NGApplicationManager;
 
 namespace NGSolutionGlobals
 {
+    /// <summary>
+    /// The application's events, raised by the library and handled by the program's window.
+    /// </summary>
     public class NGEvents
     {
+        private static readonly NGEvents _manager = new NGEvents();
+
         public static NGEvents GetManager()
         {
-            throw new NotImplementedException();
+            return _manager;
         }
+
+        public event EventHandler TooManyScannerEntriesInRegistry;
+
+        public event EventHandler<CheckForUpdatesCompleteEventArgs> CheckForUpdateComplete;
+
+        public event EventHandler<WebDownloadStatusEventArgs> WebDownload;
+
+        public event EventHandler<WebDownloadProgressEventArgs> WebDownloadProgress;
+
+        public event EventHandler<InstallUpdateEventArgs> InstallUpdate;
+
+        public event EventHandler<InstallUpdatesProgressEventArgs> InstallUpdatesProgress;
+
+        public event EventHandler<FileClickedEventArgs> FileClicked;
+
+        public event EventHandler<WebUpdateEventArgs> WebUpdate;
+
+        public event EventHandler<WebUpdateCompleteEventArgs> WebUpdateComplete;
 
         public void TooManyScannerEntriesInRegistryEventRaiser()
         {
-            throw new NotImplementedException();
+            TooManyScannerEntriesInRegistry?.Invoke(this, EventArgs.Empty);
         }
 
         public void CheckForUpdateCompleteEventRaiser(CheckForUpdatesCompleteEventArgs e)
         {
-            throw new NotImplementedException();
+            CheckForUpdateComplete?.Invoke(this, e);
         }
 
         public void WebDownloadEventRaiser(WebDownloadStatusEventArgs e)
         {
-            throw new NotImplementedException();
+            WebDownload?.Invoke(this, e);
         }
 
         public void WebDownloadProgessEventRaiser(WebDownloadProgressEventArgs e)
         {
-            throw new NotImplementedException();
+            WebDownloadProgress?.Invoke(this, e);
         }
 
         public void InstallUpdateEventRaiser(InstallUpdateEventArgs e)
         {
-            throw new NotImplementedException();
+            InstallUpdate?.Invoke(this, e);
         }
 
         public void InstallUpdatesProgressEventRaiser(InstallUpdatesProgressEventArgs e)
         {
-            throw new NotImplementedException();
+            InstallUpdatesProgress?.Invoke(this, e);
         }
 
         public void FileClickedEventRaiser(FileClickedEventArgs e)
         {
-            throw new NotImplementedException();
+            FileClicked?.Invoke(this, e);
         }
 
         public void WebUpdateEventRaiser(WebUpdateEventArgs e)
         {
-            throw new NotImplementedException();
+            WebUpdate?.Invoke(this, e);
         }
 
         public void WebUpdateCompleteEventRaiser(WebUpdateCompleteEventArgs e)
         {
-            throw new NotImplementedException();
+            WebUpdateComplete?.Invoke(this, e);
         }
     }
 }

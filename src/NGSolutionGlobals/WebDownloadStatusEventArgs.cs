@@ -6,6 +6,9 @@ namespace NGSolutionGlobals
     {
         public WebDownloadStatusEventArgs(GlobalEnumerations.WebDownloadStates state)
         {
+            State = state;
         }
+
+        public GlobalEnumerations.WebDownloadStates State { get; private set; }
     }
 }

@@ -6,6 +6,9 @@ namespace NGSolutionGlobals
     {
         public WebUpdateCompleteEventArgs(GlobalEnumerations.WebUpdateCompleteReturnCodes returnCode)
         {
+            ReturnCode = returnCode;
         }
+
+        public GlobalEnumerations.WebUpdateCompleteReturnCodes ReturnCode { get; private set; }
     }
 }
