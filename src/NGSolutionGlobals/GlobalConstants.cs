@@ -5,9 +5,11 @@ namespace NGSolutionGlobals
 {
     public static class GlobalConstants
     {
-        public static readonly List<string> BT_SCANNER_ONLY_PARAMETERS;
+        /// <summary>Parameters a cordless scanner holds for its radio link: its values do not replace its cradle's.</summary>
+        public static readonly List<string> BT_SCANNER_ONLY_PARAMETERS = new List<string> { "538" };
 
-        public static readonly List<string> SAFE_ARRRAY_PARAMETER_LIST;
+        /// <summary>Array parameters read together, as one request, in privilege mode (ADF, DL parsing, MDF buffers).</summary>
+        public static readonly List<string> SAFE_ARRRAY_PARAMETER_LIST = new List<string> { "392", "646", "834" };
 
         public const string STAGING_FLASH_DRIVE_STAGING_FILEPATH = "STAGING_FLASH_DRIVE_STAGING_FILEPATH";
 

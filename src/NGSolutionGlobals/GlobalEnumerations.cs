@@ -373,7 +373,7 @@ namespace NGSolutionGlobals
 
         public static class ScanToneParameterOptions
         {
-            public static readonly string[] ALL_VALUES;
+            public static readonly string[] ALL_VALUES = { DEPENDENT_PARAMETER, DEPENDENT_PARAMETER_VALUE, ERASE_PARAMETER, FILE_HEADER_REGEX, FILE_SIZE, STATUS_PARAMETER };
 
             public const string DEPENDENT_PARAMETER = "DEPENDENT_PARAMETER";
 

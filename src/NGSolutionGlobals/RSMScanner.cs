@@ -9,11 +9,18 @@ namespace NGSolutionGlobals
     {
         public RSMScanner(string serialNumber, string model, IPAddress hostIPAddress)
         {
+            SerialNumber = serialNumber;
+            Model = model;
+            HostIPAddress = hostIPAddress;
+            ConfigName = "";
+            Properties = new Dictionary<string, string>();
         }
 
         public RSMScanner Clone()
         {
-            throw new NotImplementedException();
+            RSMScanner clone = (RSMScanner)MemberwiseClone();
+            clone.Properties = new Dictionary<string, string>(Properties);
+            return clone;
         }
 
         public string Activity { get; set; }
