@@ -639,7 +639,7 @@ namespace NGApplicationManager
                             foreach (XmlNode node in doc.SelectNodes("//attribute"))
                             {
                                 string id = node.InnerText;
-                                if (!"392,98,99,100,101,102,103,104,105,106,107,108,109,646".Contains(id))
+                                if (!",392,98,99,100,101,102,103,104,105,106,107,108,109,646,".Contains("," + id + ","))
                                 {
                                     if (tempScanner.RawParameterDictionary.ContainsKey(id) && btScanner.RawParameterDictionary.ContainsKey(id) && !GlobalConstants.BT_SCANNER_ONLY_PARAMETERS.Contains(id))
                                     {
