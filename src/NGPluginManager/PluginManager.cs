@@ -1,26 +1,47 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
+using System.Linq;
+using System.Security.Cryptography;
 using System.Xml;
 using NGSolutionGlobals;
 
 namespace NGPluginManager
 {
+    /// <summary>
+    /// The local plug-in library. A plug-in file (.scnplg) is one XML document:
+    /// <code>
+    /// &lt;plug-in schema-version="1.0" family="DS4308" name="STANDARD" revision="R0010" build="1" type="Standard"
+    ///          firmware="PAAAJS00-001-R00" firmware-name="…" release-date="2015-06-01" [combined-firmware rsm-version]&gt;
+    ///   &lt;model&gt;DS4308-SR00007ZZWW&lt;/model&gt;…                   the models it supports
+    ///   &lt;component model="…" firmware="…"/&gt;…                      firmware of each part of a combined plug-in
+    ///   &lt;firmware-download capability="PatchApply" driver-version="3.0"/&gt;
+    ///   &lt;file type="EntryPoint" name="PAAAJS00.DAT" hash="MD5 hex"&gt;base64&lt;/file&gt;…   firmware files
+    ///   &lt;capability id="PARAMETER"&gt; &lt;capability id="ADF"&gt;, &lt;attribute id="…"&gt;value&lt;/attribute&gt;, &lt;protocol id="…"/&gt; &lt;/capability&gt;…
+    ///   &lt;programming-barcode id="PBC-CODE128" height="65" mil="10" per-page="6" max-chars="40"/&gt;…
+    ///   &lt;parameters&gt; the parameter XML of the preferences (ReadParameters) &lt;/parameters&gt;
+    /// &lt;/plug-in&gt;
+    /// </code>
+    /// The library folder holds each imported plug-in as FullNameEx.scnplg, its firmware files in the folder
+    /// FullNameEx, and RecentFamilies.txt (the recently used families, one a line, the latest first).
+    /// </summary>
     public class PluginManager
     {
+        private const string PluginExtension = ".scnplg";
+
         private static PluginManager _pluginManager;
 
         private string _pluginFolder;
-        private string _pluginTempFolder;
-        private string _logPath;
         private List<string> _discontinuedPlugins;
+        private List<ScannerPlugInVersion> _localPlugins;
 
-        private PluginManager(string pluginFolder, string pluginTempFolder, string logPath, List<string> discontinuedPlugins)
+        private PluginManager(string pluginFolder, List<string> discontinuedPlugins)
         {
             _pluginFolder = pluginFolder;
-            _pluginTempFolder = pluginTempFolder;
-            _logPath = logPath;
-            _discontinuedPlugins = discontinuedPlugins ?? new List<string>();
+            _discontinuedPlugins = discontinuedPlugins;
+            Directory.CreateDirectory(_pluginFolder);
+            RefreshLocalPluginList();
         }
 
         public static PluginManager GetPluginManager()
@@ -32,67 +53,452 @@ namespace NGPluginManager
         {
             if (_pluginManager == null)
             {
-                _pluginManager = new PluginManager(pluginFolder, pluginTempFolder, logPath, discontinuedPlugins);
+                _pluginManager = new PluginManager(pluginFolder, discontinuedPlugins);
             }
             return _pluginManager;
         }
 
+        /// <summary>
+        /// Raised when a plug-in file of the library cannot be read.
+        /// </summary>
         public event EventHandler FileCorruptionErrorOccured;
 
-        public void FillCapabilities(ScannerPlugInVersion pluginVersion)
+        #region Library
+
+        /// <summary>
+        /// Reads the library folder again; corrupt files raise FileCorruptionErrorOccured, they and discontinued plug-ins are left out.
+        /// </summary>
+        public void RefreshLocalPluginList()
         {
-            throw new NotImplementedException();
+            List<ScannerPlugInVersion> plugins = new List<ScannerPlugInVersion>();
+            foreach (string file in Directory.GetFiles(_pluginFolder, "*" + PluginExtension).OrderBy(f => f))
+            {
+                try
+                {
+                    ScannerPlugInVersion version = readVersion(load(file));
+                    if (!_discontinuedPlugins.Contains(version.FullNameEx))
+                        plugins.Add(version);
+                }
+                catch (Exception)
+                {
+                    onFileCorruption();
+                }
+            }
+            _localPlugins = plugins;
+        }
+
+        /// <summary>
+        /// Copies a plug-in file into the library, its firmware files beside it.
+        /// Throws PluginManagerException: PathNotFound, FileLoadError (unreadable, or a firmware file not matching its hash),
+        /// FirmwareFileExist (this version, or a later build of it, is installed; the message is its name), FileCopyError.
+        /// </summary>
+        public GlobalEnumerations.IOReturnCodes ImportPlugin(string fileName, ref string pluginName, List<Version> compatiblePluginVersions)
+        {
+            if (!File.Exists(fileName))
+                throw new PluginManagerException(ExceptionType.PathNotFound, fileName);
+
+            ScannerPlugInVersion version;
+            Dictionary<string, byte[]> firmwareFiles;
+            try
+            {
+                XmlElement root = load(fileName);
+                version = readVersion(root);
+                firmwareFiles = readFirmwareFiles(root);
+            }
+            catch (Exception)
+            {
+                throw new PluginManagerException(ExceptionType.FileLoadError, fileName);
+            }
+
+            pluginName = version.FullNameEx;
+            if (compatiblePluginVersions.Count > 0 && !compatiblePluginVersions.Exists(v => double.Parse(v.ToString(), CultureInfo.InvariantCulture) == version.SchemaVersion))
+                return GlobalEnumerations.IOReturnCodes.ErrorVersionCheckFailed;
+
+            ScannerPlugInVersion installed = _localPlugins.Find(p => p.FullNameEx == version.FullNameEx);
+            if (installed != null && installed >= version)
+                throw new PluginManagerException(ExceptionType.FirmwareFileExist, version.FullNameEx);
+
+            try
+            {
+                foreach (KeyValuePair<string, byte[]> firmwareFile in firmwareFiles)
+                {
+                    Directory.CreateDirectory(firmwareFolder(version));
+                    File.WriteAllBytes(firmwareFolder(version) + "\\" + firmwareFile.Key, firmwareFile.Value);
+                }
+                File.Copy(fileName, pluginFile(version), true);
+            }
+            catch (Exception)
+            {
+                throw new PluginManagerException(ExceptionType.FileCopyError, fileName);
+            }
+            RefreshLocalPluginList();
+            return GlobalEnumerations.IOReturnCodes.Success;
         }
 
         public List<ScannerFamily> GetLocalPluginList()
         {
-            throw new NotImplementedException();
+            return groupByPlugin(_localPlugins)
+                .GroupBy(p => p.LatestPlugIn.Family)
+                .Select(g => new ScannerFamily(g.Key) { ScannerPlugInList = g.ToList() })
+                .ToList();
         }
 
-        public List<ScannerPlugIn> GetLocalPluginListByFirmware(string firmware)
-        {
-            throw new NotImplementedException();
-        }
-
+        /// <summary>
+        /// The plug-ins of a model; a family name stands for all its models.
+        /// </summary>
         public List<ScannerPlugIn> GetLocalPluginListByModel(string model)
         {
-            throw new NotImplementedException();
+            return groupByPlugin(_localPlugins.Where(v => supports(v, model)));
         }
 
-        public List<ScannerPlugIn> GetLocalPluginListByModelFirmware(string model, string firmware)
-        {
-            throw new NotImplementedException();
-        }
-
+        /// <summary>
+        /// The plug-ins that support both models (a scanner and its cradle).
+        /// </summary>
         public List<ScannerPlugIn> GetLocalPluginListByModels(string model, string secondaryModel)
         {
-            throw new NotImplementedException();
+            return groupByPlugin(_localPlugins.Where(v => supports(v, model) && supports(v, secondaryModel)));
         }
 
+        /// <summary>
+        /// The plug-ins of a model, each with only its versions for the firmware.
+        /// </summary>
+        public List<ScannerPlugIn> GetLocalPluginListByModelFirmware(string model, string firmware)
+        {
+            return groupByPlugin(_localPlugins.Where(v => supports(v, model) && runs(v, firmware)));
+        }
+
+        /// <summary>
+        /// The plug-ins with versions for the firmware; the start of a firmware name matches all firmware so named.
+        /// </summary>
+        public List<ScannerPlugIn> GetLocalPluginListByFirmware(string firmware)
+        {
+            return groupByPlugin(_localPlugins.Where(v => runs(v, firmware)));
+        }
+
+        private static bool supports(ScannerPlugInVersion version, string model)
+        {
+            return version.Family == model || version.Models.Contains(model);
+        }
+
+        private static bool runs(ScannerPlugInVersion version, string firmware)
+        {
+            return version.Firmware.StartsWith(firmware) || version.FirmwareComponents.Values.Any(f => f.StartsWith(firmware));
+        }
+
+        /// <summary>
+        /// New ScannerPlugIn objects each time (callers add and remove versions).
+        /// </summary>
+        private static List<ScannerPlugIn> groupByPlugin(IEnumerable<ScannerPlugInVersion> versions)
+        {
+            List<ScannerPlugIn> plugins = new List<ScannerPlugIn>();
+            foreach (IGrouping<string, ScannerPlugInVersion> samePlugin in versions.GroupBy(v => v.PluginName + "|" + v.Type))
+            {
+                ScannerPlugIn plugin = new ScannerPlugIn(samePlugin.First().Family, samePlugin.First().Name);
+                foreach (ScannerPlugInVersion version in samePlugin)
+                {
+                    plugin.AddPluginVersion(version);
+                }
+                plugins.Add(plugin);
+            }
+            return plugins;
+        }
+
+        #endregion
+
+        #region Recently used families
+
+        private string recentFamiliesFile
+        {
+            get { return _pluginFolder + "\\RecentFamilies.txt"; }
+        }
+
+        private List<string> readRecentFamilies()
+        {
+            return File.Exists(recentFamiliesFile) ? File.ReadAllLines(recentFamiliesFile).ToList() : new List<string>();
+        }
+
+        /// <summary>
+        /// The installed families in the order they were last used, the latest first.
+        /// </summary>
         public List<ScannerFamily> GetRecentlyUsedScannerFamilies()
         {
-            throw new NotImplementedException();
+            List<ScannerFamily> families = GetLocalPluginList();
+            return readRecentFamilies().Select(name => families.Find(f => f.Name == name)).Where(f => f != null).ToList();
         }
 
+        public void UpdateRecentlyUsedScannerFamilyList(string scannerFamily)
+        {
+            List<string> names = readRecentFamilies();
+            names.Remove(scannerFamily);
+            names.Insert(0, scannerFamily);
+            File.WriteAllLines(recentFamiliesFile, names);
+        }
+
+        #endregion
+
+        #region One plug-in
+
+        /// <summary>
+        /// Reads the capabilities of an installed version, its firmware download among them, from its file
+        /// (a version not in the library keeps its own).
+        /// </summary>
+        public void FillCapabilities(ScannerPlugInVersion pluginVersion)
+        {
+            if (!File.Exists(pluginFile(pluginVersion)))
+                return;
+            try
+            {
+                XmlElement root = load(pluginFile(pluginVersion));
+                pluginVersion.Capabilities = readCapabilities(root);
+                readFirmwareDownload(pluginVersion, root);
+            }
+            catch (XmlException)
+            {
+                onFileCorruption();
+                throw;
+            }
+        }
+
+        /// <summary>
+        /// The offline scanner an installed plug-in describes: its parameter tree with default values, the parameters flat
+        /// by ID and by category, its capabilities and programming barcodes. State OK, PLUGIN_READ_FAILED when the file
+        /// is gone, CORRUPTED when it cannot be read.
+        /// </summary>
         public Scanner GetScanner(ScannerPlugInVersion pluginVersion)
         {
-            throw new NotImplementedException();
+            Scanner scanner = new Scanner() { Family = pluginVersion.Family, Model = pluginVersion.Models.FirstOrDefault(), Plugin = pluginVersion };
+            if (!File.Exists(pluginFile(pluginVersion)))
+            {
+                scanner.State = GlobalEnumerations.ScannerObjectStates.PLUGIN_READ_FAILED;
+                return scanner;
+            }
+            try
+            {
+                XmlElement root = load(pluginFile(pluginVersion));
+                pluginVersion.Capabilities = readCapabilities(root);
+                scanner.Capabilities = pluginVersion.Capabilities;
+                Capability communicationModes;
+                scanner.IsBluetoothScanner = scanner.Capabilities.TryGetValue(GlobalEnumerations.NGScannerCapabilities.communicationModes, out communicationModes)
+                    && communicationModes.Protocols.Exists(p => p.ID.Contains("BT"));
+                foreach (XmlElement barcode in root.SelectNodes("programming-barcode"))
+                {
+                    scanner.SupportedProgrammingBarcodeTypes.Add(new ProgrammingBarcodeType()
+                    {
+                        BarcodeID = barcode.GetAttribute("id"),
+                        BarcodeHeight = int.Parse(barcode.GetAttribute("height")),
+                        MILSize = int.Parse(barcode.GetAttribute("mil")),
+                        MaxBarcodesPerPage = int.Parse(barcode.GetAttribute("per-page")),
+                        MaxCharLength = int.Parse(barcode.GetAttribute("max-chars"))
+                    });
+                }
+                scanner.ScannerParameters = ReadParameters(root["parameters"].ChildNodes);
+                addRawParameters(scanner, scanner.ScannerParameters, null, "");
+                scanner.State = GlobalEnumerations.ScannerObjectStates.OK;
+            }
+            catch (Exception)
+            {
+                onFileCorruption();
+                scanner.State = GlobalEnumerations.ScannerObjectStates.CORRUPTED;
+            }
+            return scanner;
         }
 
-        public GlobalEnumerations.IOReturnCodes ImportPlugin(string fileName, ref string pluginName, List<Version> compatiblePluginVersions)
+        /// <summary>
+        /// Adds the parameters of the tree to RawParameterDictionary and to the RawParameterGroups of their categories
+        /// (the groups at the top; parameters at the top go to "root"), each with the path of its group titles.
+        /// </summary>
+        private void addRawParameters(Scanner scanner, List<ParameterItem> items, RawParameterGroup category, string path)
         {
-            throw new NotImplementedException();
+            foreach (ParameterItem item in items)
+            {
+                ParameterGroup group = item.Item as ParameterGroup;
+                if (group != null)
+                {
+                    RawParameterGroup groupCategory = category;
+                    if (groupCategory == null)
+                    {
+                        groupCategory = new RawParameterGroup(group.Name, group.Title);
+                        scanner.RawParameterGroups[group.Name] = groupCategory;
+                    }
+                    addRawParameters(scanner, group.Items, groupCategory, path == "" ? group.Title : path + "\\" + group.Title);
+                    continue;
+                }
+                Parameter parameter = (Parameter)item.Item;
+                if (category == null)
+                {
+                    if (!scanner.RawParameterGroups.ContainsKey("root"))
+                        scanner.RawParameterGroups["root"] = new RawParameterGroup("root", "root");
+                    category = scanner.RawParameterGroups["root"];
+                }
+                parameter.AbsolutePath = path;
+                category.Parameters.Add(parameter);
+                scanner.RawParameterDictionary[parameter.ID] = parameter;
+            }
         }
 
-        public bool IsFirmwareValid(FileInfo fileInfo, string hashFromMetadata)
-        {
-            throw new NotImplementedException();
-        }
-
+        /// <summary>
+        /// The firmware files a plug-in file carries, with the hash of each.
+        /// </summary>
         public MetadataInformation ReadMetadataDatInfo(string pluginPath)
         {
-            throw new NotImplementedException();
+            MetadataInformation information = new MetadataInformation();
+            foreach (XmlElement file in load(pluginPath).SelectNodes("file"))
+            {
+                information.FirmwareHashes[file.GetAttribute("name")] = file.GetAttribute("hash");
+            }
+            return information;
         }
+
+        /// <summary>
+        /// True when the file's MD5 hash is the one the metadata gives.
+        /// </summary>
+        public bool IsFirmwareValid(FileInfo fileInfo, string hashFromMetadata)
+        {
+            using (FileStream stream = fileInfo.OpenRead())
+            {
+                return md5(stream) == hashFromMetadata.ToLowerInvariant();
+            }
+        }
+
+        #endregion
+
+        #region Plug-in file
+
+        private string pluginFile(ScannerPlugInVersion version)
+        {
+            return _pluginFolder + "\\" + version.FullNameEx + PluginExtension;
+        }
+
+        private string firmwareFolder(ScannerPlugInVersion version)
+        {
+            return _pluginFolder + "\\" + version.FullNameEx;
+        }
+
+        private static XmlElement load(string file)
+        {
+            XmlDocument document = new XmlDocument();
+            document.XmlResolver = null;
+            document.Load(file);
+            return document.DocumentElement;
+        }
+
+        private void onFileCorruption()
+        {
+            if (FileCorruptionErrorOccured != null)
+                FileCorruptionErrorOccured(this, EventArgs.Empty);
+        }
+
+        private ScannerPlugInVersion readVersion(XmlElement root)
+        {
+            ScannerPlugInVersion version = new ScannerPlugInVersion()
+            {
+                Family = root.GetAttribute("family"),
+                Name = root.GetAttribute("name"),
+                Revision = root.GetAttribute("revision"),
+                Build = int.Parse(root.GetAttribute("build")),
+                Type = (GlobalEnumerations.NGPluginTypes)Enum.Parse(typeof(GlobalEnumerations.NGPluginTypes), root.GetAttribute("type")),
+                SchemaVersion = number(root, "schema-version"),
+                RSMVersion = number(root, "rsm-version"),
+                Firmware = root.GetAttribute("firmware"),
+                FirmwareDisplayName = root.GetAttribute("firmware-name"),
+                CombinedFirmware = root.GetAttribute("combined-firmware"),
+                ReleaseDate = DateTime.ParseExact(root.GetAttribute("release-date"), "yyyy-MM-dd", CultureInfo.InvariantCulture),
+                IsAvailable = true
+            };
+            foreach (XmlElement model in root.SelectNodes("model"))
+            {
+                version.Models.Add(model.InnerText);
+            }
+            foreach (XmlElement component in root.SelectNodes("component"))
+            {
+                version.FirmwareComponents[component.GetAttribute("model")] = component.GetAttribute("firmware");
+            }
+            readFirmwareDownload(version, root);
+            foreach (XmlElement file in root.SelectNodes("file"))
+            {
+                GlobalEnumerations.ScannerPluginFileTypes type = (GlobalEnumerations.ScannerPluginFileTypes)Enum.Parse(typeof(GlobalEnumerations.ScannerPluginFileTypes), file.GetAttribute("type"));
+                version.FilePaths[type] = firmwareFolder(version) + "\\" + file.GetAttribute("name");
+            }
+            return version;
+        }
+
+        /// <summary>
+        /// How the version's firmware is downloaded to a scanner (Unknown when the plug-in does not say), and up to which driver version.
+        /// </summary>
+        private static void readFirmwareDownload(ScannerPlugInVersion version, XmlElement root)
+        {
+            XmlElement download = root["firmware-download"];
+            version.FirmwareDownloadCapability = download == null ? GlobalEnumerations.FirmwareDownloadCapabilities.Unknown
+                : (GlobalEnumerations.FirmwareDownloadCapabilities)Enum.Parse(typeof(GlobalEnumerations.FirmwareDownloadCapabilities), download.GetAttribute("capability"));
+            version.FirmwareDownloadDriverVersion = new Version(download == null ? "0.0" : download.GetAttribute("driver-version"));
+        }
+
+        private static double number(XmlElement element, string attribute)
+        {
+            string text = element.GetAttribute(attribute);
+            return text == "" ? 0 : double.Parse(text, CultureInfo.InvariantCulture);
+        }
+
+        private static Dictionary<string, byte[]> readFirmwareFiles(XmlElement root)
+        {
+            Dictionary<string, byte[]> files = new Dictionary<string, byte[]>();
+            foreach (XmlElement file in root.SelectNodes("file"))
+            {
+                byte[] data = Convert.FromBase64String(file.InnerText);
+                if (md5(new MemoryStream(data)) != file.GetAttribute("hash").ToLowerInvariant())
+                    throw new InvalidDataException(file.GetAttribute("name"));
+                files[file.GetAttribute("name")] = data;
+            }
+            return files;
+        }
+
+        private static string md5(Stream stream)
+        {
+            using (MD5 algorithm = MD5.Create())
+            {
+                return BitConverter.ToString(algorithm.ComputeHash(stream)).Replace("-", "").ToLowerInvariant();
+            }
+        }
+
+        /// <summary>
+        /// The top capabilities of a plug-in by their NGScannerCapabilities name; others are not read.
+        /// </summary>
+        private static Dictionary<GlobalEnumerations.NGScannerCapabilities, Capability> readCapabilities(XmlElement root)
+        {
+            Dictionary<GlobalEnumerations.NGScannerCapabilities, Capability> capabilities = new Dictionary<GlobalEnumerations.NGScannerCapabilities, Capability>();
+            foreach (XmlElement node in root.SelectNodes("capability"))
+            {
+                GlobalEnumerations.NGScannerCapabilities id;
+                if (Enum.TryParse(node.GetAttribute("id"), out id))
+                    capabilities[id] = readCapability(node);
+            }
+            return capabilities;
+        }
+
+        private static Capability readCapability(XmlElement node)
+        {
+            Capability capability = new Capability() { ID = node.GetAttribute("id") };
+            foreach (XmlElement child in node.ChildNodes.OfType<XmlElement>())
+            {
+                switch (child.Name)
+                {
+                    case "capability":
+                        capability.Capabilities.Add(readCapability(child));
+                        break;
+                    case "attribute":
+                        capability.Attributes.Add(new NGSolutionGlobals.Attribute() { ID = child.GetAttribute("id"), Value = child.InnerText });
+                        break;
+                    case "protocol":
+                        capability.Protocols.Add(new Protocol() { ID = child.GetAttribute("id") });
+                        break;
+                }
+            }
+            return capability;
+        }
+
+        #endregion
+
+        #region Parameter XML
 
         /// <summary>
         /// Reads a tree of group and parameter elements (the parameter XML of the preferences and of the plug-ins).
@@ -155,14 +561,6 @@ namespace NGPluginManager
             return attribute == null ? null : attribute.Value;
         }
 
-        public void RefreshLocalPluginList()
-        {
-            throw new NotImplementedException();
-        }
-
-        public void UpdateRecentlyUsedScannerFamilyList(string scannerFamily)
-        {
-            throw new NotImplementedException();
-        }
+        #endregion
     }
 }

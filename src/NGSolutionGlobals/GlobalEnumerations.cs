@@ -252,7 +252,9 @@ namespace NGSolutionGlobals
 
         public enum NGPluginTypes
         {
-            Invalid
+            Invalid,
+            Standard,
+            Custom
         }
 
         public enum NGScannerCapabilities
@@ -540,6 +542,7 @@ namespace NGSolutionGlobals
 
         public enum ScannerPluginStatuses
         {
+            Supported,
             PartialSupport
         }
 

@@ -3,15 +3,22 @@ using System.Collections.Generic;
 
 namespace NGSolutionGlobals
 {
+    /// <summary>
+    /// The parameters of one category of a scanner's parameter tree, flat.
+    /// </summary>
     public class RawParameterGroup
     {
         public RawParameterGroup(string name, string title)
         {
+            Name = name;
+            Title = title;
         }
 
         public bool ChangedByPS { get; set; }
 
-        public List<Parameter> Parameters { get; set; }
+        public string Name { get; }
+
+        public List<Parameter> Parameters { get; set; } = new List<Parameter>();
 
         public string Title { get; set; }
 

@@ -9,23 +9,29 @@ namespace NGSolutionGlobals
         {
         }
 
+        /// <summary>
+        /// A scanner known only by family, model and firmware (its plug-in is not available).
+        /// </summary>
         public Scanner(string family, string model, string firmware)
         {
+            Family = family;
+            Model = model;
+            Plugin = new ScannerPlugInVersion() { Family = family, Firmware = firmware, Models = { model } };
         }
 
         public ADFParaCat ADFParameterCat { get; set; }
 
         public void AddADFRules(ADFParaCat adfParaCat)
         {
-            throw new NotImplementedException();
+            ADFParameterCat = adfParaCat;
         }
 
         public void AddDLParsingRules(DLParsingParaCat dlParsingParaCat)
         {
-            throw new NotImplementedException();
+            DLParsingParameterCat = dlParsingParaCat;
         }
 
-        public Dictionary<GlobalEnumerations.NGScannerCapabilities, Capability> Capabilities { get; set; }
+        public Dictionary<GlobalEnumerations.NGScannerCapabilities, Capability> Capabilities { get; set; } = new Dictionary<GlobalEnumerations.NGScannerCapabilities, Capability>();
 
         public DateTime ConfigFileModifiedDate { get; set; }
 
@@ -35,17 +41,23 @@ namespace NGSolutionGlobals
 
         public string ConfigName { get; set; }
 
-        public List<ParameterItem> ConfigOptions { get; set; }
+        public List<ParameterItem> ConfigOptions { get; set; } = new List<ParameterItem>();
 
-        public Dictionary<string, Parameter> ConfigOptionsDictionary { get; set; }
+        public Dictionary<string, Parameter> ConfigOptionsDictionary { get; set; } = new Dictionary<string, Parameter>();
 
-        public Dictionary<int, string> ConfiguredCables { get; set; }
+        /// <summary>
+        /// The cables (host groups) a configuration sets, in slots 1 to 3; "" is a free slot.
+        /// </summary>
+        public Dictionary<int, string> ConfiguredCables { get; set; } = new Dictionary<int, string>() { { 1, "" }, { 2, "" }, { 3, "" } };
 
         public DLParsingParaCat DLParsingParameterCat { get; set; }
 
         public DecodeImageConfig DecodeImageConfiguration { get; set; }
 
-        public Dictionary<int, string> DefaultCables { get; set; }
+        /// <summary>
+        /// The default cables of the plug-in's synapse buffer, by position; "" where none.
+        /// </summary>
+        public Dictionary<int, string> DefaultCables { get; set; } = new Dictionary<int, string>() { { 0, "" }, { 1, "" }, { 2, "" } };
 
         public string Family { get; set; }
 
@@ -71,37 +83,53 @@ namespace NGSolutionGlobals
 
         public string RSMBatchSize { get; set; }
 
-        public Dictionary<string, Parameter> RawParameterDictionary { get; set; }
+        public Dictionary<string, Parameter> RawParameterDictionary { get; set; } = new Dictionary<string, Parameter>();
 
-        public Dictionary<string, RawParameterGroup> RawParameterGroups { get; set; }
+        public Dictionary<string, RawParameterGroup> RawParameterGroups { get; set; } = new Dictionary<string, RawParameterGroup>();
 
         public string RebootDefaultCable { get; set; }
 
-        public List<ParameterItem> ScannerParameters { get; set; }
+        public List<ParameterItem> ScannerParameters { get; set; } = new List<ParameterItem>();
 
+        /// <summary>
+        /// Finds the group of that name in the tree, searching depth first.
+        /// </summary>
         public ParameterGroup SearchScannerParaGroup(List<ParameterItem> items, string groupName)
         {
-            throw new NotImplementedException();
+            foreach (ParameterItem item in items)
+            {
+                ParameterGroup group = item.Item as ParameterGroup;
+                if (group == null)
+                    continue;
+                if (group.Name == groupName)
+                    return group;
+                ParameterGroup found = SearchScannerParaGroup(group, groupName);
+                if (found != null)
+                    return found;
+            }
+            return null;
         }
 
         public ParameterGroup SearchScannerParaGroup(ParameterGroup group, string groupName)
         {
-            throw new NotImplementedException();
+            return SearchScannerParaGroup(group.Items, groupName);
         }
 
         public void SetMDFParaCat(MDFParaCat mdfParaCat)
         {
-            throw new NotImplementedException();
+            MDFParameterCat = mdfParaCat;
+            IsMDFSupported = mdfParaCat != null;
         }
 
         public void SetUDIParaCat(UDIParsingParaCat udiParaCat)
         {
-            throw new NotImplementedException();
+            UdiParameterCat = udiParaCat;
+            IsUDISupported = udiParaCat != null;
         }
 
         public GlobalEnumerations.ScannerObjectStates State { get; set; }
 
-        public List<ProgrammingBarcodeType> SupportedProgrammingBarcodeTypes { get; set; }
+        public List<ProgrammingBarcodeType> SupportedProgrammingBarcodeTypes { get; set; } = new List<ProgrammingBarcodeType>();
 
         public string TriggerParameterVersion { get; set; }
 

@@ -6,6 +6,12 @@ namespace NGSolutionGlobals
     {
         public ScannerModel(string family, string model)
         {
+            Family = family;
+            Model = model;
         }
+
+        public string Family { get; }
+
+        public string Model { get; }
     }
 }

@@ -4,37 +4,52 @@ using System.Windows.Media.Imaging;
 
 namespace NGSolutionGlobals
 {
+    /// <summary>
+    /// One version (revision) of a scanner plug-in: its metadata, as a plug-in file describes it.
+    /// </summary>
     public class ScannerPlugInVersion
     {
         public int Build { get; set; }
 
-        public Dictionary<GlobalEnumerations.NGScannerCapabilities, Capability> Capabilities { get; set; }
+        public Dictionary<GlobalEnumerations.NGScannerCapabilities, Capability> Capabilities { get; set; } = new Dictionary<GlobalEnumerations.NGScannerCapabilities, Capability>();
 
-        public string CombinedFirmware { get; set; }
+        public string CombinedFirmware { get; set; } = "";
 
         public string DownloadURL { get; set; }
 
         public string Family { get; set; }
 
-        public Dictionary<GlobalEnumerations.ScannerPluginFileTypes, string> FilePaths { get; set; }
+        public Dictionary<GlobalEnumerations.ScannerPluginFileTypes, string> FilePaths { get; set; } = new Dictionary<GlobalEnumerations.ScannerPluginFileTypes, string>();
 
         public string Firmware { get; set; }
 
-        public Dictionary<string, string> FirmwareComponents { get; set; }
+        /// <summary>
+        /// Firmware of each component of a combined plug-in (cradle and scanner), by model.
+        /// </summary>
+        public Dictionary<string, string> FirmwareComponents { get; set; } = new Dictionary<string, string>();
 
         public string FirmwareDisplayName { get; set; }
 
-        public GlobalEnumerations.FirmwareDownloadCapabilities FirmwareDownloadCapability { get; set; }
+        public GlobalEnumerations.FirmwareDownloadCapabilities FirmwareDownloadCapability { get; set; } = GlobalEnumerations.FirmwareDownloadCapabilities.Unknown;
 
         public Version FirmwareDownloadDriverVersion { get; set; }
 
-        public string FullName { get; set; }
+        /// <summary>
+        /// Family-Name-Revision, the name configuration files and the plug-in library know the version by.
+        /// </summary>
+        public string FullNameEx
+        {
+            get { return PluginName + "-" + Revision; }
+        }
 
-        public string FullNameEx { get; set; }
+        public string FullName
+        {
+            get { return FullNameEx; }
+        }
 
         public bool IsAvailable { get; set; }
 
-        public List<string> Models { get; set; }
+        public List<string> Models { get; set; } = new List<string>();
 
         public string Name { get; set; }
 
@@ -45,9 +60,18 @@ namespace NGSolutionGlobals
             set { _picture = value; }
         }
 
-        public string PluginName { get; set; }
+        /// <summary>
+        /// Family-Name: the plug-in, whatever its revision.
+        /// </summary>
+        public string PluginName
+        {
+            get { return Family + "-" + Name; }
+        }
 
-        public string PluginNameEx { get; set; }
+        public string PluginNameEx
+        {
+            get { return FullNameEx; }
+        }
 
         public DateTime ReleaseDate { get; set; }
 
@@ -71,14 +95,23 @@ namespace NGSolutionGlobals
 
         public bool IsLatest { get; set; }
 
+        /// <summary>
+        /// Orders versions: a later revision, or the same revision with a later build, is greater.
+        /// </summary>
+        public static int Compare(ScannerPlugInVersion a, ScannerPlugInVersion b)
+        {
+            int result = string.Compare(a.Revision, b.Revision);
+            return result != 0 ? result : a.Build.CompareTo(b.Build);
+        }
+
         public static bool operator >=(ScannerPlugInVersion a, ScannerPlugInVersion b)
         {
-            throw new NotImplementedException();
+            return Compare(a, b) >= 0;
         }
 
         public static bool operator <=(ScannerPlugInVersion a, ScannerPlugInVersion b)
         {
-            throw new NotImplementedException();
+            return Compare(a, b) <= 0;
         }
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using Microsoft.Win32;
+using NGPluginManager;
 using NGSolutionGlobals;
 using Xunit;
 
@@ -40,6 +41,29 @@ namespace NGApplicationManager.Tests
                 }
                 return _manager;
             }
+        }
+
+        /// <summary>
+        /// Installs a plug-in of Data/Plugins (DS4308-1 and DS4308-2: two revisions with other firmware, LS2208, MP6000,
+        /// DS1001, DS8178 cordless with its cradle) through the library's own PluginManager.ImportPlugin and returns it as
+        /// the library lists it; installing it again changes nothing. A plug-in (.scnplg) is one XML file: the metadata as
+        /// attributes of &lt;plug-in&gt;, then &lt;model&gt;, &lt;firmware-download&gt;, &lt;file&gt; (firmware), &lt;capability&gt;,
+        /// &lt;programming-barcode&gt; and &lt;parameters&gt; in the parameter XML of the preferences (top of PluginManager.cs).
+        /// A path relative to Data/Plugins ("../MyArea/X.scnplg") or a full path names a plug-in of your own.
+        /// </summary>
+        public static ScannerPlugInVersion ImportPlugin(string fileName)
+        {
+            ApplicationManager manager = Manager;
+            string pluginName = null;
+            try
+            {
+                PluginManager.GetPluginManager().ImportPlugin(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "Plugins", fileName), ref pluginName, ApplicationManager.GetCompatiblePluginVersions);
+            }
+            catch (PluginManagerException e) when (e.ID == ExceptionType.FirmwareFileExist)
+            {
+                pluginName = e.Message;
+            }
+            return manager.GetScannerPluginVersion(pluginName);
         }
     }
 }
