@@ -9,23 +9,21 @@ using NGSolutionGlobals;
 
 namespace NGPluginManager
 {
-    /// <summary>
-    /// The local plug-in library. A plug-in file (.scnplg) is one XML document:
-    /// <code>
-    /// &lt;plug-in schema-version="1.0" family="DS4308" name="STANDARD" revision="R0010" build="1" type="Standard"
-    ///          firmware="PAAAJS00-001-R00" firmware-name="…" release-date="2015-06-01" [combined-firmware rsm-version]&gt;
-    ///   &lt;model&gt;DS4308-SR00007ZZWW&lt;/model&gt;…                   the models it supports
-    ///   &lt;component model="…" firmware="…"/&gt;…                      firmware of each part of a combined plug-in
-    ///   &lt;firmware-download capability="PatchApply" driver-version="3.0"/&gt;
-    ///   &lt;file type="EntryPoint" name="PAAAJS00.DAT" hash="MD5 hex"&gt;base64&lt;/file&gt;…   firmware files
-    ///   &lt;capability id="PARAMETER"&gt; &lt;capability id="ADF"&gt;, &lt;attribute id="…"&gt;value&lt;/attribute&gt;, &lt;protocol id="…"/&gt; &lt;/capability&gt;…
-    ///   &lt;programming-barcode id="PBC-CODE128" height="65" mil="10" per-page="6" max-chars="40"/&gt;…
-    ///   &lt;parameters&gt; the parameter XML of the preferences (ReadParameters) &lt;/parameters&gt;
-    /// &lt;/plug-in&gt;
-    /// </code>
-    /// The library folder holds each imported plug-in as FullNameEx.scnplg, its firmware files in the folder
-    /// FullNameEx, and RecentFamilies.txt (the recently used families, one a line, the latest first).
-    /// </summary>
+    // The local plug-in library. A plug-in file (.scnplg) is one XML document:
+    // <plug-in schema-version="1.0" family="DS4308" name="STANDARD" revision="R0010" build="1" type="Standard"
+    //          firmware="PAAAJS00-001-R00" firmware-name="..." release-date="2015-06-01" [combined-firmware rsm-version]>
+    //   <model>DS4308-SR00007ZZWW</model>...                  the models it supports
+    //   <component model="..." firmware="..."/>...             firmware of each part of a combined plug-in
+    //   <firmware-download capability="PatchApply" driver-version="3.0"/>
+    //   <file type="EntryPoint" name="PAAAJS00.DAT" hash="MD5 hex">base64</file>...   firmware files
+    //   <capability id="PARAMETER|TRIGGER|ADF|METRICS|communicationModes">  holding capabilities, attributes, protocols:
+    //     <capability id="ADF">...</capability> <attribute id="...">value</attribute> <protocol id="..."/>
+    //   </capability>...
+    //   <programming-barcode id="PBC-CODE128" height="65" mil="10" per-page="6" max-chars="40"/>...
+    //   <parameters> the parameter XML of the preferences (ReadParameters) </parameters>
+    // </plug-in>
+    // The library folder holds each imported plug-in as <FullNameEx>.scnplg, its firmware files in the folder
+    // <FullNameEx>, and RecentFamilies.txt (the recently used families, one a line, the latest first).
     public class PluginManager
     {
         private const string PluginExtension = ".scnplg";

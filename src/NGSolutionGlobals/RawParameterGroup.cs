@@ -10,13 +10,10 @@ namespace NGSolutionGlobals
     {
         public RawParameterGroup(string name, string title)
         {
-            Name = name;
             Title = title;
         }
 
         public bool ChangedByPS { get; set; }
-
-        public string Name { get; }
 
         public List<Parameter> Parameters { get; set; } = new List<Parameter>();
 

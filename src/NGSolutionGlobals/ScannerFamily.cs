@@ -30,7 +30,7 @@ namespace NGSolutionGlobals
 
         public override int GetHashCode()
         {
-            return (Name ?? "").GetHashCode();
+            return Name.GetHashCode();
         }
     }
 }

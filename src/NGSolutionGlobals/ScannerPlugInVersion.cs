@@ -13,7 +13,7 @@ namespace NGSolutionGlobals
 
         public Dictionary<GlobalEnumerations.NGScannerCapabilities, Capability> Capabilities { get; set; } = new Dictionary<GlobalEnumerations.NGScannerCapabilities, Capability>();
 
-        public string CombinedFirmware { get; set; } = "";
+        public string CombinedFirmware { get; set; }
 
         public string DownloadURL { get; set; }
 
