@@ -38,7 +38,7 @@ namespace NGApplicationManager.Tests
         /// </summary>
         private static string PluginCopy(string name, string copyName, string oldText, string newText)
         {
-            string copy = Path.Combine(TestEnvironment.Root, copyName);
+            string copy = Path.Combine(Directory.CreateDirectory(TestEnvironment.Root).FullName, copyName);
             File.WriteAllText(copy, File.ReadAllText(DataFile(name)).Replace(oldText, newText));
             return copy;
         }
@@ -141,6 +141,7 @@ namespace NGApplicationManager.Tests
             Assert.Equal("R0020", Manager.GetScannerPluginVersion(DS4308, "PAAAKS00-002-R00").Revision);
             Assert.Equal("PAAAJS00-001-R00", first.FirmwareDisplayName);
             Assert.Equal("R0020", Manager.GetLatestScannerPluginVersion(DS4308, "PAAAJS00-001-R00").Revision);
+            Assert.Equal("R0020", Manager.GetLatestScannerPluginVersion("DS4308", "PAAAJS00-001-R00", "STANDARD").Revision);
             Assert.Equal(new[] { second.FullNameEx, first.FullNameEx }, Manager.GetPlugin(DS4308, "PAAAJS00-001-R00").ScannerPlugInVersionList.Keys);
             Assert.Equal("DS4308", Manager.GetScannerModel(DS4308).Family);
         }
@@ -299,7 +300,7 @@ namespace NGApplicationManager.Tests
         {
             if (Assembly.GetEntryAssembly() != null)
                 return;
-            AssemblyBuilder program = AppDomain.CurrentDomain.DefineDynamicAssembly(new AssemblyName("Program"), AssemblyBuilderAccess.Save, TestEnvironment.Root);
+            AssemblyBuilder program = AppDomain.CurrentDomain.DefineDynamicAssembly(new AssemblyName("Program"), AssemblyBuilderAccess.Save, Directory.CreateDirectory(TestEnvironment.Root).FullName);
             TypeBuilder type = program.DefineDynamicModule("Program", "Program.exe").DefineType("Program");
             MethodBuilder main = type.DefineMethod("Main", MethodAttributes.Public | MethodAttributes.Static, typeof(void), Type.EmptyTypes);
             main.GetILGenerator().Emit(OpCodes.Ret);
