@@ -59,11 +59,11 @@ namespace NGApplicationManager.Tests
         [Fact]
         public void ImportRefusesAnOlderSchemaACorruptFirmwareAndAnInstalledVersion()
         {
+            ScannerPlugInVersion installed = TestEnvironment.ImportPlugin("LS2208.scnplg");
             PluginManager plugins = PluginManager.GetPluginManager();
             string pluginName = null;
             string olderSchema = PluginCopy("MP6000.scnplg", "MP6000-old.scnplg", "schema-version=\"1.0\" family=\"MP6000\"", "schema-version=\"0.9\" family=\"MP6099\"");
             string corruptFirmware = PluginCopy("DS4308-1.scnplg", "DS4308-bad.scnplg", "UEFBQUpTMDAtMDAx", "UEFBQUpTMDAtMDAy");
-            ScannerPlugInVersion installed = TestEnvironment.ImportPlugin("LS2208.scnplg");
 
             Assert.Equal(IOReturnCodes.ErrorVersionCheckFailed, plugins.ImportPlugin(olderSchema, ref pluginName, ApplicationManager.GetCompatiblePluginVersions));
             Assert.Equal("MP6099-STANDARD-R0003", pluginName);
@@ -77,10 +77,10 @@ namespace NGApplicationManager.Tests
         [Fact]
         public void CorruptLibraryFileRaisesFileCorruptionUntilTheListenersAreReleased()
         {
-            string corrupt = LibraryFile("ZZ0001-STANDARD-R0001");
             int raised = 0;
             EventHandler count = (sender, e) => raised++;
             Manager.FileCorruptionErrorRaised += count;
+            string corrupt = LibraryFile("ZZ0001-STANDARD-R0001");
             try
             {
                 File.WriteAllText(corrupt, "<plug-in family=\"ZZ0001\"");
