@@ -244,10 +244,10 @@ namespace NGSolutionGlobals
         public enum NGItemTypes
         {
             Group,
-            PARAMETER,
-            PARAM_GROUP,
             Parameter,
-            Property
+            Property,
+            PARAMETER = Parameter,
+            PARAM_GROUP = Group
         }
 
         public enum NGPluginTypes
