@@ -189,5 +189,156 @@ namespace NGApplicationManager.Tests
                 Registry.LocalMachine.DeleteSubKeyTree(devices);
             }
         }
+    
+        #region Jobs that read through a plug-in
+
+        /// <summary>Installs the plug-ins of Data/Scanners and plugs in the scanners of Imagers.xml: DS2208 A, B (R0003's firmware), C (older firmware), a DS4308, two RS-232 scanners.</summary>
+        private List<RSMScanner> ConnectImagers()
+        {
+            TestEnvironment.ImportPlugin("../Scanners/DS2208.scnplg");
+            TestEnvironment.ImportPlugin("../Scanners/LS4208.scnplg");
+            return Connect("Imagers.xml");
+        }
+
+        [Fact]
+        public void UsbScannerConfigurationIsReadThroughItsPlugin()
+        {
+            RSMScanner imager = ConnectImagers()[0];
+
+            Scanner configuration = manager.GetScanner(imager);
+
+            Assert.Equal(GlobalEnumerations.ScannerObjectStates.OK, configuration.State);
+            Assert.Equal("Line7", configuration.ConfigName);
+            Assert.Equal(new[] { "0", "1", "2", "5" }, new[] { "1", "8", "140", "669" }.Select(id => configuration.RawParameterDictionary[id].CurrentValue.Value));
+        }
+
+        [Fact]
+        public void UsbScannerThatDoesNotAnswerGivesNoConfiguration()
+        {
+            RSMScanner imager = ConnectImagers()[0];
+            Simulated(imager).Answers = false;
+
+            Assert.Equal(GlobalEnumerations.ScannerObjectStates.PARAM_RETREVE_FAILED, manager.GetScanner(imager).State);
+        }
+
+        [Fact]
+        public void CradleConfigurationTakesTheValuesOfTheScannerItHolds()
+        {
+            TestEnvironment.ImportPlugin("DS8178.scnplg");
+            List<RSMScanner> scanners = Connect("Cradle.xml");
+            RSMScanner cradle = scanners[0];
+            cradle.SecondaryScanner = scanners[1];
+
+            Scanner configuration = manager.GetScanner(cradle);
+
+            Assert.Equal(GlobalEnumerations.ScannerObjectStates.OK, configuration.State);
+            Assert.Equal(new[] { "0", "2" }, new[] { "1", "140" }.Select(id => configuration.RawParameterDictionary[id].CurrentValue.Value));
+        }
+
+        [Fact]
+        public void Rs232ScannerConfigurationIsReadAndThePortReleased()
+        {
+            ConnectImagers();
+            SPCIScanner rs232 = new SPCIScanner { Firmware = "NBRMSAAX" };
+            List<ScannerPlugIn> plugins = manager.GetSPCIPluginList(rs232);
+            rs232.PlugIn = plugins.Single().LatestPlugIn;
+
+            Scanner first = manager.GetScanner(rs232), second = manager.GetScanner(rs232);
+
+            Assert.Equal("LS4208-RS232", plugins[0].LatestPlugIn.PluginName);
+            Assert.Equal(GlobalEnumerations.ScannerObjectStates.OK, second.State);
+            Assert.Equal("Untitled RS232", first.ConfigName);
+            Assert.Equal(new[] { "0", "1" }, new[] { "1", "140" }.Select(id => first.RawParameterDictionary[id].CurrentValue.Value));
+            Assert.False(ScannerSimulation.RS232Scanners[0].PortOpen);
+            rs232.Firmware = "NBRMSAAY";
+            Assert.Equal(GlobalEnumerations.ScannerObjectStates.FileCorrupt, manager.GetScanner(rs232).State);
+        }
+
+        [Fact]
+        public void GroupOfOneFamilyTakesTheLowestFirmware()
+        {
+            List<RSMScanner> scanners = ConnectImagers();
+            RSMScanner oldest;
+
+            Assert.True(manager.CompareRSMScanners(scanners.Take(3).ToList(), out oldest));
+            Assert.Equal("T2208C", oldest.SerialNumber);
+            Assert.False(manager.CompareRSMScanners(scanners.Skip(2).Take(2).ToList(), out oldest));
+        }
+
+        [Fact]
+        public void ScannersOfOneModelAreOneOnlineEntryWithTheirPlugin()
+        {
+            RSMScanner imager = ConnectImagers()[0];
+
+            Dictionary<string, ScannerPlugIn> online = manager.GetOnlineScannerList();
+
+            Assert.Equal(new[] { "DS2208-STANDARD" }, online.Keys.Where(k => k.StartsWith("DS2208")));
+            Assert.Equal("DS2208-STANDARD-R0003", online["DS2208-STANDARD"].LatestPlugIn.FullNameEx);
+            Assert.Equal("DS2208", manager.GetSupportedPlugin(imager).LatestPlugIn.Family);
+        }
+
+        [Fact]
+        public void ConfigurationFitsAConnectedScannerOfItsModel()
+        {
+            List<RSMScanner> scanners = ConnectImagers();
+            Scanner configuration = manager.GetScanner(scanners[0].PlugIn);
+            int models = configuration.Plugin.Models.Count;
+            SPCIScanner rs232 = new SPCIScanner { Firmware = "NBRMSAAX" };
+            ScannerPlugInVersion barcodeUpgrade = new ScannerPlugInVersion { Models = { "DS2208-SR00007ZZWW" }, Revision = "R0003", FirmwareDownloadCapability = GlobalEnumerations.FirmwareDownloadCapabilities.UsingUpgradeConfigurationBarcode };
+
+            Assert.Equal(GlobalEnumerations.ConfigurationCompatibilities.Same_Will_be_Uploaded, manager.RSMScannerCompatibility(scanners[0], configuration));
+            Assert.Equal(GlobalEnumerations.ConfigurationCompatibilities.Different_Primary_Model_not_Upgradable, manager.RSMScannerCompatibility(scanners[3], configuration));
+            Assert.Equal(GlobalEnumerations.ConfigurationCompatibilities.Same_Will_be_Uploaded, manager.RSMScannerCompatibility(scanners[0], barcodeUpgrade));
+            Assert.Equal(GlobalEnumerations.ConfigurationCompatibilities.Different_Primary_Model_not_Upgradable, manager.RSMScannerCompatibility(scanners[3], barcodeUpgrade));
+            Assert.Equal(GlobalEnumerations.ConfigurationCompatibilities.Different_Primary_Model_not_Upgradable, manager.RSMScannerCompatibility(scanners[0], configuration.Plugin));
+            Assert.Equal(GlobalEnumerations.ConfigurationCompatibilities.Different_Primary_Model_not_Upgradable, manager.SPCIScannerCompatibility(rs232, configuration));
+            Assert.Equal(GlobalEnumerations.ConfigurationCompatibilities.Same_Will_be_Uploaded, manager.SPCIScannerCompatibility(rs232, manager.GetScanner(manager.GetSPCIPluginList(rs232)[0].LatestPlugIn)));
+            Assert.Equal(models, configuration.Plugin.Models.Count);
+        }
+
+        [Fact]
+        public void ScanToneFromAFileIsSetSavedAndResetOnTheScanner()
+        {
+            RSMScanner imager = ConnectImagers()[0];
+            Scanner configuration = manager.GetScanner(imager);
+            ParameterGroup tone = configuration.ScannerParameters.Select(i => i.Item).OfType<ParameterGroup>().Single(g => g.UIType == "SCAN-TONE");
+            string wave = ToneFile("tone.wav", "RIFF", 1024), saved = Path.Combine(TestEnvironment.Root, "saved.wav");
+
+            Assert.Equal(GlobalEnumerations.ScanToneStates.SET_OKAY, manager.ScanTone.SetScanTone(ref tone, configuration, wave));
+            Assert.Equal(GlobalEnumerations.IOReturnCodes.SUCCESS, manager.ScanTone.SaveScanToneToFile(tone, saved, true));
+            Assert.Equal(File.ReadAllBytes(wave), File.ReadAllBytes(saved));
+            Assert.Equal(GlobalEnumerations.ScanToneStates.SET_OKAY, manager.ScanTone.SetDependentParametersForScanTone(tone, configuration));
+            Assert.Equal("3", configuration.RawParameterDictionary["145"].CurrentValue.Value);
+            Assert.Equal(GlobalEnumerations.ScanToneStates.SET_OKAY, manager.ScanTone.ResetScanTone(ref tone, imager));
+            Assert.Equal("1", Simulated(imager).Attributes["1351"].Value);
+            Assert.Equal("0x00", configuration.RawParameterDictionary["1350"].CurrentValue.Value);
+        }
+
+        [Fact]
+        public void ToneFileOfTheWrongFormatOrSizeIsRefused()
+        {
+            Scanner configuration = manager.GetScanner(ConnectImagers()[0]);
+            ParameterGroup tone = configuration.ScannerParameters.Select(i => i.Item).OfType<ParameterGroup>().Single(g => g.UIType == "SCAN-TONE");
+
+            Assert.Equal(GlobalEnumerations.ScanToneStates.WRONG_FORMAT, manager.ScanTone.SetScanTone(ref tone, configuration, ToneFile("tone.mp3", "ID3\u0003", 1024)));
+            Assert.Equal(GlobalEnumerations.ScanToneStates.LARGE_FILE, manager.ScanTone.SetScanTone(ref tone, configuration, ToneFile("long.wav", "RIFF", 3000)));
+            Assert.Equal("0x00", configuration.RawParameterDictionary["1350"].CurrentValue.Value);
+        }
+
+        /// <summary>A file of the size that starts as a RIFF/WAVE file does when header is "RIFF".</summary>
+        private static string ToneFile(string name, string header, int size)
+        {
+            byte[] data = new byte[size];
+            System.Text.Encoding.ASCII.GetBytes(header + "\u0000\u0004\u0000\u0000WAVEfmt ").CopyTo(data, 0);
+            for (int i = 16; i < size; i++)
+            {
+                data[i] = (byte)(i * 7);
+            }
+            string path = Path.Combine(TestEnvironment.Root, name);
+            File.WriteAllBytes(path, data);
+            return path;
+        }
+
+        #endregion
     }
 }
