@@ -1,13 +1,22 @@
 using System;
 using System.Collections.Generic;
+using System.Xml;
 
 namespace NGSolutionGlobals
 {
     public static class GlobalEnumerations
     {
+        /// <summary>Host type (parameter 383) to the cable group it uses, from the Synapse meta file.</summary>
         public static Dictionary<int, string> HostTypeMapping()
         {
-            throw new NotImplementedException();
+            Dictionary<int, string> mapping = new Dictionary<int, string>();
+            XmlDocument meta = new XmlDocument();
+            meta.Load(Paths.ResourceFilePath + @"\Synapse\SynapseBufferMeta.xml");
+            foreach (XmlElement hostType in meta.SelectNodes("/synapse-meta/host-type"))
+            {
+                mapping[int.Parse(hostType.GetAttribute("value"))] = hostType.GetAttribute("group");
+            }
+            return mapping;
         }
 
         public enum ADFBufferType
@@ -122,7 +131,6 @@ namespace NGSolutionGlobals
             Plugin,
             SCANNER_CONFIG,
             SDF,
-            SFDCONFIG,
             SMSPackage,
             STAT,
             Scan2Configuration,
@@ -135,6 +143,7 @@ namespace NGSolutionGlobals
             ScannerStagingMachineUsbFile,
             ScannerStatisticFile,
             SFD_FILE = Scan2PlugInConfiguration,
+            SFDCONFIG = Scan2PlugInConfiguration,
             STATISTICS = Scan2Configuration
         }
 
@@ -470,6 +479,13 @@ namespace NGSolutionGlobals
         {
             Oversized,
             ValidImage
+        }
+
+        public enum UDIFieldCategory
+        {
+            DATA_FIELD,
+            CUSTOMIZABLE_FIELD,
+            SEPERATOR_FIELD
         }
 
         public enum UDIFieldType

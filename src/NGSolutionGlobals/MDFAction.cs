@@ -1,11 +1,10 @@
-using System;
 using System.Collections.Generic;
 
 namespace NGSolutionGlobals
 {
     public class MDFAction
     {
-        public List<string> CurrentStringValueList { get; set; }
+        public List<string> CurrentStringValueList { get; set; } = new List<string>();
 
         public int CurrentValue { get; set; }
 

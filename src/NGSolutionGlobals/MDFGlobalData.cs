@@ -1,6 +1,4 @@
-using System;
 using System.Collections.Generic;
-using NGReporter;
 
 namespace NGSolutionGlobals
 {
@@ -8,6 +6,7 @@ namespace NGSolutionGlobals
     {
         public MDFActionLibrary ActionLibrary { get; set; }
 
+        /// <summary>The barcode types MDF can select, by their MDF value.</summary>
         public Dictionary<string, BarcodeList> BarcodeTypes { get; set; }
 
         public string BuildBlksVersion { get; set; }

@@ -1,11 +1,10 @@
-using System;
 using System.Collections.Generic;
 
 namespace NGSolutionGlobals
 {
     public class MDFPreferredSymbol
     {
-        public List<int> BarcodeLength { get; set; }
+        public List<int> BarcodeLength { get; set; } = new List<int>();
 
         public int CodeLengthSelection { get; set; }
 
@@ -13,13 +12,16 @@ namespace NGSolutionGlobals
 
         public bool IsOverridenByMDF { get; set; }
 
-        public bool IsValid { get; set; }
+        public bool IsValid
+        {
+            get { return SelectedBarcodes.Count > 0; }
+        }
 
         public int PriorotizationTime { get; set; }
 
-        public List<BarcodeList> SelectedBarcodes { get; set; }
+        public List<BarcodeList> SelectedBarcodes { get; set; } = new List<BarcodeList>();
 
-        public List<string> StringToMatch { get; set; }
+        public List<string> StringToMatch { get; set; } = new List<string>();
 
         public int StringToMatchPosition { get; set; }
 

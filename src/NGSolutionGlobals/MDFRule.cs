@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 
 namespace NGSolutionGlobals
@@ -9,13 +8,13 @@ namespace NGSolutionGlobals
         {
         }
 
-        public List<int> BarcodeLength { get; set; }
+        public List<int> BarcodeLength { get; set; } = new List<int>();
 
         public int CodeLengthSelection { get; set; }
 
         public int Index { get; set; }
 
-        public List<MDFAction> MDFActions { get; set; }
+        public List<MDFAction> MDFActions { get; set; } = new List<MDFAction>();
 
         public string Name { get; set; }
 
@@ -25,12 +24,18 @@ namespace NGSolutionGlobals
 
         public bool PatternMatch { get; set; }
 
-        public List<BarcodeList> SelectedBarcodes { get; set; }
+        public List<BarcodeList> SelectedBarcodes { get; set; } = new List<BarcodeList>();
 
-        public List<string> StringToMatch { get; set; }
+        public List<string> StringToMatch { get; set; } = new List<string>();
 
         public int StringToMatchPosition { get; set; }
 
         public int StringToMatchSelection { get; set; }
+
+        /// <summary>A rule with no criteria and no actions does nothing.</summary>
+        public bool IsEmpty
+        {
+            get { return SelectedBarcodes.Count == 0 && BarcodeLength.Count == 0 && StringToMatch.Count == 0 && MDFActions.Count == 0; }
+        }
     }
 }

@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 
 namespace NGSolutionGlobals
@@ -7,11 +6,16 @@ namespace NGSolutionGlobals
     {
         public MDFRuleSet(bool isEnabled, int index, string name, ref MDFGlobalData globalData, string attributeID)
         {
+            IsEnabled = isEnabled;
+            Index = index;
+            Name = name;
+            AttributeID = attributeID;
         }
 
+        /// <summary>The parameter that enables the rule set on the scanner.</summary>
         public string AttributeID { get; set; }
 
-        public string CustomName { get; set; }
+        public string CustomName { get; set; } = "";
 
         public int Index { get; set; }
 
@@ -19,17 +23,20 @@ namespace NGSolutionGlobals
 
         public string Name { get; set; }
 
-        public string Prefix { get; set; }
+        public string Prefix { get; set; } = "";
 
-        public List<MDFRule> Rules { get; set; }
+        public List<MDFRule> Rules { get; set; } = new List<MDFRule>();
 
-        public string Suffix { get; set; }
+        public string Suffix { get; set; } = "";
 
         public void AddRule(ref MDFRule rule)
         {
-            throw new NotImplementedException();
+            Rules.Add(rule);
         }
 
-        public bool IsValid { get; set; }
+        public bool IsValid
+        {
+            get { return Rules.Count > 0; }
+        }
     }
 }

@@ -1,11 +1,20 @@
 using System;
+using System.IO;
 
 namespace NGSolutionGlobals
 {
+    /// <summary>
+    /// A scanner file (statistics, staging configuration) and what its content says about the scanner.
+    /// </summary>
     public class ScannerFileItem
     {
         public ScannerFileItem(string filePath, GlobalEnumerations.FileTypes fileType, ScannerPlugInVersion plugin, string model, string serialNumber)
         {
+            FileAvailable = File.Exists(filePath);
+            FileTypes = fileType;
+            Plugin = plugin;
+            Model = model;
+            SerialNumber = serialNumber;
         }
 
         public string ConfigName { get; set; }

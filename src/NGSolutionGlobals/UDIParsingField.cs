@@ -1,10 +1,8 @@
-using System;
-
 namespace NGSolutionGlobals
 {
     public class UDIParsingField
     {
-        public int FieldCategory { get; set; }
+        public GlobalEnumerations.UDIFieldCategory FieldCategory { get; set; }
 
         public UDIParsingField FieldModifier { get; set; }
 
@@ -18,9 +16,15 @@ namespace NGSolutionGlobals
 
         public UDIParsingField Seperator { get; set; }
 
+        /// <summary>A copy that shares modifier and separator; the pause interval is its own.</summary>
         public UDIParsingField ShallowCopy()
         {
-            throw new NotImplementedException();
+            UDIParsingField copy = (UDIParsingField)MemberwiseClone();
+            if (PauseSeperator != null)
+            {
+                copy.PauseSeperator = new UDIPauseSeperator { CurrentValue = PauseSeperator.CurrentValue };
+            }
+            return copy;
         }
     }
 }

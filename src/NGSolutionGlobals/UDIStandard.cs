@@ -1,14 +1,22 @@
-using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace NGSolutionGlobals
 {
     public class UDIStandard
     {
-        public UDIStandard(bool isDefault, bool isEnabled, string name, string displayName, string attributeID, List<UDIParsingField> dataSet, List<UDIParsingField> defaultDataSet)
+        /// <summary>A default standard holds copies of its default fields.</summary>
+        public UDIStandard(bool isEnabled, bool isDefault, string name, string displayName, string attributeID, List<UDIParsingField> dataSet, List<UDIParsingField> defaultDataSet)
         {
+            IsEnabled = isEnabled;
+            Name = name;
+            DisplayName = displayName;
+            AttributeID = attributeID;
+            DefaultFields = defaultDataSet;
+            DataSet = isDefault ? defaultDataSet.Select(o => o.ShallowCopy()).ToList() : dataSet;
         }
 
+        /// <summary>The parameter that enables the standard on the scanner.</summary>
         public string AttributeID { get; set; }
 
         public List<UDIParsingField> DataSet { get; set; }

@@ -473,7 +473,7 @@ namespace NGApplicationManager
 
         public GlobalEnumerations.ConfigurationCompatibilities RSMScannerCompatibility(RSMScanner rsmScanner, Scanner ScannerObject)
         {
-            List<string> ModelsSupported = ScannerObject.Plugin.Models;
+            List<string> ModelsSupported = new List<string>(ScannerObject.Plugin.Models);
 
             if (ScannerObject.Plugin.Family == rsmScanner.LatestPlugIn.Family &&
                 ScannerObject.Plugin.Name == rsmScanner.LatestPlugIn.Name)
