@@ -40,11 +40,7 @@ namespace NGSolutionGlobals
 
         public bool IsDefault
         {
-            get
-            {
-                return !UndecodableRulesPresent && ParsingStandards.Values.All(o => !o.IsEnabled &&
-                    o.DataSet.Select(f => f.FieldValue).SequenceEqual(o.DefaultFields.Select(f => f.FieldValue)));
-            }
+            get { return !UndecodableRulesPresent && ParsingStandards.Values.All(o => !o.IsEnabled && o.DataSet.Count == 0); }
         }
 
         public bool IsRulesPresentInHexBuffer { get; internal set; }

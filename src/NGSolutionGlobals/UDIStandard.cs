@@ -1,11 +1,10 @@
 using System.Collections.Generic;
-using System.Linq;
 
 namespace NGSolutionGlobals
 {
     public class UDIStandard
     {
-        /// <summary>A default standard holds copies of its default fields.</summary>
+        /// <summary>A default standard (isDefault) is one whose data set holds no field of its own.</summary>
         public UDIStandard(bool isEnabled, bool isDefault, string name, string displayName, string attributeID, List<UDIParsingField> dataSet, List<UDIParsingField> defaultDataSet)
         {
             IsEnabled = isEnabled;
@@ -13,7 +12,7 @@ namespace NGSolutionGlobals
             DisplayName = displayName;
             AttributeID = attributeID;
             DefaultFields = defaultDataSet;
-            DataSet = isDefault ? defaultDataSet.Select(o => o.ShallowCopy()).ToList() : dataSet;
+            DataSet = dataSet;
         }
 
         /// <summary>The parameter that enables the standard on the scanner.</summary>

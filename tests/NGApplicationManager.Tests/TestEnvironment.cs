@@ -33,6 +33,13 @@ namespace NGApplicationManager.Tests
                     {
                         Directory.CreateDirectory(folder);
                     }
+                    // the installer puts the codec specifications into the application data folder
+                    foreach (string file in Directory.GetFiles(Path.Combine(resources, "Specifications"), "*", SearchOption.AllDirectories))
+                    {
+                        string target = Path.Combine(Paths.ApplicationData, file.Substring(resources.Length + 1));
+                        Directory.CreateDirectory(Path.GetDirectoryName(target));
+                        File.Copy(file, target);
+                    }
                     // the driver's installer writes its version where AppConfigInternal.xml looks for it
                     Registry.SetValue(@"HKEY_CURRENT_USER\Software\CoreScanner", "Version", "3.5.0.0");
                     _manager = ApplicationManager.GetManager();
