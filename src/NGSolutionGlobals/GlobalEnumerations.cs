@@ -261,7 +261,9 @@ namespace NGSolutionGlobals
 
         public enum NGPluginTypes
         {
-            Invalid
+            Invalid,
+            Standard,
+            Custom
         }
 
         public enum NGScannerCapabilities
@@ -556,6 +558,7 @@ namespace NGSolutionGlobals
 
         public enum ScannerPluginStatuses
         {
+            Supported,
             PartialSupport
         }
 
