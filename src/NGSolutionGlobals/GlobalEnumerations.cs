@@ -281,7 +281,6 @@ namespace NGSolutionGlobals
             AVAIL_BUT_NOT_USED,
             Beta,
             COOKOFF,
-            Compatible,
             DEPRECATED,
             Discontinued,
             DiscontinuedSubsequently,
@@ -296,9 +295,10 @@ namespace NGSolutionGlobals
             NotonFile,
             Released,
             TooOld,
-            UpToDate,
             UpdateAvailable,
-            Upgradeable
+            Compatible = AVAILABLE,
+            UpToDate = AVAILABLE,
+            Upgradeable = DEPRECATED
         }
 
         public enum PrefixSuffixSettings
