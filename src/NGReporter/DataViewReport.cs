@@ -4,53 +4,17 @@ using System.Windows.Documents;
 
 namespace NGReporter
 {
-    public class DataViewReport
+    public class DataViewReport : ReportBase
     {
-        public int LeftMargin { get; set; }
-
-        public int RightMargin { get; set; }
-
-        public int TopMargin { get; set; }
-
-        public int BottomMargin { get; set; }
-
-        public int PaperSizeIndex { get; set; }
-
-        public ResourceInfo GetResourceInfo()
+        private protected override void AddBody(ReportContent content)
         {
             throw new NotImplementedException();
         }
 
-        public void PrintReport()
+        public new ReportOrientation PageOrientation
         {
-            throw new NotImplementedException();
-        }
-
-        public void SaveRTFReport(string fileName)
-        {
-            throw new NotImplementedException();
-        }
-
-        public ReportOrientation PageOrientation { get; set; }
-
-        public FixedDocument GenerateFixedDocumentReport()
-        {
-            throw new NotImplementedException();
-        }
-
-        public Dictionary<string, PaperType> GetPaperSizeList()
-        {
-            throw new NotImplementedException();
-        }
-
-        public void SetResourceInfo(ResourceInfo resourceInfo)
-        {
-            throw new NotImplementedException();
-        }
-
-        public void SetSummaryInfo(SummaryReportInfo summaryInfo)
-        {
-            throw new NotImplementedException();
+            get { return (ReportOrientation)base.PageOrientation; }
+            set { base.PageOrientation = (int)value; }
         }
 
         public void SaveCSVReport(string fileName)

@@ -1,10 +1,8 @@
-using System;
-
 namespace NGReporter
 {
     public enum ReportOrientation
     {
-        LANDSCAPE,
-        PORTRAIT
+        PORTRAIT = 0,
+        LANDSCAPE = 1
     }
 }

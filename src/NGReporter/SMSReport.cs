@@ -1,67 +1,30 @@
-using System;
-using System.Collections.Generic;
-using System.Windows.Documents;
 using NGSolutionGlobals;
 
 namespace NGReporter
 {
-    public class SMSReport
+    /// <summary>
+    /// An SMS package as the program shows it: its device groups, triggers and logging.
+    /// </summary>
+    public class SMSReport : ParameterReport
     {
-        public int LeftMargin { get; set; }
-
-        public int RightMargin { get; set; }
-
-        public int TopMargin { get; set; }
-
-        public int BottomMargin { get; set; }
-
-        public int PaperSizeIndex { get; set; }
-
-        public ResourceInfo GetResourceInfo()
-        {
-            throw new NotImplementedException();
-        }
-
-        public void PrintReport()
-        {
-            throw new NotImplementedException();
-        }
-
-        public void SaveRTFReport(string fileName)
-        {
-            throw new NotImplementedException();
-        }
-
-        public int PageOrientation { get; set; }
-
-        public FixedDocument GenerateFixedDocumentReport()
-        {
-            throw new NotImplementedException();
-        }
-
-        public Dictionary<string, PaperType> GetPaperSizeList()
-        {
-            throw new NotImplementedException();
-        }
-
-        public void SetResourceInfo(ResourceInfo resourceInfo)
-        {
-            throw new NotImplementedException();
-        }
-
-        public void SetParamInfo(Scanner scanner)
-        {
-            throw new NotImplementedException();
-        }
-
         public void InitSMSReport()
         {
-            throw new NotImplementedException();
+            LoadResources("SMSReport");
         }
 
-        public void SetSummaryInfo(SMSReportInfo smsReportInfo)
+        protected override string[] Columns
         {
-            throw new NotImplementedException();
+            get { return new[] { "Item", "Setting" }; }
+        }
+
+        protected override double[] ColumnWidths
+        {
+            get { return new double[] { 1, 1 }; }
+        }
+
+        protected override string[] Row(Parameter parameter)
+        {
+            return new[] { parameter.Title, Caption(parameter, parameter.CurrentValue) };
         }
     }
 }

@@ -1,53 +1,22 @@
-using System;
-using System.Collections.Generic;
 using System.Windows.Documents;
 using System.Windows.Media.Imaging;
 using NGSolutionGlobals;
+using ZXing;
 
 namespace NGReporter
 {
-    public class SingleBarcodeReport
+    /// <summary>
+    /// A sheet of one barcode (pairing, host mode, defaults, trigger…) or of one given image, under the titles of its
+    /// report type; its texts come from the reporter's data file.
+    /// </summary>
+    public class SingleBarcodeReport : BarcodeSheetReport
     {
-        public int LeftMargin { get; set; }
+        private const double BarcodeHeight = 75;
 
-        public int RightMargin { get; set; }
-
-        public int TopMargin { get; set; }
-
-        public int BottomMargin { get; set; }
-
-        public int PaperSizeIndex { get; set; }
-
-        public void SaveRTFReport(string fileName)
-        {
-            throw new NotImplementedException();
-        }
-
-        public int PageOrientation { get; set; }
-
-        public FixedDocument GenerateFixedDocumentReport()
-        {
-            throw new NotImplementedException();
-        }
-
-        public Dictionary<string, PaperType> GetPaperSizeList()
-        {
-            throw new NotImplementedException();
-        }
-
-        public void SetResourceInfo(ResourceInfo resourceInfo)
-        {
-            throw new NotImplementedException();
-        }
-
-        public void SetSummaryInfo(SummaryReportInfo summaryInfo)
-        {
-            throw new NotImplementedException();
-        }
+        private object _barcodeImage;
 
         public string BarcodeData { get; set; }
 
-        private object _barcodeImage;
         public BitmapSource BarcodeImage
         {
             get { return (BitmapSource)_barcodeImage; }
@@ -60,41 +29,93 @@ namespace NGReporter
 
         public string Caption { get; set; }
 
-        public Dictionary<string, object> GetBarcodeFormats()
-        {
-            throw new NotImplementedException();
-        }
-
-        public string GetReportResource(string resourcePath)
-        {
-            throw new NotImplementedException();
-        }
-
-        public bool IncludeCaptions { get; set; }
-
         public void InitSingleBarcodeReport()
         {
-            throw new NotImplementedException();
+            resources = new ResourceInfo();
+            info = null;
+            BarcodeData = null;
+            _barcodeImage = null;
+            BarcodeTypeSelection = BarcodeTypes.CODE128B;
+            BluetoothProfileCaption = null;
+            Caption = null;
+            SetMilSize(0);
         }
 
-        public FixedDocumentSequence LoadFixedReportReport(GlobalEnumerations.ReportTypes reportType)
+        /// <summary>
+        /// A text of the reporter's data file, by its path under /reporter/resources.
+        /// </summary>
+        public string GetReportResource(string resourcePath)
         {
-            throw new NotImplementedException();
+            return ReporterData.Resource(resourcePath);
         }
 
         public void LoadReportResources(GlobalEnumerations.ReportTypes reportType, ref ResourceInfo resourceInfo)
         {
-            throw new NotImplementedException();
+            resourceInfo.title = ReporterData.Titles(reportType.ToString());
         }
 
-        public void SaveXPSReport(string fileName)
+        private protected override void AddBody(ReportContent content)
         {
-            throw new NotImplementedException();
+            if (!string.IsNullOrEmpty(BluetoothProfileCaption))
+            {
+                content.AddText(BluetoothProfileCaption);
+            }
+            string caption = IncludeCaptions ? Caption : null;
+            if (BarcodeTypeSelection == BarcodeTypes.Image)
+            {
+                if (_barcodeImage != null)
+                {
+                    content.AddImage(_barcodeImage, caption);
+                }
+            }
+            else if (!string.IsNullOrEmpty(BarcodeData))
+            {
+                PrintedBarcode barcode = Fit(BarcodeData, BarcodeFormat.CODE_128, MilSize(10), BarcodeHeight, content.PrintableWidth);
+                content.AddBarcode(barcode, caption, (content.PrintableWidth - barcode.Width) / 2);
+            }
         }
 
-        public void SetMilSize(int milSizeIndex)
+        /// <summary>
+        /// A fixed report such as a checklist: the titles and checklist items of its report type, on this sheet's page.
+        /// </summary>
+        public FixedDocumentSequence LoadFixedReportReport(GlobalEnumerations.ReportTypes reportType)
         {
-            throw new NotImplementedException();
+            ChecklistReport checklist = new ChecklistReport(reportType.ToString())
+            {
+                LeftMargin = LeftMargin,
+                RightMargin = RightMargin,
+                TopMargin = TopMargin,
+                BottomMargin = BottomMargin,
+                PaperSizeIndex = PaperSizeIndex,
+                PageOrientation = PageOrientation
+            };
+            checklist.GetResourceInfo().Hyperlink = resources.Hyperlink;
+            checklist.GetResourceInfo().LogoBitmap = resources.LogoBitmap;
+
+            DocumentReference reference = new DocumentReference();
+            reference.SetDocument(checklist.GenerateFixedDocumentReport());
+            FixedDocumentSequence sequence = new FixedDocumentSequence();
+            sequence.References.Add(reference);
+            return sequence;
+        }
+
+        private class ChecklistReport : ReportBase
+        {
+            private readonly string report;
+
+            public ChecklistReport(string report)
+            {
+                this.report = report;
+                LoadResources(report);
+            }
+
+            private protected override void AddBody(ReportContent content)
+            {
+                foreach (string item in ReporterData.Texts(report, "item"))
+                {
+                    content.AddText("[  ]  " + item);
+                }
+            }
         }
     }
 }

@@ -3,46 +3,9 @@ using System.Windows.Documents;
 
 namespace NGReporter
 {
-    public class StagingScannerListReport
+    public class StagingScannerListReport : ReportBase
     {
-        public int LeftMargin { get; set; }
-
-        public int RightMargin { get; set; }
-
-        public int TopMargin { get; set; }
-
-        public int BottomMargin { get; set; }
-
-        public int PaperSizeIndex { get; set; }
-
-        public ResourceInfo GetResourceInfo()
-        {
-            throw new NotImplementedException();
-        }
-
-        public void PrintReport()
-        {
-            throw new NotImplementedException();
-        }
-
-        public void SaveRTFReport(string fileName)
-        {
-            throw new NotImplementedException();
-        }
-
-        public int PageOrientation { get; set; }
-
-        public FixedDocument GenerateFixedDocumentReport()
-        {
-            throw new NotImplementedException();
-        }
-
-        public void SetResourceInfo(ResourceInfo resourceInfo)
-        {
-            throw new NotImplementedException();
-        }
-
-        public void SetSummaryInfo(SummaryReportInfo summaryInfo)
+        private protected override void AddBody(ReportContent content)
         {
             throw new NotImplementedException();
         }

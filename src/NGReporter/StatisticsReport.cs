@@ -5,36 +5,9 @@ using NGStatistics;
 
 namespace NGReporter
 {
-    public class StatisticsReport
+    public class StatisticsReport : ReportBase
     {
-        public int LeftMargin { get; set; }
-
-        public int RightMargin { get; set; }
-
-        public int TopMargin { get; set; }
-
-        public int BottomMargin { get; set; }
-
-        public int PaperSizeIndex { get; set; }
-
-        public ResourceInfo GetResourceInfo()
-        {
-            throw new NotImplementedException();
-        }
-
-        public void PrintReport()
-        {
-            throw new NotImplementedException();
-        }
-
-        public int PageOrientation { get; set; }
-
-        public Dictionary<string, PaperType> GetPaperSizeList()
-        {
-            throw new NotImplementedException();
-        }
-
-        public void SetResourceInfo(ResourceInfo resourceInfo)
+        private protected override void AddBody(ReportContent content)
         {
             throw new NotImplementedException();
         }
@@ -45,11 +18,6 @@ namespace NGReporter
         }
 
         public void InitStatisticsReport()
-        {
-            throw new NotImplementedException();
-        }
-
-        public void SaveXPSReport(string fileName)
         {
             throw new NotImplementedException();
         }

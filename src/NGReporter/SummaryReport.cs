@@ -1,69 +1,37 @@
-using System;
-using System.Collections.Generic;
-using System.Windows.Documents;
 using NGSolutionGlobals;
 
 namespace NGReporter
 {
-    public class SummaryReport
+    /// <summary>
+    /// The parameter summary of a configuration: every parameter's setting and default, or only the changed ones.
+    /// </summary>
+    public class SummaryReport : ParameterReport
     {
-        public int LeftMargin { get; set; }
-
-        public int RightMargin { get; set; }
-
-        public int TopMargin { get; set; }
-
-        public int BottomMargin { get; set; }
-
-        public int PaperSizeIndex { get; set; }
-
-        public ResourceInfo GetResourceInfo()
-        {
-            throw new NotImplementedException();
-        }
-
-        public void PrintReport()
-        {
-            throw new NotImplementedException();
-        }
-
-        public void SaveRTFReport(string fileName)
-        {
-            throw new NotImplementedException();
-        }
-
-        public int PageOrientation { get; set; }
-
-        public FixedDocument GenerateFixedDocumentReport()
-        {
-            throw new NotImplementedException();
-        }
-
-        public Dictionary<string, PaperType> GetPaperSizeList()
-        {
-            throw new NotImplementedException();
-        }
-
-        public void SetResourceInfo(ResourceInfo resourceInfo)
-        {
-            throw new NotImplementedException();
-        }
-
-        public void SetSummaryInfo(SummaryReportInfo summaryInfo)
-        {
-            throw new NotImplementedException();
-        }
-
-        public void SetParamInfo(Scanner scanner)
-        {
-            throw new NotImplementedException();
-        }
+        public bool OnlyChangedParams { get; set; }
 
         public void InitSummaryReport()
         {
-            throw new NotImplementedException();
+            LoadResources("SummaryReport");
         }
 
-        public bool OnlyChangedParams { get; set; }
+        protected override string[] Columns
+        {
+            get { return new[] { "Parameter", "Setting", "Default" }; }
+        }
+
+        protected override double[] ColumnWidths
+        {
+            get { return new double[] { 3, 2, 2 }; }
+        }
+
+        protected override string[] Row(Parameter parameter)
+        {
+            return new[] { parameter.Title, Caption(parameter, parameter.CurrentValue), Caption(parameter, parameter.DefaultValue) };
+        }
+
+        protected override bool Includes(Parameter parameter)
+        {
+            return !OnlyChangedParams || Caption(parameter, parameter.CurrentValue) != Caption(parameter, parameter.DefaultValue);
+        }
     }
 }

@@ -1,10 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Windows.Documents;
-using NGReporter;
 
 namespace NGSolutionGlobals
 {
+    /// <summary>
+    /// The choices of a print dialog (lists offered, indexes chosen, page and layout) and the document it shows.
+    /// </summary>
     public class NGPrint
     {
         public bool BarcodeLayoutAllParameters { get; set; }
@@ -15,13 +17,13 @@ namespace NGSolutionGlobals
 
         public bool BarcodeLayoutResetToDefaults { get; set; }
 
-        public List<string> BarcodeTypeList { get; set; }
+        public List<string> BarcodeTypeList { get; set; } = new List<string>();
 
         public byte BarcodeTypeListIndex { get; set; }
 
-        public List<string> BarcodeTypes { get; set; }
+        public List<string> BarcodeTypes { get; set; } = new List<string>();
 
-        public List<string> BarcodesPerPageList { get; set; }
+        public List<string> BarcodesPerPageList { get; set; } = new List<string>();
 
         public int BarcodesPerPageListIndex { get; set; }
 
@@ -59,11 +61,11 @@ namespace NGSolutionGlobals
 
         public string MilSizeDesc { get; set; }
 
-        public List<string> MilSizeList { get; set; }
+        public List<string> MilSizeList { get; set; } = new List<string>();
 
         public int MilSizeListIndex { get; set; }
 
-        public List<string> PageSizeList { get; set; }
+        public List<string> PageSizeList { get; set; } = new List<string>();
 
         public byte PageSizeListIndex { get; set; }
 
