@@ -175,7 +175,7 @@ namespace NGReporter
         }
 
         /// <summary>
-        /// The barcode at its printed size, one device pixel per image pixel scaled without smoothing.
+        /// The barcode at its printed size, its pixels scaled without smoothing.
         /// </summary>
         private static Image BarcodeImage(PrintedBarcode barcode)
         {

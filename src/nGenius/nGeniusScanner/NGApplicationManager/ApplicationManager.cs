@@ -694,16 +694,7 @@ namespace NGApplicationManager
         }
         public void PrintStatsReport(ref NGPrint PrintObject)
         {
-            if (PrintObject != null)
-            {
-                BiOpticReportObj.PageOrientation = PrintObject.Landscape ? ReportOrientation.LANDSCAPE : ReportOrientation.PORTRAIT;
-                BiOpticReportObj.LeftMargin = (int)(PrintObject.LeftMargin * 100);
-                BiOpticReportObj.RightMargin = (int)(PrintObject.RightMargin * 100);
-                BiOpticReportObj.TopMargin = (int)(PrintObject.TopMargin * 100);
-                BiOpticReportObj.BottomMargin = (int)(PrintObject.BottomMargin * 100);
-                BiOpticReportObj.PaperSizeIndex = (int)PrintObject.PageSizeListIndex;
-            }
-            BiOpticReportObj.PrintReport();
+            PrintStatisticsReport(ref PrintObject);
         }
     }
 }
