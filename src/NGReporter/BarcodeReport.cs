@@ -125,9 +125,9 @@ namespace NGReporter
             {
                 AddSpecialBarcode("enable-param-scanning");
             }
-            if (StartsWithSetDefaults && DefaultType != GlobalEnumerations.BarcodeProgrammingDefaultTypes.KeepUnspecified)
+            if (StartsWithSetDefaults)
             {
-                AddSpecialBarcode(DefaultType == GlobalEnumerations.BarcodeProgrammingDefaultTypes.ResetDefaults ? "set-defaults" : "restore-defaults");
+                AddSpecialBarcode(DefaultType == GlobalEnumerations.BarcodeProgrammingDefaultTypes.RestoreFromSFDD ? "restore-defaults" : "set-defaults");
             }
             if (ADFEraseAllRulesEnabled)
             {
