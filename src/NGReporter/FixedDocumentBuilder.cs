@@ -86,6 +86,9 @@ namespace NGReporter
             document.DocumentPaginator.PageSize = pageSize;
             foreach (FixedPage fixedPage in pages)
             {
+                fixedPage.Measure(pageSize);
+                fixedPage.Arrange(new Rect(new Point(), pageSize));
+                fixedPage.UpdateLayout();
                 PageContent pageContent = new PageContent();
                 ((IAddChild)pageContent).AddChild(fixedPage);
                 document.Pages.Add(pageContent);
