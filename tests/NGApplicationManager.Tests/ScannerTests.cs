@@ -190,6 +190,12 @@ namespace NGApplicationManager.Tests
             }
         }
     
+        [Fact]
+        public void ComPortsOfTheHostComeBackSorted()
+        {
+            Assert.Equal(System.IO.Ports.SerialPort.GetPortNames().OrderBy(p => p), manager.GetCOMPortList());
+        }
+
         #region Jobs that read through a plug-in
 
         /// <summary>Installs the plug-ins of Data/Scanners and plugs in the scanners of Imagers.xml: DS2208 A, B (R0003's firmware), C (older firmware), a DS4308, two RS-232 scanners.</summary>
@@ -252,6 +258,21 @@ namespace NGApplicationManager.Tests
             Assert.False(ScannerSimulation.RS232Scanners[0].PortOpen);
             rs232.Firmware = "NBRMSAAY";
             Assert.Equal(GlobalEnumerations.ScannerObjectStates.FileCorrupt, manager.GetScanner(rs232).State);
+        }
+
+        [Fact]
+        public void ImagingSettingsWrittenToTheScannerReadBack()
+        {
+            RSMScanner imager = ConnectImagers()[0];
+            Scanner configuration = manager.GetScanner(imager);
+            configuration.RawParameterDictionary["669"].SetCurrentValue("7");
+            configuration.RawParameterDictionary["298"].SetCurrentValue("0");
+
+            Assert.Equal(RSMStatus.Success, manager.LoadImageSettings(imager, configuration, true));
+            manager.RebootAllScanners();
+            Scanner reread = manager.GetScanner(imager);
+
+            Assert.Equal(new[] { "7", "0" }, new[] { "669", "298" }.Select(id => reread.RawParameterDictionary[id].CurrentValue.Value));
         }
 
         [Fact]
