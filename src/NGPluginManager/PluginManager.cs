@@ -544,7 +544,7 @@ namespace NGPluginManager
                 parameter.SpinnerStep = number;
             foreach (XmlNode valueNode in node.SelectNodes("value"))
             {
-                ParameterValue value = new ParameterValue(valueNode.InnerText, attribute(valueNode, "caption") ?? valueNode.InnerText);
+                ParameterValue value = new ParameterValue(attribute(valueNode, "caption") ?? valueNode.InnerText, valueNode.InnerText);
                 parameter.ParaValues[value.Value] = value;
             }
             string defaultValue = attribute(node, "default") ?? "";

@@ -29,7 +29,7 @@ namespace NGSolutionGlobals
         {
             if (ParaValues != null && value != null && ParaValues.ContainsKey(value))
             {
-                CurrentValue = new ParameterValue(value, ParaValues[value].Caption);
+                CurrentValue = new ParameterValue(ParaValues[value].Caption, value);
             }
             else
             {
@@ -39,7 +39,7 @@ namespace NGSolutionGlobals
 
         public void SetCurrentValue(ParameterValue value)
         {
-            CurrentValue = new ParameterValue(value.Value, value.Caption);
+            CurrentValue = new ParameterValue(value.Caption, value.Value);
         }
 
         public string Title { get; set; }

@@ -8,7 +8,7 @@ namespace NGSolutionGlobals
         {
         }
 
-        public ParameterValue(string value, string caption)
+        public ParameterValue(string caption, string value)
         {
             Value = value;
             Caption = caption;
