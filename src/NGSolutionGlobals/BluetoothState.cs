@@ -4,8 +4,8 @@ namespace NGSolutionGlobals
 {
     public static class BluetoothState
     {
-        public const int HOST = 1;
+        public const int HOST = 2;
 
-        public const int CHILD = 2;
+        public const int CHILD = 1;
     }
 }

@@ -65,9 +65,9 @@ namespace NGSolutionGlobals
             CompatibleUpgradable,
             Different_Primary_Model_not_Upgradable,
             Different_Will_be_Uploaded,
-            Incompatible,
             Same_Will_be_Uploaded,
-            SimilarButNeedsUpdate
+            Incompatible = Different_Primary_Model_not_Upgradable,
+            SimilarButNeedsUpdate = Different_Will_be_Uploaded
         }
 
         public enum DataFormattingSettings
@@ -446,8 +446,6 @@ namespace NGSolutionGlobals
             RAW_CONFIG_DATA_INVALID,
             READ_FROM_BUFFER,
             ReadDataError,
-            SCANNERSTATE_INVALID_PARAMETERS,
-            SCANNERSTATE_INVALID_PLUGIN,
             SCANNER_READ_FROM_NG,
             STATISTICS_NOT_SUPPORTED,
             SUCCESS,
@@ -455,7 +453,9 @@ namespace NGSolutionGlobals
             UnSupported,
             UnknownScanner,
             Connected = OK,
-            SCANNER_READ_NG = OK
+            SCANNER_READ_NG = OK,
+            SCANNERSTATE_INVALID_PARAMETERS = ReadDataError,
+            SCANNERSTATE_INVALID_PLUGIN = UnknownScanner
         }
 
         public enum ScannerPluginFileTypes

@@ -17,7 +17,7 @@ namespace NGSolutionGlobals
 
         public string Mode { get; set; }
 
-        public List<object> ReportScanItem { get; set; }
+        public List<object> ReportScanItem { get; set; } = new List<object>();
 
         public string ReportType { get; set; }
 
