@@ -124,7 +124,7 @@ namespace NGApplicationManager
         public bool IsC4URunning = false;
         private static int retrievedDefaultConfigCount = 0;
         private Version _defaultConfigVersion;
-        private List<Version> _compatibleConfigVersions;
+        private List<Version> _compatibleConfigVersions = new List<Version>();
         private Version _specialConfigVersion;
         private List<string> _specilConfigScannerModels;
         private static List<string> _discontinuedPlugins;

@@ -459,7 +459,7 @@ namespace NGApplicationManager
                 }
                 else
                 {
-                    _discontinuedPlugins.Add(discontinued.Trim());
+                    _discontinuedPlugins = new List<String> { discontinued.Trim() };
                 }
                 return _discontinuedPlugins;
             }
@@ -493,7 +493,7 @@ namespace NGApplicationManager
                 }
                 else
                 {
-                    _compatiblePluginVersions.Add(new Version(version.Trim()));
+                    _compatiblePluginVersions = new List<Version> { new Version(version.Trim()) };
                 }
                 return _compatiblePluginVersions;
             }
