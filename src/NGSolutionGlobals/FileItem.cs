@@ -6,6 +6,12 @@ namespace NGSolutionGlobals
     {
         public FileItem(GlobalEnumerations.FileTypes fileType, string name, string version, string filenameWithPath, string model, DateTime modifiedDate)
         {
+            FileTypeCode = fileType;
+            Name = name;
+            Version = version;
+            FilenameWithPath = filenameWithPath;
+            Model = model;
+            ModifiedDate = modifiedDate;
         }
 
         public GlobalEnumerations.FileTypes FileTypeCode { get; set; }

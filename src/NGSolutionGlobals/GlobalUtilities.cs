@@ -1,5 +1,6 @@
 using System;
 using System.Globalization;
+using System.Threading;
 
 namespace NGSolutionGlobals
 {
@@ -7,7 +8,7 @@ namespace NGSolutionGlobals
     {
         public static CultureInfo GetCurrentCulture()
         {
-            throw new NotImplementedException();
+            return Thread.CurrentThread.CurrentCulture;
         }
     }
 }

@@ -3,19 +3,25 @@ using System.Collections.Generic;
 
 namespace NGSolutionGlobals
 {
+    /// <summary>
+    /// The texts of the language pack in use, by text id, for the program's windows.
+    /// </summary>
     public static class LocaleDictionary
     {
-        private static Dictionary<int, string> _dictionary = new Dictionary<int, string>();
-        private static string _languageName;
-        private static string _languageCode;
-        private static float _version;
+        public static Dictionary<int, string> Dictionary { get; private set; } = new Dictionary<int, string>();
+
+        public static string LanguageName { get; private set; }
+
+        public static string LanguageCode { get; private set; }
+
+        public static float Version { get; private set; }
 
         public static void SetLocaleDictionary(Dictionary<int, string> dictionary, string languageName, string languageCode, float version)
         {
-            _dictionary = dictionary;
-            _languageName = languageName;
-            _languageCode = languageCode;
-            _version = version;
+            Dictionary = dictionary;
+            LanguageName = languageName;
+            LanguageCode = languageCode;
+            Version = version;
         }
     }
 }
