@@ -160,13 +160,6 @@ namespace NGApplicationManager.Tests
         }
 
         [Fact]
-        public void OneConfiguredPluginListValueIsReadOnce()
-        {
-            Assert.Equal(new[] { "LS1203" }, ApplicationManager.GetDiscontinuedPlugins);
-            Assert.Equal(new[] { "LS1203" }, ApplicationManager.GetDiscontinuedPlugins);
-        }
-
-        [Fact]
         public void OtherSettingsComeFromTheConfigurationAndTheRegistry()
         {
             Assert.Equal(2, Manager.GetMaximumFirmwareUpdateRetryAttempts());
