@@ -8,6 +8,7 @@ using System.Xml;
 using Microsoft.Win32;
 using NGSolutionGlobals;
 using Xunit;
+using FileTypes = NGSolutionGlobals.GlobalEnumerations.FileTypes;
 using IOReturnCodes = NGSolutionGlobals.GlobalEnumerations.IOReturnCodes;
 
 namespace NGApplicationManager.Tests
@@ -192,6 +193,58 @@ namespace NGApplicationManager.Tests
                     key.DeleteValue("FirmwareUpdateRetryCount");
                 }
             }
+        }
+
+        [Fact]
+        public void ASavedOrOpenedFileHeadsTheRecentFilesAndTheEleventhDropsTheOldest()
+        {
+            Scanner scanner = Manager.GetScanner(TestEnvironment.ImportPlugin("LS2208.scnplg"));
+            string folder = NewFolder();
+            List<string> saved = new List<string>();
+            for (int i = 0; i < 11; i++)
+            {
+                saved.Add(Path.Combine(folder, i + ".scncfg"));
+                Manager.SaveScannerConfiguration(scanner, saved[i]);
+            }
+            Manager.GetScanner(saved[1]);
+
+            Dictionary<int, FileItem> recent = Manager.GetRecentFileList();
+            Assert.Equal(new[] { 1, 10, 9, 8, 7, 6, 5, 4, 3, 2 }.Select(i => saved[i]), recent.Values.Select(o => o.FilenameWithPath));
+            Assert.Equal("LS2208", recent[0].Model);
+
+            Manager.DeleteFromRecentFileList(recent[0]);
+            Assert.Equal(new[] { 10, 9, 8, 7, 6, 5, 4, 3, 2 }.Select(i => saved[i]), Manager.GetRecentFileList().Values.Select(o => o.FilenameWithPath));
+        }
+
+        [Fact]
+        public void CommandLineFileRaisesOneFileClickedWithItsValidity()
+        {
+            string folder = NewFolder();
+            string valid = Path.Combine(folder, "valid.scncfg");
+            string changed = Path.Combine(folder, "changed.scncfg");
+            string missing = Path.Combine(folder, "missing.scncfg");
+            Manager.SaveScannerConfiguration(Manager.GetScanner(TestEnvironment.ImportPlugin("LS2208.scnplg")), valid);
+            byte[] content = File.ReadAllBytes(valid);
+            content[content.Length / 2] ^= 1;
+            File.WriteAllBytes(changed, content);
+            List<FileClickedEventArgs> raised = new List<FileClickedEventArgs>();
+            EventHandler<FileClickedEventArgs> handler = (sender, e) => raised.Add(e);
+
+            NGEvents.GetManager().FileClicked += handler;
+            try
+            {
+                Manager.CommandLineParameterRecieved(valid);
+                Manager.CommandLineParameterRecieved(changed);
+                Manager.CommandLineParameterRecieved(missing);
+            }
+            finally
+            {
+                NGEvents.GetManager().FileClicked -= handler;
+            }
+
+            Assert.Equal(new[] { valid, changed, missing }, raised.Select(o => o.Filename));
+            Assert.Equal(new[] { IOReturnCodes.Success, IOReturnCodes.InvalidData, IOReturnCodes.Error }, raised.Select(o => o.FileStatus).ToArray());
+            Assert.Equal(new[] { FileTypes.ScannerConfigurationFile, FileTypes.ScannerConfigurationFile, FileTypes.CompatibilityFile }, raised.Select(o => o.FileType).ToArray());
         }
 
         [Theory]
