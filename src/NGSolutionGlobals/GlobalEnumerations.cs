@@ -253,10 +253,10 @@ namespace NGSolutionGlobals
         public enum NGItemTypes
         {
             Group,
-            PARAMETER,
-            PARAM_GROUP,
             Parameter,
-            Property
+            Property,
+            PARAMETER = Parameter,
+            PARAM_GROUP = Group
         }
 
         public enum NGPluginTypes
@@ -384,7 +384,7 @@ namespace NGSolutionGlobals
 
         public static class ScanToneParameterOptions
         {
-            public static readonly string[] ALL_VALUES;
+            public static readonly string[] ALL_VALUES = { DEPENDENT_PARAMETER, DEPENDENT_PARAMETER_VALUE, ERASE_PARAMETER, FILE_HEADER_REGEX, FILE_SIZE, STATUS_PARAMETER };
 
             public const string DEPENDENT_PARAMETER = "DEPENDENT_PARAMETER";
 
