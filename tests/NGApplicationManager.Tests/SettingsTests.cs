@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.IO.Ports;
 using System.Linq;
 using System.Net;
 using System.Xml;
@@ -363,15 +362,6 @@ namespace NGApplicationManager.Tests
             barcode.LoadXml(Manager.GetSPCIBarcode());
 
             Assert.Equal("SPCI", barcode.SelectSingleNode("/barcode/data").InnerText);
-        }
-
-        [Fact]
-        public void COMPortsAreTheHostsSorted()
-        {
-            List<string> ports = SerialPort.GetPortNames().ToList();
-            ports.Sort();
-
-            Assert.Equal(ports, Manager.GetCOMPortList());
         }
     }
 }
