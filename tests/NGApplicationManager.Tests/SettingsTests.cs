@@ -172,15 +172,18 @@ namespace NGApplicationManager.Tests
             Assert.Equal(new object[] { true, "127.0.0.1", "127.0.0.1" }, new object[] { isIPRange, ipAddress1, ipAddress2 });
             Assert.Equal(Paths.LogPath + @"\Log of attached scanners.csv", Manager.GetScannerLoggingPath());
 
+            // a value name of this run only, as other runs share Mono's registry
+            string root = NewFolder();
             using (RegistryKey key = Registry.CurrentUser.CreateSubKey(@"Software\123Scan2"))
             {
-                key.SetValue("FirmwareUpdateRetryCount", 5);
+                key.SetValue(Path.GetFileName(root), 5);
                 key.Flush();
             }
             try
             {
-                Assert.Equal(5, Restart(NewFolder(), m =>
+                Assert.Equal(5, Restart(root, m =>
                 {
+                    m.Resources.SetSettingNode("/appconfig/settings/scanners/firmware-update-retry-count", Path.GetFileName(Path.GetDirectoryName(Paths.App)));
                     m.Init();
                     return m.GetMaximumFirmwareUpdateRetryAttempts();
                 }));
@@ -189,7 +192,7 @@ namespace NGApplicationManager.Tests
             {
                 using (RegistryKey key = Registry.CurrentUser.OpenSubKey(@"Software\123Scan2", true))
                 {
-                    key.DeleteValue("FirmwareUpdateRetryCount");
+                    key.DeleteValue(Path.GetFileName(root));
                 }
             }
         }
