@@ -138,6 +138,7 @@ namespace NGApplicationManager
                 statePGroup.UIType = "DEFAULT";
                 statePGroup.Title = "CAT-LEVEL" + i.ToString();             
                 statePGroup.Items.Add(pGroupLevel1);
+                pGroupLevel0.Item = statePGroup;
 
                 pMainItem.Item = stateGroup;
                 tempScanner.ScannerParameters.Add(pMainItem);

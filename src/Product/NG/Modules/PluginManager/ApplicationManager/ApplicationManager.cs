@@ -304,6 +304,7 @@ namespace NGApplicationManager
 
             newSMSpecificItem.Item = categoryLevelGroup;
             newCategoryLevelSpecific.Item = anchorGroup;
+            newRuleLevelSPecific.Item = ruleLevelGroup;
 
             tmpSCN.ScannerParameters.Add(newSMSpecificItem);
 
