@@ -172,7 +172,6 @@ namespace NGSolutionGlobals
             ACCESS_RIGHTS_ERROR,
             AccessDenied,
             Corrupted,
-            Discontinued,
             DiscontinuedPlugin,
             DiskFull,
             ERROR,
@@ -200,7 +199,6 @@ namespace NGSolutionGlobals
             NO_DISK_SPACE,
             NoSpace,
             OverwriteDenied,
-            PluginDiscontinued,
             ProcessUsing,
             READONLY,
             ReadingFailed,
@@ -212,9 +210,11 @@ namespace NGSolutionGlobals
             VersionMismatch,
             WritingFailed,
             BBCVERSIONINCOMPATIBLEWITHTHEAPPLICATION = VersionMismatch,
+            Discontinued = DiscontinuedPlugin,
             Found = Success,
             NoError = Success,
             OK = Success,
+            PluginDiscontinued = DiscontinuedPlugin,
             SUCCESS = Success,
             Saved = Success
         }
