@@ -2,8 +2,14 @@ using System;
 
 namespace NGSolutionGlobals
 {
+    /// <summary>
+    /// One rule (device group) of a package: the scanners of one plug-in, what is done to them and when.
+    /// </summary>
     public class SMSRule
     {
+        /// <summary>
+        /// The configuration file loaded into the scanners.
+        /// </summary>
         public string ConfigFileSource { get; set; }
 
         public string DeviceName { get; set; }
@@ -34,8 +40,14 @@ namespace NGSolutionGlobals
 
         public ScannerPlugInVersion Plugin { get; set; }
 
+        /// <summary>
+        /// The plug-in file a package file carries for the rule.
+        /// </summary>
         public string PluginFilename { get; set; }
 
+        /// <summary>
+        /// The full name (Family-Name-Revision) of the rule's plug-in, as a package file names it.
+        /// </summary>
         public string PluginFullname { get; set; }
 
         public GlobalEnumerations.PluginStates PluginState { get; set; }

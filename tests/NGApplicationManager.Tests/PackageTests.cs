@@ -1,0 +1,271 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Microsoft.Win32;
+using NGSolutionGlobals;
+using Xunit;
+using static NGSolutionGlobals.GlobalEnumerations;
+
+namespace NGApplicationManager.Tests
+{
+    public class PackageTests
+    {
+        private static ApplicationManager Manager
+        {
+            get { return TestEnvironment.Manager; }
+        }
+
+        private static string DataFile(string name)
+        {
+            return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "Packages", name);
+        }
+
+        private static string Folder(string name)
+        {
+            return Directory.CreateDirectory(Path.Combine(TestEnvironment.Root, "Packages", name)).FullName;
+        }
+
+        /// <summary>
+        /// A new staging package whose one rule loads ABC.STGCFG into the scanners of the plug-in and updates their firmware.
+        /// </summary>
+        private static SMSPackage StagingPackage(ScannerPlugInVersion plugin)
+        {
+            SMSPackage package = Manager.GetSFDPackage();
+            package.Rules[0].Plugin = plugin;
+            package.Rules[0].EnableConfigureScanner = true;
+            package.Rules[0].ConfigFileSource = DataFile(Path.Combine("Staging_Files-ABC", "ABC.STGCFG"));
+            package.Rules[0].EnableFirmwareDownload = true;
+            return package;
+        }
+
+        /// <summary>
+        /// The parameters reachable from a scanner's parameter tree.
+        /// </summary>
+        private static List<Parameter> Reachable(IEnumerable<ParameterItem> items)
+        {
+            List<Parameter> parameters = new List<Parameter>();
+            foreach (ParameterItem item in items)
+            {
+                if (item.Item is ParameterGroup)
+                    parameters.AddRange(Reachable(((ParameterGroup)item.Item).Items));
+                else if (item.Item is Parameter)
+                    parameters.Add((Parameter)item.Item);
+            }
+            return parameters;
+        }
+
+        #region Job 58: SMS package
+
+        [Fact]
+        public void SMSPackageSavedAndReopenedHasTheSameRulesWithTheirPluginsResolved()
+        {
+            ScannerPlugInVersion plugin = TestEnvironment.ImportPlugin("DS4308-1.scnplg");
+            SMSPackage package = Manager.GetSMSPackage();
+            SMSRule scheduled = package.Rules.Single();
+            scheduled.Plugin = plugin;
+            scheduled.EnableConfigureScanner = true;
+            scheduled.ConfigFileSource = DataFile(Path.Combine("Staging_Files-ABC", "B.STGCFG"));
+            scheduled.EventOnDateTime = true;
+            scheduled.OnDateTimeComplete = new DateTime(2024, 5, 1, 8, 30, 0);
+            scheduled.RecurrentPattern = new ParameterValue("Daily", "Every day");
+            SMSRule empty;
+            package.AddNewRule(out empty);
+            empty.EventOnServiceStart = true;
+            package.Notes = "Line 2";
+            package.GlobalData.EventOnPackageDownload = true;
+            string file = Path.Combine(Folder("Sms"), "Line.smspkg");
+
+            Assert.Equal(IOReturnCodes.Success, Manager.SaveSMSPackage(package, file, false));
+            SMSPackage reopened = Manager.GetSMSPackage(file, false);
+
+            Assert.Equal(SMSPackageStates.PackageStatusOK, reopened.Status);
+            Assert.Equal(new[] { "Device Group 1", "Device Group 2" }, reopened.Rules.Select(r => r.DeviceName));
+            Assert.Equal(plugin.FullNameEx, reopened.Rules[0].Plugin.FullNameEx);
+            Assert.Equal(PluginStates.Compatible, reopened.Rules[0].PluginState);
+            Assert.True(File.Exists(Path.Combine(reopened.ExtractedFilePath, reopened.GlobalData.PluginFolder, reopened.Rules[0].PluginFilename)));
+            Assert.Equal(File.ReadAllText(scheduled.ConfigFileSource), File.ReadAllText(reopened.Rules[0].ConfigFileSource));
+            Assert.Equal(scheduled.OnDateTimeComplete, reopened.Rules[0].OnDateTimeComplete);
+            Assert.Equal("Every day", reopened.Rules[0].RecurrentPattern.Caption);
+            Assert.Equal("SNAPI", reopened.Rules[1].ManagementProtocol.Caption);
+            Assert.False(reopened.Rules[1].Plugin.IsAvailable);
+            Assert.True(reopened.Rules[1].EventOnServiceStart);
+            Assert.Equal("Line 2", reopened.Notes);
+            Assert.Same(reopened.GlobalData, reopened.Rules[1].GlobalData);
+            Assert.True(reopened.GlobalData.EventOnPackageDownload);
+            Assert.True(reopened.GlobalData.IsSaved);
+        }
+
+        #endregion
+
+        #region Job 59: SMS package as configuration
+
+        [Fact]
+        public void EveryRowOfAnSMSPackageIsReachableFromItsParameterTree()
+        {
+            SMSPackage package = Manager.GetSMSPackage();
+            package.Rules[0].Plugin = TestEnvironment.ImportPlugin("DS4308-1.scnplg");
+            package.Rules[0].EventOnDateTime = true;
+            package.EnableLogging = true;
+
+            Scanner scanner = Manager.GetSMSScannerDOM(package);
+
+            Assert.Equal(scanner.RawParameterDictionary.Values.OrderBy(p => int.Parse(p.ID)), Reachable(scanner.ScannerParameters).OrderBy(p => int.Parse(p.ID)));
+            Assert.Contains(scanner.RawParameterDictionary.Values, p => p.CurrentValue.Value == package.Rules[0].Plugin.Models[0]);
+            Assert.Contains(scanner.RawParameterDictionary.Values, p => p.CurrentValue.Value == package.LogPath);
+        }
+
+        #endregion
+
+        #region Job 60: staging package
+
+        [Fact]
+        public void StagingPackageSavedToAFileAndReopenedHasTheSameRules()
+        {
+            ScannerPlugInVersion plugin = TestEnvironment.ImportPlugin("DS4308-1.scnplg");
+            SMSPackage package = StagingPackage(plugin);
+            SMSRule unstaged;
+            package.AddNewRule(out unstaged);
+            string file = Path.Combine(Folder("SfdFile"), "Line.sfdpkg");
+
+            Assert.True(package.GlobalData.IsSaved);
+            Assert.Equal(IOReturnCodes.NoError, Manager.SaveSFDPackageToFile(package, file, false));
+            SMSPackage reopened = Manager.GetSFDPackage(file, false);
+
+            Assert.Equal(file, package.Filename);
+            Assert.Equal(SMSPackageStates.NO_ERROR, reopened.Status);
+            SMSRule rule = reopened.Rules.Single();
+            Assert.Equal(plugin.FullNameEx, rule.Plugin.FullNameEx);
+            Assert.True(rule.EnableConfigureScanner && rule.EnableFirmwareDownload);
+            Assert.Equal("ABC.STGCFG", Path.GetFileName(rule.ConfigFileSource));
+            Assert.True(File.Exists(rule.PluginFilename));
+        }
+
+        [Fact]
+        public void StagingFolderIsUpdatedForTheSamePackageAndReplacedForAnother()
+        {
+            ScannerPlugInVersion plugin = TestEnvironment.ImportPlugin("DS4308-1.scnplg");
+            SMSPackage package = StagingPackage(plugin);
+            string drive = Folder("Drive") + Path.DirectorySeparatorChar;
+            string device = Path.Combine(drive + GlobalConstants.STAGING_FLASH_DRIVE_STAGING_FILEPATH, "Staging_Files-Device Group 1");
+            string writtenBack = Path.Combine(device, "S1002.STGCFG");
+
+            Assert.Equal(IOReturnCodes.FileNotFound, Manager.IsSDFFolderExist(package, drive));
+            Assert.Equal(IOReturnCodes.NoError, Manager.SaveSFDPackage(package, drive));
+            Assert.Equal(File.ReadAllText(package.Rules[0].ConfigFileSource), File.ReadAllText(Path.Combine(device, "Device Group 1.STGCFG")));
+            Assert.True(File.Exists(Path.Combine(device, "PAAAJS00.DAT")));
+            File.WriteAllText(writtenBack, "a scanner's configuration");
+
+            Assert.Equal(IOReturnCodes.FileExist, Manager.IsSDFFolderExist(package, drive));
+            Assert.Equal(IOReturnCodes.NoError, Manager.SaveSFDPackage(package, drive));
+            Assert.True(File.Exists(writtenBack));
+
+            package.Rules[0].EnableFirmwareDownload = false;
+            Assert.Equal(IOReturnCodes.FILE_EXITS_WARNING, Manager.IsSDFFolderExist(package, drive));
+            Assert.Equal(IOReturnCodes.NoError, Manager.SaveSFDPackage(package, drive));
+            Assert.False(File.Exists(writtenBack));
+            Assert.False(File.Exists(Path.Combine(device, "PAAAJS00.DAT")));
+        }
+
+        [Fact]
+        public void StagingFolderRefusesFirmwareThatDoesNotMatchItsPlugin()
+        {
+            string copy = Path.Combine(Folder("Firmware"), "DS4398.scnplg");
+            File.WriteAllText(copy, File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "Plugins", "DS4308-1.scnplg")).Replace("DS4308", "DS4398"));
+            ScannerPlugInVersion plugin = TestEnvironment.ImportPlugin(copy);
+            string library = Path.Combine(Paths.ApplicationData, "Plug-ins", plugin.FullNameEx);
+            try
+            {
+                File.AppendAllText(Path.Combine(library, "PAAAJS00.DAT"), " ");
+
+                Assert.Equal(IOReturnCodes.Corrupted, Manager.SaveSFDPackage(StagingPackage(plugin), Folder("BadDrive") + Path.DirectorySeparatorChar));
+            }
+            finally
+            {
+                File.Delete(library + ".scnplg");
+                Directory.Delete(library, true);
+                Manager.RefreshPluginList();
+            }
+        }
+
+        [Fact]
+        public void RemovableDrivesAreTheOnesTheMachineReports()
+        {
+            Assert.Equal(DriveInfo.GetDrives().Where(d => d.DriveType == DriveType.Removable).Select(d => d.Name), Manager.GetRemovableFlashDriveList());
+        }
+
+        #endregion
+
+        #region Job 61: staging package as configuration
+
+        [Fact]
+        public void EveryDeviceGroupOfAStagingPackageIsReachableFromItsParameterTree()
+        {
+            SMSPackage package = StagingPackage(TestEnvironment.ImportPlugin("DS4308-1.scnplg"));
+            SMSRule unselected;
+            package.AddNewRule(out unselected);
+
+            Scanner scanner = Manager.GetSFDScannerDOM(package);
+
+            Assert.Equal(scanner.RawParameterDictionary.Values.OrderBy(p => int.Parse(p.ID)), Reachable(scanner.ScannerParameters).OrderBy(p => int.Parse(p.ID)));
+            Assert.Equal(2, scanner.RawParameterDictionary.Values.Select(p => p.AbsolutePath).Distinct().Count());
+        }
+
+        #endregion
+
+        #region Error paths: missing plug-in, corrupt package
+
+        [Fact]
+        public void PackageWhosePluginIsNotInTheLibraryNamesIt()
+        {
+            ScannerPlugInVersion missing = new ScannerPlugInVersion() { Family = "DS9999", Name = "STANDARD", Revision = "R0001", IsAvailable = true };
+            string folder = Folder("Missing");
+            SMSPackage sms = Manager.GetSMSPackage();
+            sms.Rules[0].Plugin = missing;
+            Manager.SaveSMSPackage(sms, Path.Combine(folder, "Missing.smspkg"), false);
+            Manager.SaveSFDPackageToFile(StagingPackage(missing), Path.Combine(folder, "Missing.sfdpkg"), false);
+
+            SMSPackage smsReopened = Manager.GetSMSPackage(Path.Combine(folder, "Missing.smspkg"), false);
+            SMSPackage stagingReopened = Manager.GetSFDPackage(Path.Combine(folder, "Missing.sfdpkg"), false);
+
+            Assert.Equal(SMSPackageStates.PkgDiscontinuedPluginBelow, smsReopened.Status);
+            Assert.Equal("DS9999-STANDARD-R0001", smsReopened.PkgDiscontinuedPlugin);
+            Assert.Equal(SMSPackageStates.PLUGIN_DISCONTINUED, stagingReopened.Status);
+            Assert.Equal("DS9999-STANDARD-R0001", stagingReopened.PkgDiscontinuedPlugin);
+        }
+
+        [Fact]
+        public void CorruptPackageFileIsNotFound()
+        {
+            string file = Path.Combine(Folder("Corrupt"), "Bad.pkg");
+            File.WriteAllText(file, "not a zip archive");
+
+            Assert.Equal(SMSPackageStates.FILE_NOT_FOUND, Manager.GetSMSPackage(file, false).Status);
+            Assert.Equal(SMSPackageStates.FILE_NOT_FOUND, Manager.GetSFDPackage(file, false).Status);
+        }
+
+        #endregion
+
+        #region Job 17: staging scanner lists
+
+        [Fact]
+        public void ExceptionScannersJoinTheUnsupportedStagingListWhenTheRegistrySaysSo()
+        {
+            TestEnvironment.ImportPlugin("MP6000.scnplg");
+            string key = Manager.Resources.GetSettingNode("/appconfig/settings/scanners/registry-location");
+            string name = Manager.Resources.GetSettingNode("/appconfig/settings/scanners/show-exception-scanners-for-sfd");
+            try
+            {
+                Registry.SetValue(key, name, "1");
+
+                Assert.Contains("MP6000", Manager.GetOfflineSFDUnsupportedScannerList().Keys);
+            }
+            finally
+            {
+                Registry.SetValue(key, name, "0");
+            }
+        }
+
+        #endregion
+    }
+}
