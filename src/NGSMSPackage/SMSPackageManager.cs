@@ -262,7 +262,7 @@ namespace NGSMSPackage
 
         private static ParameterValue readValue(XElement node)
         {
-            return node == null ? null : new ParameterValue(node.Value, (string)node.Attribute("caption"));
+            return node == null ? null : new ParameterValue((string)node.Attribute("caption"), node.Value);
         }
 
         private static XElement writeValue(string name, ParameterValue value)

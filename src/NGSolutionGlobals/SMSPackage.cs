@@ -20,8 +20,8 @@ namespace NGSolutionGlobals
                 Id = id,
                 DeviceName = GlobalData.DeviceName + " " + id,
                 GlobalData = GlobalData,
-                ManagementProtocol = new ParameterValue(GlobalData.ManagementProtocol.Value, GlobalData.ManagementProtocol.Caption),
-                RecurrentPattern = new ParameterValue(GlobalData.RecurrentPattern.Value, GlobalData.RecurrentPattern.Caption)
+                ManagementProtocol = new ParameterValue(GlobalData.ManagementProtocol.Caption, GlobalData.ManagementProtocol.Value),
+                RecurrentPattern = new ParameterValue(GlobalData.RecurrentPattern.Caption, GlobalData.RecurrentPattern.Value)
             };
             Rules.Add(rule);
         }

@@ -1,14 +1,21 @@
-using System;
 using System.Collections.Generic;
 
 namespace NGSolutionGlobals
 {
     public class UDIStandard
     {
-        public UDIStandard(bool isDefault, bool isEnabled, string name, string displayName, string attributeID, List<UDIParsingField> dataSet, List<UDIParsingField> defaultDataSet)
+        /// <summary>A default standard (isDefault) is one whose data set holds no field of its own.</summary>
+        public UDIStandard(bool isEnabled, bool isDefault, string name, string displayName, string attributeID, List<UDIParsingField> dataSet, List<UDIParsingField> defaultDataSet)
         {
+            IsEnabled = isEnabled;
+            Name = name;
+            DisplayName = displayName;
+            AttributeID = attributeID;
+            DefaultFields = defaultDataSet;
+            DataSet = dataSet;
         }
 
+        /// <summary>The parameter that enables the standard on the scanner.</summary>
         public string AttributeID { get; set; }
 
         public List<UDIParsingField> DataSet { get; set; }

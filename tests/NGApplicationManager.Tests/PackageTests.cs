@@ -68,7 +68,7 @@ namespace NGApplicationManager.Tests
             scheduled.ConfigFileSource = DataFile(Path.Combine("Staging_Files-ABC", "B.STGCFG"));
             scheduled.EventOnDateTime = true;
             scheduled.OnDateTimeComplete = new DateTime(2024, 5, 1, 8, 30, 0);
-            scheduled.RecurrentPattern = new ParameterValue("Daily", "Every day");
+            scheduled.RecurrentPattern = new ParameterValue("Every day", "Daily");
             SMSRule empty;
             package.AddNewRule(out empty);
             empty.EventOnServiceStart = true;
