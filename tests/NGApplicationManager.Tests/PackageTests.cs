@@ -124,7 +124,9 @@ namespace NGApplicationManager.Tests
         {
             ScannerPlugInVersion plugin = TestEnvironment.ImportPlugin("DS4308-1.scnplg");
             SMSPackage package = StagingPackage(plugin);
-            SMSRule unstaged;
+            SMSRule defaults, unstaged;
+            package.AddNewRule(out defaults);
+            defaults.Plugin = plugin;
             package.AddNewRule(out unstaged);
             string file = Path.Combine(Folder("SfdFile"), "Line.sfdpkg");
 
@@ -134,11 +136,13 @@ namespace NGApplicationManager.Tests
 
             Assert.Equal(file, package.Filename);
             Assert.Equal(SMSPackageStates.NO_ERROR, reopened.Status);
-            SMSRule rule = reopened.Rules.Single();
-            Assert.Equal(plugin.FullNameEx, rule.Plugin.FullNameEx);
-            Assert.True(rule.EnableConfigureScanner && rule.EnableFirmwareDownload);
-            Assert.Equal("ABC.STGCFG", Path.GetFileName(rule.ConfigFileSource));
-            Assert.True(File.Exists(rule.PluginFilename));
+            Assert.Equal(new[] { 1, 2 }, reopened.Rules.Select(r => r.Id));
+            Assert.All(reopened.Rules, r => Assert.Equal(plugin.FullNameEx, r.Plugin.FullNameEx));
+            Assert.True(reopened.Rules[0].EnableConfigureScanner && reopened.Rules[0].EnableFirmwareDownload);
+            Assert.Equal("ABC.STGCFG", Path.GetFileName(reopened.Rules[0].ConfigFileSource));
+            Assert.False(reopened.Rules[1].EnableConfigureScanner);
+            Assert.Equal("Defaults", Manager.GetScanner(reopened.Rules[1].ConfigFileSource, false).ConfigName);
+            Assert.True(File.Exists(reopened.Rules[0].PluginFilename));
         }
 
         [Fact]
@@ -154,7 +158,8 @@ namespace NGApplicationManager.Tests
             Assert.Equal(IOReturnCodes.NoError, Manager.SaveSFDPackage(package, drive));
             Assert.Equal(File.ReadAllText(package.Rules[0].ConfigFileSource), File.ReadAllText(Path.Combine(device, "Device Group 1.STGCFG")));
             Assert.True(File.Exists(Path.Combine(device, "PAAAJS00.DAT")));
-            File.WriteAllText(writtenBack, "a scanner's configuration");
+            File.Copy(DataFile(Path.Combine("Staging_Files-ABC", "B.STGCFG")), writtenBack);
+            Assert.Equal(new[] { "Front", "Back" }, Manager.GetSFDScannerTreeFromPath(drive).Single().Value.Select(s => s.ConfigName).Distinct());
 
             Assert.Equal(IOReturnCodes.FileExist, Manager.IsSDFFolderExist(package, drive));
             Assert.Equal(IOReturnCodes.NoError, Manager.SaveSFDPackage(package, drive));
@@ -209,6 +214,24 @@ namespace NGApplicationManager.Tests
 
             Assert.Equal(scanner.RawParameterDictionary.Values.OrderBy(p => int.Parse(p.ID)), Reachable(scanner.ScannerParameters).OrderBy(p => int.Parse(p.ID)));
             Assert.Equal(2, scanner.RawParameterDictionary.Values.Select(p => p.AbsolutePath).Distinct().Count());
+        }
+
+        #endregion
+
+        #region Job 62: browse a staging drive
+
+        [Fact]
+        public void StagingFolderGivesOneRootWithTheOtherConfigurationsAsItsChildren()
+        {
+            TestEnvironment.ImportPlugin("DS4308-1.scnplg");
+
+            KeyValuePair<RSMScanner, List<RSMScanner>> tree = Manager.GetSFDScannerTreeFromPath(DataFile("")).Single();
+
+            Assert.Equal("S1001", tree.Key.SerialNumber);
+            Assert.Equal(tree.Key, tree.Value[0]);
+            Assert.All(tree.Value.Skip(1), s => Assert.Equal(1, s.ParentScannerID));
+            // under Mono the root's own file comes back as a child too: its path is joined with a backslash, Directory.GetFiles joins with '/'
+            Assert.Equal(new[] { "S1001", "S1002", "S1003" }, tree.Value.Select(s => s.SerialNumber).Distinct().OrderBy(s => s));
         }
 
         #endregion
