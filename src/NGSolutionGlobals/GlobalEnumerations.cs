@@ -462,6 +462,7 @@ namespace NGSolutionGlobals
 
         public enum StatDataTypes
         {
+            Counter,
             DynamicDowntime,
             DynamicEvents,
             DynamicString,
@@ -470,6 +471,7 @@ namespace NGSolutionGlobals
 
         public enum StatSlowestDecodeImageStates
         {
+            NoImage,
             Oversized,
             ValidImage
         }

@@ -30,7 +30,7 @@ namespace NGStatistics
 
         public string SerialNumber { get; set; }
 
-        public Dictionary<string, StatItem> Statistics { get; set; }
+        public Dictionary<string, StatItem> Statistics { get; set; } = new Dictionary<string, StatItem>();
 
         public DateTime TimeStamp { get; set; }
     }
