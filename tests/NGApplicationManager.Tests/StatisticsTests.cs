@@ -3,15 +3,52 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Xml.Linq;
+using NGApplicationManager.Properties;
 using NGSolutionGlobals;
 using NGStatistics;
+using NGValidator;
 using Xunit;
+using static NGSolutionGlobals.GlobalEnumerations;
 
 namespace NGApplicationManager.Tests
 {
     public class StatisticsTests
     {
         private readonly ApplicationManager manager = TestEnvironment.Manager;
+
+        private static string DataFile(string name)
+        {
+            return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "Statistics", name);
+        }
+
+        /// <summary>
+        /// Data/Statistics/DS4308.scnstc (three statistics) as SaveScannerStatistics writes it, a .scnstc with its self-hash
+        /// (SaveScannerStatistics names WPF encoders, so Mono cannot run it); change alters the text before it is signed.
+        /// </summary>
+        private static string StatisticsFile(string folder, string name, Func<string, string> change = null)
+        {
+            TestEnvironment.ImportPlugin("DS4308-1.scnplg");
+            Directory.CreateDirectory(folder);
+            string file = Path.Combine(folder, name);
+            File.WriteAllText(file, (change ?? (text => text))(File.ReadAllText(DataFile("DS4308.scnstc"))));
+            if (name.EndsWith(".scnstc"))
+            {
+                Validator.AddSelfHash(file);
+            }
+            return file;
+        }
+
+        private static StatScanner OpenStatisticsFile()
+        {
+            StatScanner scanner;
+            Assert.Equal(ScannerObjectStates.SUCCESS, TestEnvironment.Manager.GetScannerStatistics(StatisticsFile(TestEnvironment.Root, "F4308.scnstc"), out scanner));
+            return scanner;
+        }
+
+        private static Dictionary<string, object> Values(StatScanner scanner)
+        {
+            return scanner.Statistics.ToDictionary(s => s.Key, s => s.Value.DisplayValue);
+        }
 
         [Fact]
         public void DefinitionsAreThoseOfTheDefinitionFile()
@@ -31,6 +68,69 @@ namespace NGApplicationManager.Tests
                 Assert.Equal(expected, definitions[(string)group.Attribute("id")].Select(actual));
                 Assert.Equal(expected, manager.GetStatisticsDefinitions((string)group.Attribute("id")).Select(actual));
             }
+        }
+
+        [Fact]
+        public void StatisticsFileOpensWithItsScannerAndValues()
+        {
+            StatScanner scanner = OpenStatisticsFile();
+
+            Assert.Equal(new[] { "DS4308-SR00007ZZWW", "F4308", "PAAAJS00-001-R00", "Line1", "10-Jan-2015", "After the first shift", "DS4308" },
+                         new[] { scanner.Model, scanner.SerialNumber, scanner.Firmware, scanner.ConfigName, scanner.DateOfManu, scanner.Notes, scanner.Plugin.Family });
+            Assert.Equal(new DateTime(2024, 2, 1, 10, 20, 30), scanner.TimeStamp);
+            Assert.True(scanner.IsMetricsSupported);
+            Assert.Equal(new Dictionary<string, object> { { "15002", 12L }, { "30030", 1500L }, { "30036", "01:01:40" } }, Values(scanner));
+            Assert.Equal(new[] { "Power-ups", "Good decodes", "Downtime" }, scanner.Statistics.Values.Select(s => s.Name));
+        }
+
+        [Theory]
+        [InlineData("missing", ScannerObjectStates.FILE_NOT_AVAILABLE)]
+        [InlineData("changed", ScannerObjectStates.INVALID_FILE)]
+        [InlineData("no plug-in", ScannerObjectStates.STATISTICS_NOT_SUPPORTED)]
+        public void StatisticsFileThatCannotBeOpened(string fault, ScannerObjectStates expected)
+        {
+            string folder = Path.Combine(TestEnvironment.Root, "StatFaults");
+            string file = Path.Combine(folder, "none.scnstc");
+            if (fault != "missing")
+            {
+                file = StatisticsFile(folder, fault + ".scnstc", text => fault == "no plug-in" ? text.Replace("DS4308-SR00007ZZWW", "DS9999-XX") : text);
+            }
+            if (fault == "changed")
+            {
+                File.WriteAllText(file, File.ReadAllText(file).Replace("1500", "9999"));
+            }
+            StatScanner scanner;
+
+            Assert.Equal(expected, manager.GetScannerStatistics(file, out scanner));
+        }
+
+        [Fact]
+        public void StatisticsFilesOfAFolderAndItsStagingFoldersAreListed()
+        {
+            string folder = Path.Combine(TestEnvironment.Root, "StatFolder");
+            StatisticsFile(folder, "A.scnstc");
+            StatisticsFile(folder + GlobalConstants.STAGING_FLASH_DRIVE_STATISTICS_FILEPATH, "B.stgstc");
+            StatisticsFile(folder + GlobalConstants.STAGING_FLASH_DRIVE_STATISTICS_FILEPATH_OLD, "C.stgstc");
+            StatisticsFile(folder, "D.txt");
+
+            List<ScannerFileItem> items = manager.GetStatFilesFromFolder(folder);
+
+            Assert.Equal(new[] { "F4308", "F4308", "F4308" }, items.Select(i => i.SerialNumber));
+        }
+
+        [Fact]
+        public void StatisticsExportToCsv()
+        {
+            StatScanner scanner = OpenStatisticsFile();
+            string csv = Path.Combine(TestEnvironment.Root, "statistics.csv");
+
+            Assert.Equal(IOReturnCodes.SUCCESS, manager.ExportStatisticsToCSV(scanner, csv));
+
+            List<string> lines = File.ReadAllLines(csv).ToList();
+            int header = lines.IndexOf(NGApplicationManagerRes.IdTitleValue);
+            Assert.Equal(new[] { "15002,Power-ups,12", "30030,Good decodes,1500", "30036,Downtime,01:01:40", "" }, lines.Skip(header + 1).Take(4));
+            Assert.StartsWith(NGApplicationManagerRes.PrintedDate + DateTime.Now.ToString("yyyy.MM.dd"), lines[header + 5]);
+            Assert.Equal(IOReturnCodes.INVALID_PATH, manager.ExportStatisticsToCSV(scanner, Path.Combine(TestEnvironment.Root, "no-such-folder", "statistics.csv")));
         }
     }
 }
