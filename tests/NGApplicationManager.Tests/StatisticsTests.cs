@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Xml.Linq;
 using NGApplicationManager.Properties;
+using NGScannerCommunication;
 using NGSolutionGlobals;
 using NGStatistics;
 using NGValidator;
@@ -43,6 +44,32 @@ namespace NGApplicationManager.Tests
             StatScanner scanner;
             Assert.Equal(ScannerObjectStates.SUCCESS, TestEnvironment.Manager.GetScannerStatistics(StatisticsFile(TestEnvironment.Root, "F4308.scnstc"), out scanner));
             return scanner;
+        }
+
+        /// <summary>
+        /// Connects the scanners of Data/Statistics/Scanners.xml: DS4308 (plug-in with METRICS, statistics), LS2208 (none),
+        /// MP6000 (plug-in without METRICS, answers 15002), DS9999 (no plug-in, answers 30030).
+        /// </summary>
+        private List<RSMScanner> Connect()
+        {
+            foreach (string plugin in new[] { "DS4308-1.scnplg", "LS2208.scnplg", "MP6000.scnplg" })
+            {
+                TestEnvironment.ImportPlugin(plugin);
+            }
+            ScannerSimulation.Load(DataFile("Scanners.xml"));
+            return manager.RSMControl.GetLocalScanners();
+        }
+
+        private StatScanner ConnectedStatistics()
+        {
+            StatScanner scanner;
+            Assert.Equal(ScannerObjectStates.SUCCESS, manager.GetScannerStatistics(Connect()[0], out scanner));
+            return scanner;
+        }
+
+        private static void SetOnScanner(string id, string value)
+        {
+            ScannerSimulation.Scanners.Single(s => s.Serial == "S4308").Attributes[id].Value = value;
         }
 
         private static Dictionary<string, object> Values(StatScanner scanner)
@@ -131,6 +158,69 @@ namespace NGApplicationManager.Tests
             Assert.Equal(new[] { "15002,Power-ups,12", "30030,Good decodes,1500", "30036,Downtime,01:01:40", "" }, lines.Skip(header + 1).Take(4));
             Assert.StartsWith(NGApplicationManagerRes.PrintedDate + DateTime.Now.ToString("yyyy.MM.dd"), lines[header + 5]);
             Assert.Equal(IOReturnCodes.INVALID_PATH, manager.ExportStatisticsToCSV(scanner, Path.Combine(TestEnvironment.Root, "no-such-folder", "statistics.csv")));
+        }
+
+        [Fact]
+        public void ScannersWithStatistics()
+        {
+            List<RSMScanner> scanners = Connect();
+
+            Assert.Equal(new[] { "S4308" }, manager.GetOnlineStatisticsSupportedScannerList().Select(s => s.SerialNumber));
+            Assert.Equal(new[] { true, false, true, true }, scanners.Select(manager.ScannerSupportStatistics));
+        }
+
+        [Fact]
+        public void StatisticsOfAConnectedScannerAreReadRefreshedAndUpdated()
+        {
+            StatScanner scanner = ConnectedStatistics();
+
+            Assert.True(scanner.IsMetricsSupported);
+            Assert.Equal("DS4308", scanner.Plugin.Family);
+            // 30038 is not counted by the firmware: left out
+            Assert.Equal(new Dictionary<string, object> { { "15002", 12L }, { "15003", "1.01:01:01" }, { "30030", 1500L }, { "30031", 1520L }, { "30032", 480L }, { "30034", "Code 128" }, { "30036", "01:01:40" } }, Values(scanner));
+            SetOnScanner("30030", "1501");
+            Assert.Equal(ScannerObjectStates.SUCCESS, manager.RefreshScannerStatistics(ref scanner));
+            Assert.Equal(1501L, scanner.Statistics["30030"].CurrentValue);
+            SetOnScanner("30030", "1502");
+            Assert.Equal(ScannerObjectStates.SUCCESS, manager.UpdateScannerStatistics(ref scanner));
+            Assert.Equal(1502L, scanner.Statistics["30030"].CurrentValue);
+        }
+
+        [Fact]
+        public void ResetSetsTheResettableStatisticsToZero()
+        {
+            StatScanner scanner = ConnectedStatistics();
+
+            Assert.True(manager.ResetStatistics(ref scanner, "decode"));
+            manager.RefreshScannerStatistics(ref scanner);
+            Assert.Equal(new Dictionary<string, object> { { "15002", 12L }, { "15003", "1.01:01:01" }, { "30030", 0L }, { "30031", 0L }, { "30032", 0L }, { "30034", "Code 128" }, { "30036", "01:01:40" } }, Values(scanner));
+            Assert.True(manager.ResetAllStatistics(ref scanner));
+            manager.RefreshScannerStatistics(ref scanner);
+            Assert.Equal(new Dictionary<string, object> { { "15002", 0L }, { "15003", "1.01:01:01" }, { "30030", 0L }, { "30031", 0L }, { "30032", 0L }, { "30034", "Code 128" }, { "30036", "00:00:00" } }, Values(scanner));
+        }
+
+        [Fact]
+        public void ScannerWithoutStatistics()
+        {
+            StatScanner scanner;
+
+            Assert.Equal(ScannerObjectStates.STATISTICS_NOT_SUPPORTED, manager.GetScannerStatistics(Connect()[1], out scanner));
+            Assert.False(scanner.IsMetricsSupported);
+            Assert.Empty(scanner.Statistics);
+            Assert.Equal(ScannerObjectStates.NULL_POINTER_EXCEPTION, manager.RefreshScannerStatistics(ref scanner));
+        }
+
+        [Fact]
+        public void SlowestDecodeImageIsFetchedAndCleanedUp()
+        {
+            StatScanner scanner = ConnectedStatistics();
+
+            manager.GetSlowestDecodeImage(ref scanner, "30032");
+
+            string image = Directory.GetFiles(Paths.Temp, "S4308_30032*", SearchOption.AllDirectories).Single();
+            Assert.Equal(new byte[] { 0xFF, 0xD8, 0xFF, 0xD9 }, File.ReadAllBytes(image));
+            manager.CleanTempImages();
+            Assert.False(File.Exists(image));
         }
     }
 }
