@@ -11,9 +11,9 @@ namespace NGSolutionGlobals
         /// <summary>Array parameters read together, as one request, in privilege mode (ADF, DL parsing, MDF buffers).</summary>
         public static readonly List<string> SAFE_ARRRAY_PARAMETER_LIST = new List<string> { "392", "646", "834" };
 
-        public const string STAGING_FLASH_DRIVE_STAGING_FILEPATH = "STAGING_FLASH_DRIVE_STAGING_FILEPATH";
+        public const string STAGING_FLASH_DRIVE_STAGING_FILEPATH = @"\Staging\Configurations";
 
-        public const string STAGING_FLASH_DRIVE_STAGING_FILEPATH_OLD = "STAGING_FLASH_DRIVE_STAGING_FILEPATH_OLD";
+        public const string STAGING_FLASH_DRIVE_STAGING_FILEPATH_OLD = @"\Configurations";
 
         public const string STAGING_FLASH_DRIVE_STATISTICS_FILEPATH = @"\Staging\Statistics";
 
