@@ -181,7 +181,6 @@ namespace NGSolutionGlobals
             ACCESS_RIGHTS_ERROR,
             AccessDenied,
             Corrupted,
-            Discontinued,
             DiscontinuedPlugin,
             DiskFull,
             ERROR,
@@ -209,7 +208,6 @@ namespace NGSolutionGlobals
             NO_DISK_SPACE,
             NoSpace,
             OverwriteDenied,
-            PluginDiscontinued,
             ProcessUsing,
             READONLY,
             ReadingFailed,
@@ -221,9 +219,11 @@ namespace NGSolutionGlobals
             VersionMismatch,
             WritingFailed,
             BBCVERSIONINCOMPATIBLEWITHTHEAPPLICATION = VersionMismatch,
+            Discontinued = DiscontinuedPlugin,
             Found = Success,
             NoError = Success,
             OK = Success,
+            PluginDiscontinued = DiscontinuedPlugin,
             SUCCESS = Success,
             Saved = Success
         }
@@ -471,6 +471,7 @@ namespace NGSolutionGlobals
 
         public enum StatDataTypes
         {
+            Counter,
             DynamicDowntime,
             DynamicEvents,
             DynamicString,
@@ -479,6 +480,7 @@ namespace NGSolutionGlobals
 
         public enum StatSlowestDecodeImageStates
         {
+            NoImage,
             Oversized,
             ValidImage
         }
