@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 
 namespace NGSolutionGlobals
@@ -7,16 +6,29 @@ namespace NGSolutionGlobals
     {
         public int ADFValue { get; set; }
 
-        public ADFAction Clone()
+        /// <summary>
+        /// The keys a send-key action can send, by their code; empty for other actions
+        /// </summary>
+        public Dictionary<int, ADFKeyCode> KeyCodeList { get; set; } = new Dictionary<int, ADFKeyCode>();
+
+        internal ADFKeyCode CurrentValue { get; private set; }
+
+        /// <summary>
+        /// Bytes the action takes in an ADF buffer: its value, and the code of the key it sends
+        /// </summary>
+        internal int Size
         {
-            throw new NotImplementedException();
+            get { return KeyCodeList.Count > 0 ? 2 : 1; }
         }
 
-        public Dictionary<int, ADFKeyCode> KeyCodeList { get; set; }
+        public ADFAction Clone()
+        {
+            return (ADFAction)MemberwiseClone();
+        }
 
         public void SetCurrentValue(ADFKeyCode value)
         {
-            throw new NotImplementedException();
+            CurrentValue = value;
         }
     }
 }

@@ -1,12 +1,14 @@
-using System;
+using System.Collections.Generic;
 
 namespace NGSolutionGlobals
 {
     public class ADFActionLibrary
     {
+        internal Dictionary<int, ADFAction> Actions { get; } = new Dictionary<int, ADFAction>();
+
         public ADFAction GetActionByADFValue(int adfValue)
         {
-            throw new NotImplementedException();
+            return Actions[adfValue].Clone();
         }
     }
 }

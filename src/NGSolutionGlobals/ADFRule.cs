@@ -1,30 +1,55 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace NGSolutionGlobals
 {
-    public class ADFRule
+    public class ADFRule : IComparable<ADFRule>
     {
         public ADFRule(ref ADFGlobalData globalData, bool isSavedToLibrary)
         {
+            GlobalData = globalData;
+            IsSavedToLibrary = isSavedToLibrary;
         }
 
-        public List<ADFAction> ADFActions { get; set; }
+        internal ADFGlobalData GlobalData { get; }
+
+        /// <summary>
+        /// False when the rules before it fill the scanner's ADF buffer (ADFParaCat.MemoryRefresh)
+        /// </summary>
+        internal bool FitsBuffer { get; set; } = true;
+
+        internal int ActionBytes
+        {
+            get { return ADFActions.Sum(a => a.Size); }
+        }
+
+        public List<ADFAction> ADFActions { get; set; } = new List<ADFAction>();
+
+        public bool IsSavedToLibrary { get; set; }
+
+        public bool IsValid
+        {
+            get { return ADFActions.Count > 0 && FitsBuffer && ActionBytes <= GlobalData.ActionMemChunkSize; }
+        }
+
+        public string Name { get; set; }
 
         public ADFRule Clone()
         {
-            throw new NotImplementedException();
+            ADFRule rule = (ADFRule)MemberwiseClone();
+            rule.ADFActions = ADFActions.Select(a => a.Clone()).ToList();
+            return rule;
         }
 
         public void EditAction(int index, ADFAction action)
         {
-            throw new NotImplementedException();
+            ADFActions[index] = action;
         }
 
-        public bool IsSavedToLibrary { get; set; }
-
-        public bool IsValid { get; set; }
-
-        public string Name { get; set; }
+        public int CompareTo(ADFRule other)
+        {
+            return string.Compare(Name, other.Name, StringComparison.CurrentCulture);
+        }
     }
 }

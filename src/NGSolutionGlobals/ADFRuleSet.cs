@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 
 namespace NGSolutionGlobals
@@ -7,10 +6,11 @@ namespace NGSolutionGlobals
     {
         public ADFRuleSet(int index, string name, ref ADFGlobalData globalData)
         {
+            Name = name;
         }
 
         public string Name { get; set; }
 
-        public List<ADFRule> Rules { get; set; }
+        public List<ADFRule> Rules { get; set; } = new List<ADFRule>();
     }
 }

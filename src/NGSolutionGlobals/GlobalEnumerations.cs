@@ -68,25 +68,25 @@ namespace NGSolutionGlobals
             ADF_FREE_FORM,
             ADF_NONE,
             ADF_TAB,
-            Advanced,
-            DEFAULT,
             DataFormat,
             Destructive,
-            Enter,
             FactoryDefaults,
             FormattedUDI,
             KEEP_EDITED_BUFFER,
             MDFOff,
-            NotSelected,
             Prefix,
-            RULE_SET,
             RULE_SET_ENHANCED,
             RawOrDefault,
-            Suffix,
-            Tab,
             UDIOff,
             UDI_KEEP_EDITED_BUFFER,
-            UnDecodableUDI
+            UnDecodableUDI,
+            Advanced = ADF_ADVANCED,
+            RULE_SET = ADF_ADVANCED,
+            Enter = ADF_CARRIAGE_RETURN,
+            Suffix = ADF_FREE_FORM,
+            DEFAULT = ADF_NONE,
+            NotSelected = ADF_NONE,
+            Tab = ADF_TAB
         }
 
         public enum DriverStates
@@ -295,14 +295,6 @@ namespace NGSolutionGlobals
             CONCATENATION,
             CR_TO_ENTER,
             CR_TO_TAB,
-            DisableADF,
-            DisablePrefix,
-            DisablePrefixAndSuffix1,
-            DisablePrefixAndSuffix2,
-            DisableSuffix,
-            DisableSuffix1,
-            DisableSuffix1AndSuffix2,
-            DisableSuffix2,
             ENTER_TO_CR,
             ENTER_TO_CR_ENTER,
             ENTER_TO_TAB,
@@ -310,7 +302,15 @@ namespace NGSolutionGlobals
             NONE,
             TAB_TO_CR,
             TAB_TO_ENTER,
-            UsePrefixAndSuffixADF
+            UsePrefixAndSuffixADF,
+            DisableADF = NONE,
+            DisableSuffix2 = ENTER_TO_CR,
+            DisablePrefix = ENTER_TO_TAB,
+            DisableSuffix = TAB_TO_ENTER,
+            DisableSuffix1AndSuffix2 = CR_TO_ENTER,
+            DisablePrefixAndSuffix1 = CR_TO_TAB,
+            DisablePrefixAndSuffix2 = TAB_TO_CR,
+            DisableSuffix1 = ENTER_TO_CR_ENTER
         }
 
         public enum RSMScannerStates

@@ -831,7 +831,7 @@ namespace NGApplicationManager
 
             try
             {
-                List<ADFRule> Temp = ADFRuleMachine.Instance.GetADFRuleLibrary();
+                List<ADFRule> Temp = ADFRuleMachine.Instance.GetADFRuleLibrary(FilePath);
                 Temp.Sort();
                 int j = 0;
                 foreach (ADFRule rule in Temp)
@@ -958,7 +958,7 @@ namespace NGApplicationManager
             GlobalEnumerations.IOReturnCodes result = GlobalEnumerations.IOReturnCodes.Success;
             try
             {
-                result = GetADFLibrary(out OldRuleLibrary);
+                result = GetADFLibrary(out NewRuleLibrary);
                 if (result != GlobalEnumerations.IOReturnCodes.Success)
                     return GlobalEnumerations.IOReturnCodes.InvalidData;
                 else
