@@ -31,7 +31,7 @@ namespace NGSolutionGlobals
         public bool IsPrefixSuffixRequired { get; set; }
 
         /// <summary>
-        /// Marks the rules that no longer fit the scanner's ADF buffer, in the order the buffer holds them
+        /// Marks the valid rules that no longer fit the scanner's ADF buffer, in the order the buffer holds them
         /// (a rule takes a length byte, a rule-set byte and its actions; the buffer ends with one zero byte)
         /// </summary>
         public void MemoryRefresh()
@@ -41,10 +41,11 @@ namespace NGSolutionGlobals
             {
                 foreach (ADFRule rule in ruleSet.Rules)
                 {
-                    rule.FitsBuffer = used + rule.ActionBytes + 2 <= GlobalData.BufferSize;
-                    if (rule.FitsBuffer)
+                    rule.FitsBuffer = true;
+                    if (rule.IsValid)
                     {
-                        used += rule.ActionBytes + 2;
+                        rule.FitsBuffer = used + rule.ActionBytes + 2 <= GlobalData.BufferSize;
+                        used += rule.FitsBuffer ? rule.ActionBytes + 2 : 0;
                     }
                 }
             }

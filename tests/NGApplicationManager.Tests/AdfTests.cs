@@ -136,5 +136,91 @@ namespace NGApplicationManager.Tests
                 File.SetAttributes(path, FileAttributes.Normal);
             }
         }
+
+        #region Job 26: ADF buffers (RefreshScannerHexBuffers)
+
+        // DS9908: parameters 392, 235, 98/104, 99/105, 100/106; ADF 1.1, buffer 16 bytes, 6 action bytes a rule, prefix/suffix required
+        private static Scanner AdfScanner()
+        {
+            return Manager.GetScanner(TestEnvironment.ImportPlugin("../ADF/DS9908.scnplg"));
+        }
+
+        private static string Value(Scanner scanner, string id)
+        {
+            return scanner.RawParameterDictionary[id].CurrentValue.Value;
+        }
+
+        [Fact]
+        public void TabWithPrefixSuffixSetsSuffix1ToTab()
+        {
+            Scanner scanner = AdfScanner();
+            Assert.True(scanner.ADFParameterCat.IsPrefixSuffixRequired);
+
+            scanner.ADFParameterCat.ADFSetting = GlobalEnumerations.DataFormattingSettings.Tab;
+            Manager.RefreshScannerHexBuffers(scanner);
+
+            Assert.Equal(new[] { "0x07", "0x09", "1", "0x00 " }, new[] { "98", "104", "235", "392" }.Select(id => Value(scanner, id)));
+            Assert.Same(scanner.ADFParameterCat.GlobalData.KeyCodeGroups["Keys"].KeyCodes["Tab"], scanner.ADFParameterCat.Suffix1);
+        }
+
+        [Fact]
+        public void TabWithoutPrefixSuffixWritesTheTabRule()
+        {
+            Scanner scanner = AdfScanner();
+            scanner.ADFParameterCat.IsPrefixSuffixRequired = false;
+
+            scanner.ADFParameterCat.ADFSetting = GlobalEnumerations.DataFormattingSettings.Tab;
+            Manager.RefreshScannerHexBuffers(scanner);
+
+            Assert.Equal("0x04 0x00 0x20 0x47 0x09 0x00 ", Value(scanner, "392"));
+            Assert.Equal("0", Value(scanner, "235"));
+            ADFRule rule = scanner.ADFParameterCat.RuleSets[0].Rules.Single();
+            Assert.Equal("Append a Tab", rule.Name);
+            Assert.Equal(new[] { 0x20, 0x47 }, rule.ADFActions.Select(a => a.ADFValue));
+        }
+
+        [Fact]
+        public void RuleSetsAreWrittenWithTheValidRulesThatFitAndReadBack()
+        {
+            Scanner scanner = AdfScanner();
+            ADFParaCat adf = scanner.ADFParameterCat;
+            ADFGlobalData globalData = adf.GlobalData;
+            ADFRuleSet second = new ADFRuleSet(1, "Second", ref globalData);
+            adf.RuleSets.Add(1, second);
+            adf.RuleSets[0].Rules.Add(Rule(globalData, 0x20, 0x20, 0x20, 0x20, 0x20, 0x20, 0x20));
+            adf.RuleSets[0].Rules.Add(Rule(globalData, 0x20, 0x47, 9));
+            second.Rules.Add(Rule(globalData, 0x41, '#', 0x20));
+            second.Rules.Add(Rule(globalData));
+            second.Rules.Add(Rule(globalData, 0x41, '#', 0x41, '#', 0x41, '#'));
+            adf.MemoryRefresh();
+
+            adf.ADFSetting = GlobalEnumerations.DataFormattingSettings.Advanced;
+            Manager.RefreshScannerHexBuffers(scanner);
+
+            // left out: the rule of 7 action bytes, the empty one, and the last, past the 16 bytes
+            string buffer = Value(scanner, "392");
+            Assert.Equal("0x04 0x00 0x20 0x47 0x09 0x04 0x01 0x41 0x23 0x20 0x00 ", buffer);
+            Dictionary<int, ADFRuleSet> read = ADFRuleMachine.Instance.GetADFRuleSets(buffer, ref globalData);
+            Assert.Equal(new[] { 0, 1 }, read.Keys);
+            Assert.Equal(buffer, ADFRuleMachine.Instance.GetADFBuffer(read, GlobalEnumerations.ADFBufferType.ENHANCED));
+        }
+
+        // a rule of the given action bytes: a send-key action (0x4N) is followed by the code of its key
+        private static ADFRule Rule(ADFGlobalData globalData, params int[] bytes)
+        {
+            ADFRule rule = new ADFRule(ref globalData, false);
+            for (int i = 0; i < bytes.Length; i++)
+            {
+                ADFAction action = globalData.ActionLibrary.GetActionByADFValue(bytes[i]);
+                if (action.KeyCodeList.Count > 0)
+                {
+                    action.SetCurrentValue(action.KeyCodeList[bytes[++i]]);
+                }
+                rule.ADFActions.Add(action);
+            }
+            return rule;
+        }
+
+        #endregion
     }
 }
