@@ -205,6 +205,18 @@ namespace NGApplicationManager.Tests
             Assert.Equal(buffer, ADFRuleMachine.Instance.GetADFBuffer(read, GlobalEnumerations.ADFBufferType.ENHANCED));
         }
 
+        [Theory]
+        [InlineData("1.0", "PREFIX-SUFFIX", 0x73, true)]
+        [InlineData("1.0", "PREFIX-SUFFIX", 0x74, false)]
+        [InlineData("1.1", "OTHER", 0x71, false)]
+        public void ActionsFollowTheAdfVersionAndTheScannersCapabilities(string version, string capability, int adfValue, bool offered)
+        {
+            ADFGlobalData globalData = ADFRuleMachine.Instance.InitialiseADF(version, new List<string> { capability }, 50, 50, 200);
+            string buffer = "0x02 0x00 0x" + adfValue.ToString("X2") + " 0x00 ";
+
+            Assert.Equal(offered, Record.Exception(() => ADFRuleMachine.Instance.GetADFRuleSets(buffer, ref globalData)) == null);
+        }
+
         // a rule of the given action bytes: a send-key action (0x4N) is followed by the code of its key
         private static ADFRule Rule(ADFGlobalData globalData, params int[] bytes)
         {
