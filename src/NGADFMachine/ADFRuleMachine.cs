@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Xml.Linq;
 using NGSolutionGlobals;
+using NGValidator;
 
 namespace NGADFMachine
 {
@@ -11,7 +12,8 @@ namespace NGADFMachine
     /// ADF buffer codec and rule library.
     /// Buffer (parameter 392): hex bytes "0xNN " holding, per rule, its length (bytes after the length byte),
     /// its rule-set index and its actions (value, then the key code for a send-key action); a zero byte ends it.
-    /// Library and .adf files: &lt;adf-library&gt; of &lt;rule name version&gt; elements holding the rule's action bytes.
+    /// Library and .adf files: &lt;adf-library&gt; of &lt;rule name version&gt; elements holding the rule's action bytes,
+    /// signed as the validator checks them.
     /// </summary>
     public class ADFRuleMachine
     {
@@ -196,6 +198,10 @@ namespace NGADFMachine
         {
             new XElement("adf-library", ruleLibrary.Select(r => new XElement("rule",
                 new XAttribute("name", r.Name), new XAttribute("version", r.GlobalData.Version), toHex(encodeActions(r)).Trim()))).Save(filePath);
+            if (!Validator.AddSelfHash(filePath))
+            {
+                throw new IOException(filePath);
+            }
         }
 
         /// <summary>

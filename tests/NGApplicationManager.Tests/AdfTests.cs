@@ -94,6 +94,7 @@ namespace NGApplicationManager.Tests
             ADFRule rule = NewRule("Imported", 9);
             string path = Path.Combine(TestEnvironment.Root, rule.Name + ".adf");
             Assert.Equal(IO.Success, Manager.ExportADFRule(rule, path));
+            Assert.Equal(IO.Success, Manager.IsValidFile(path, GlobalEnumerations.FileTypes.ADFFile));
 
             Dictionary<int, ADFRule> imported;
             Assert.Equal(IO.Success, Manager.ImportADFRule(path, overwrite, out imported));
@@ -203,6 +204,48 @@ namespace NGApplicationManager.Tests
             Dictionary<int, ADFRuleSet> read = ADFRuleMachine.Instance.GetADFRuleSets(buffer, ref globalData);
             Assert.Equal(new[] { 0, 1 }, read.Keys);
             Assert.Equal(buffer, ADFRuleMachine.Instance.GetADFBuffer(read, GlobalEnumerations.ADFBufferType.ENHANCED));
+        }
+
+        private static Scanner SaveAndReopen(Scanner scanner)
+        {
+            string path = Path.Combine(TestEnvironment.Root, Guid.NewGuid().ToString("N") + ".scncfg");
+            Assert.Equal(IO.Success, Manager.SaveScannerConfiguration(scanner, path));
+            return Manager.GetScanner(path);
+        }
+
+        [Fact]
+        public void RuleSetsAndTheirNamesSurviveSaveAndReopen()
+        {
+            Scanner scanner = AdfScanner();
+            ADFGlobalData globalData = scanner.ADFParameterCat.GlobalData;
+            ADFRule rule = Rule(globalData, 0x20, 0x71);
+            rule.Name = "Data, then suffix 1";
+            scanner.ADFParameterCat.RuleSets[0].Rules.Add(rule);
+            scanner.ADFParameterCat.ADFSetting = GlobalEnumerations.DataFormattingSettings.Advanced;
+
+            ADFParaCat reopened = SaveAndReopen(scanner).ADFParameterCat;
+
+            Assert.Equal(GlobalEnumerations.DataFormattingSettings.ADF_ADVANCED, reopened.ADFSetting);
+            ADFRule read = reopened.RuleSets[0].Rules.Single();
+            Assert.Equal(rule.Name, read.Name);
+            // "send suffix 1" becomes the key parameters 98/104 hold: Enter
+            Assert.Equal(new[] { 0x20, 0x47 }, read.ADFActions.Select(a => a.ADFValue));
+            Assert.Equal(7013, read.ADFActions[1].KeyCodeList[13].KeyCodeASCII);
+        }
+
+        [Fact]
+        public void PrefixSuffixFormatSurvivesSaveAndReopen()
+        {
+            Scanner scanner = AdfScanner();
+            scanner.ADFParameterCat.ADFSetting = GlobalEnumerations.DataFormattingSettings.Suffix;
+            scanner.ADFParameterCat.PrefixSuffixSetting = GlobalEnumerations.PrefixSuffixSettings.DisablePrefixAndSuffix1;
+
+            // saving writes 235 = 5; reading it gives the same format back, so saving again keeps it
+            Scanner reopened = SaveAndReopen(scanner);
+            Manager.RefreshScannerHexBuffers(reopened);
+
+            Assert.Equal(GlobalEnumerations.DataFormattingSettings.Suffix, reopened.ADFParameterCat.ADFSetting);
+            Assert.Equal("5", Value(reopened, "235"));
         }
 
         [Theory]
