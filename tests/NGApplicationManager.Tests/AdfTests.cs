@@ -45,6 +45,8 @@ namespace NGApplicationManager.Tests
             return library;
         }
 
+        #region Jobs 54-57: the rule library
+
         [Fact]
         public void NewRuleTakesATakenNameChanged()
         {
@@ -137,6 +139,8 @@ namespace NGApplicationManager.Tests
                 File.SetAttributes(path, FileAttributes.Normal);
             }
         }
+
+        #endregion
 
         #region Job 26: ADF buffers (RefreshScannerHexBuffers)
 
