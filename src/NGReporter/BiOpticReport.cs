@@ -1,36 +1,24 @@
-using System;
-using System.Collections.Generic;
-using System.Windows.Documents;
-using NGSolutionGlobals;
-
 namespace NGReporter
 {
-    public class BiOpticReport : ReportBase
+    /// <summary>
+    /// The configuration of a bi-optic scanner: every parameter with its setting and default.
+    /// </summary>
+    public class BiOpticReport : SummaryReport
     {
-        private protected override void AddBody(ReportContent content)
-        {
-            throw new NotImplementedException();
-        }
-
         public new ReportOrientation PageOrientation
         {
             get { return (ReportOrientation)base.PageOrientation; }
             set { base.PageOrientation = (int)value; }
         }
 
-        public void SetParamInfo(Scanner scanner)
-        {
-            throw new NotImplementedException();
-        }
-
         public void InitBiOpticReport()
         {
-            throw new NotImplementedException();
+            LoadResources("BiOpticReport");
         }
 
         public void SetBiOpticReportInfo(BiOpticReportInfo info)
         {
-            throw new NotImplementedException();
+            SetSummaryInfo(info);
         }
     }
 }

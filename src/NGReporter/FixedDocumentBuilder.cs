@@ -135,7 +135,7 @@ namespace NGReporter
                     yield return Captioned(BarcodeImage(block.Barcode), block.Text);
                     break;
                 case BlockKind.Image:
-                    yield return Captioned(new Image { Source = (BitmapSource)block.Image, Stretch = Stretch.Uniform, MaxWidth = width }, block.Text);
+                    yield return Captioned(new Image { Source = (BitmapSource)block.Image, Stretch = Stretch.Uniform, MaxWidth = width, Height = block.Height > 0 ? block.Height * Dips : double.NaN }, block.Text);
                     break;
             }
         }

@@ -78,9 +78,36 @@ namespace NGReporter
             height = pageOrientation == 1 ? paper.Width : paper.Height;
         }
 
+        /// <summary>
+        /// Loads the report's titles into its resources, which callers may hold already.
+        /// </summary>
         protected void LoadResources(string report)
         {
-            resources = new ResourceInfo { title = ReporterData.Titles(report) };
+            resources.title = ReporterData.Titles(report);
+        }
+
+        /// <summary>
+        /// Adds a table of the labelled values that are given.
+        /// </summary>
+        private protected static void AddDetails(ReportContent content, string[] labels, params string[] values)
+        {
+            List<string[]> rows = new List<string[]>();
+            for (int i = 0; i < values.Length; i++)
+            {
+                if (!string.IsNullOrEmpty(values[i]))
+                {
+                    rows.Add(new[] { labels[i], values[i] });
+                }
+            }
+            if (rows.Count > 0)
+            {
+                content.AddTable(rows, false, 1, 3);
+            }
+        }
+
+        protected static string YesNo(bool value)
+        {
+            return value ? "Yes" : "No";
         }
 
         private protected abstract void AddBody(ReportContent content);

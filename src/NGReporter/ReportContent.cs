@@ -33,6 +33,8 @@ namespace NGReporter
 
         public object Image { get; set; }
 
+        public double Height { get; set; }
+
         public double Indent { get; set; }
     }
 
@@ -94,9 +96,12 @@ namespace NGReporter
             Blocks.Add(new ReportBlock { Kind = BlockKind.Barcode, Barcode = barcode, Text = caption, Indent = indent });
         }
 
-        public void AddImage(object image, string caption)
+        /// <summary>
+        /// Adds a picture, of the given height if one is given.
+        /// </summary>
+        public void AddImage(object image, string caption, double height = 0)
         {
-            Blocks.Add(new ReportBlock { Kind = BlockKind.Image, Image = image, Text = caption });
+            Blocks.Add(new ReportBlock { Kind = BlockKind.Image, Image = image, Text = caption, Height = height });
         }
 
         public void AddPageBreak()

@@ -1,46 +1,34 @@
-using System;
-using System.Windows.Documents;
-
 namespace NGReporter
 {
-    public class StagingOnlineScannerListReport : ReportBase
+    /// <summary>
+    /// The scanners of the staging inventory that are connected now (the online list) and those that are not (the
+    /// offline list): the offline list shows no activity but when the scanner was made.
+    /// </summary>
+    public class StagingOnlineScannerListReport : StagingReportBase
     {
-        private protected override void AddBody(ReportContent content)
-        {
-            throw new NotImplementedException();
-        }
+        private static readonly int[] onlineColumns = { 0, 2, 3, 7, 8, 9, 10, 11 };
+        private static readonly int[] offlineColumns = { 0, 2, 3, 5, 7, 8, 9, 11 };
 
         public StagingOnlineScannerListReport(bool isOnlineList)
         {
-        }
-
-        public void SaveCSVReport(string fileName)
-        {
-            throw new NotImplementedException();
-        }
-
-        public bool CSVTitleRowVisable { get; set; }
-
-        public StagingReportInfo GetStagingReportInfo()
-        {
-            throw new NotImplementedException();
-        }
-
-        public void InitScannerListReport()
-        {
-            throw new NotImplementedException();
+            IsOnlineList = isOnlineList;
         }
 
         public bool IsOnlineList { get; set; }
 
-        public void SaveOfflineCSVReport(string fileName)
+        protected override int[] Columns
         {
-            throw new NotImplementedException();
+            get { return IsOnlineList ? onlineColumns : offlineColumns; }
         }
 
-        public void SetStagingReportInfo(StagingReportInfo stagingReportInfo)
+        public void InitScannerListReport()
         {
-            throw new NotImplementedException();
+            LoadResources(IsOnlineList ? "StagingOnlineScannerListReport" : "StagingOfflineScannerListReport");
+        }
+
+        public void SaveOfflineCSVReport(string fileName)
+        {
+            SaveCsv(fileName, Rows(offlineColumns), CSVTitleRowVisable);
         }
     }
 }

@@ -1,41 +1,31 @@
-using System;
-using System.Collections.Generic;
-using System.Windows.Documents;
-
 namespace NGReporter
 {
-    public class StagingReport : ReportBase
+    /// <summary>
+    /// A staging session: when it ran, how many scanners it staged with how many errors, and every scanner staged.
+    /// </summary>
+    public class StagingReport : StagingReportBase
     {
-        private protected override void AddBody(ReportContent content)
-        {
-            throw new NotImplementedException();
-        }
+        private static readonly int[] columns = { 0, 1, 2, 3, 4, 5, 6, 7, 8, 9, 10, 11 };
 
-        public void SaveCSVReport(string fileName)
+        protected override int[] Columns
         {
-            throw new NotImplementedException();
-        }
-
-        public bool CSVTitleRowVisable { get; set; }
-
-        public StagingReportInfo GetStagingReportInfo()
-        {
-            throw new NotImplementedException();
+            get { return columns; }
         }
 
         public void InitStagingReport()
         {
-            throw new NotImplementedException();
-        }
-
-        public void SetStagingReportInfo(StagingReportInfo stagingReportInfo)
-        {
-            throw new NotImplementedException();
+            LoadResources("StagingReport");
         }
 
         public void setResourceInfo(ResourceInfo resourceInfo)
         {
-            throw new NotImplementedException();
+            SetResourceInfo(resourceInfo);
+        }
+
+        private protected override void AddStagingDetails(ReportContent content, StagingReportInfo stagingInfo)
+        {
+            AddDetails(content, new[] { "Session start", "Session end", "Scanners", "Errors" },
+                stagingInfo.SessionStart, stagingInfo.SessionEnd, stagingInfo.scannerCnt.ToString(), stagingInfo.errors);
         }
     }
 }

@@ -1,35 +1,20 @@
-using System;
-using System.Windows.Documents;
-
 namespace NGReporter
 {
-    public class StagingScannerListReport : ReportBase
+    /// <summary>
+    /// The scanners of the staging inventory, as filtered: who they are, what they hold and what they did last.
+    /// </summary>
+    public class StagingScannerListReport : StagingReportBase
     {
-        private protected override void AddBody(ReportContent content)
-        {
-            throw new NotImplementedException();
-        }
+        private static readonly int[] columns = { 0, 2, 3, 5, 6, 7, 8, 9, 10, 11 };
 
-        public void SaveCSVReport(string fileName)
+        protected override int[] Columns
         {
-            throw new NotImplementedException();
-        }
-
-        public bool CSVTitleRowVisable { get; set; }
-
-        public StagingReportInfo GetStagingReportInfo()
-        {
-            throw new NotImplementedException();
+            get { return columns; }
         }
 
         public void InitScannerListReport()
         {
-            throw new NotImplementedException();
-        }
-
-        public void SetStagingReportInfo(StagingReportInfo stagingReportInfo)
-        {
-            throw new NotImplementedException();
+            LoadResources("StagingScannerListReport");
         }
     }
 }

@@ -1,25 +1,20 @@
-using System;
 using System.Collections.Generic;
-using System.Windows.Media.Imaging;
 
 namespace NGReporter
 {
-    public class StatisticsReportInfo
+    /// <summary>
+    /// The header of a statistics report (the scanner's items of a configuration's header) and what it prints.
+    /// </summary>
+    public class StatisticsReportInfo : SummaryReportInfo
     {
         public string DateOfManu { get; set; }
 
+        /// <summary>
+        /// The IDs of the groups printed when the report is not full (the groups the window shows open).
+        /// </summary>
         public List<string> ExpList { get; set; }
 
         public string Firmware { get; set; }
-
-        public string FirmwareVersion { get; set; }
-
-        private object _footerBitmap;
-        public BitmapSource FooterBitmap
-        {
-            get { return (BitmapSource)_footerBitmap; }
-            set { _footerBitmap = value; }
-        }
 
         public bool IsFullReport { get; set; }
 
@@ -27,29 +22,21 @@ namespace NGReporter
 
         public string ModelNumber { get; set; }
 
-        public string Notes { get; set; }
-
-        public string PlugInName { get; set; }
-
-        private object _scannerBitmap;
-        public BitmapSource ScannerBitmap
-        {
-            get { return (BitmapSource)_scannerBitmap; }
-            set { _scannerBitmap = value; }
-        }
-
-        public string ScannerName { get; set; }
-
-        public string SerialNumber { get; set; }
-
+        /// <summary>
+        /// The printed height of StatData, in device-independent pixels.
+        /// </summary>
         public double SinglePrintActualHeight { get; set; }
 
+        /// <summary>
+        /// The picture of the slowest decode, printed when given.
+        /// </summary>
         public object SlowestDecDataforPrint { get; set; }
 
+        /// <summary>
+        /// The window's picture of the decode-time histogram, printed when IsHGDataAvailable.
+        /// </summary>
         public object StatData { get; set; }
 
         public string TimeStamp { get; set; }
-
-        public string WindowsFileName { get; set; }
     }
 }

@@ -548,6 +548,10 @@ namespace NGSolutionGlobals
 
         public enum ImageTypes
         {
+            BMP,
+            GIF,
+            JPG,
+            PNG
         }
 
         public enum LS2208ScannerTypes

@@ -5,7 +5,7 @@ namespace NGSolutionGlobals
 {
     public class ReportConfigData
     {
-        public List<DataViewInfo> DataViewScanItem { get; set; }
+        public List<DataViewInfo> DataViewScanItem { get; set; } = new List<DataViewInfo>();
 
         public ScannerEx DataViewScannerObj { get; set; }
 
@@ -17,7 +17,7 @@ namespace NGSolutionGlobals
 
         public string Mode { get; set; }
 
-        public List<object> ReportScanItem { get; set; }
+        public List<object> ReportScanItem { get; set; } = new List<object>();
 
         public string ReportType { get; set; }
 
