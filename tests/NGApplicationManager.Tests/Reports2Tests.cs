@@ -40,6 +40,88 @@ namespace NGApplicationManager.Tests
             return File.ReadAllText(file);
         }
 
+        /// <summary>
+        /// A staging session's scanners as the staging dialogs take them from two USB and one RS-232 scanner
+        /// (an RS-232 scanner has no family, host, serial number or model).
+        /// </summary>
+        private static StagingReportInfo StagingInfo(StagingReportBase report)
+        {
+            StagingReportInfo info = report.GetStagingReportInfo();
+            info.StagingScannerList.Clear();
+            info.StagingScannerList.Add(new ScannerStagingInfo { scannerFamily = "DS4308", HostName = "", serialNumber = "T4308A", modelNumber = "DS4308-SR00007ZZWW", DateofManufacture = "01Jan16", FirmwareVersion = "PAAAJS00-002-R00", ConfigFileName = "Checkout", ConfigFileVersion = "2", Activity = "Configuration", Status = "Done" });
+            info.StagingScannerList.Add(new ScannerStagingInfo { scannerFamily = "DS4308", HostName = "", serialNumber = "T4308B", modelNumber = "DS4308-SR00007ZZWW", DateofManufacture = "02Jan16", FirmwareVersion = "PAAAJS00-001-R00", ConfigFileName = "Checkout", ConfigFileVersion = "2", Activity = "Firmware", Status = "Failed" });
+            info.StagingScannerList.Add(new ScannerStagingInfo { scannerFamily = "", HostName = "", serialNumber = "", modelNumber = "", DateofManufacture = "03Jan16", FirmwareVersion = "NBRMSAAX", ConfigFileName = "Serial", ConfigFileVersion = "1", Activity = "Configuration", Status = "Done" });
+            info.scannerCnt = 3;
+            report.SetStagingReportInfo(info);
+            return info;
+        }
+
+        private static string[] Lines(string text)
+        {
+            return text.TrimEnd().Split(new[] { Environment.NewLine }, StringSplitOptions.None);
+        }
+
+        [Fact]
+        public void StagingSessionSavesOneRowPerScannerAsCsvAndRtf()
+        {
+            StagingReport report = ManagerReport<StagingReport>("StagingReportObj");
+            report.InitStagingReport();
+            StagingReportInfo info = StagingInfo(report);
+            info.SessionStart = "10:00";
+            info.SessionEnd = "10:30";
+            info.errors = "1";
+
+            string csv = Saved(Manager.SaveCSVStagingReport, ".csv");
+            string rtf = Saved(Manager.SaveStagingReport, ".rtf");
+
+            Assert.Equal(Lines(csv), Lines(Saved(Manager.SaveStagingReport, ".csv")));
+            Assert.Equal(new[]
+            {
+                "Scanner family,Host,Serial number,Model,Time stamp,Date of manufacture,Date of e-programming,Firmware,Configuration,Configuration version,Activity,Status",
+                "DS4308,,T4308A,DS4308-SR00007ZZWW,,01Jan16,,PAAAJS00-002-R00,Checkout,2,Configuration,Done",
+                "DS4308,,T4308B,DS4308-SR00007ZZWW,,02Jan16,,PAAAJS00-001-R00,Checkout,2,Firmware,Failed",
+                ",,,,,03Jan16,,NBRMSAAX,Serial,1,Configuration,Done"
+            }, Lines(csv));
+            Assert.Contains(@"\b\fs32 Staging Session Report", rtf);
+            Assert.Contains(@"{Session end}\cell {10:30}\cell", rtf);
+            Assert.Contains(@"{Errors}\cell {1}\cell", rtf);
+            Assert.Contains(@"{DS4308}\cell {}\cell {T4308B}\cell", rtf);
+            Assert.Contains(@"{NBRMSAAX}\cell {Serial}\cell", rtf);
+        }
+
+        [Fact]
+        public void StagingScannerListsSaveOneRowPerScannerInTheirOwnColumns()
+        {
+            StagingScannerListReport all = ManagerReport<StagingScannerListReport>("StagingScannerListReportObj");
+            StagingOnlineScannerListReport online = ManagerReport<StagingOnlineScannerListReport>("StagingOnlineScannerListReportObj");
+            StagingOnlineScannerListReport offline = ManagerReport<StagingOnlineScannerListReport>("StagingOfflineScannerListReportObj");
+            all.InitScannerListReport();
+            online.InitScannerListReport();
+            offline.InitScannerListReport();
+            StagingInfo(all).Filter = "Status: all";
+            StagingInfo(online);
+            StagingInfo(offline);
+
+            string[] allCsv = Lines(Saved(Manager.SaveCSVStagingScannerListReport, ".csv"));
+            string[] onlineCsv = Lines(Saved(Manager.SaveOnlineCSVStagingScannerListReport, ".csv"));
+            string[] offlineCsv = Lines(Saved(Manager.SaveOfflineStagingScannerListReport, ".csv"));
+            string allRtf = Saved(Manager.SaveStagingScannerListReport, ".rtf");
+            string offlineRtf = Saved(Manager.SaveOfflineStagingScannerListReport, ".rtf");
+
+            Assert.Equal(allCsv, Lines(Saved(Manager.SaveStagingScannerListReport, ".csv")));
+            Assert.Equal(onlineCsv, Lines(Saved(Manager.SaveOnlineStagingScannerListReport, ".csv")));
+            Assert.Equal("Scanner family,Serial number,Model,Date of manufacture,Date of e-programming,Firmware,Configuration,Configuration version,Activity,Status", allCsv[0]);
+            Assert.Equal("Scanner family,Serial number,Model,Firmware,Configuration,Configuration version,Activity,Status", onlineCsv[0]);
+            Assert.Equal("Scanner family,Serial number,Model,Date of manufacture,Firmware,Configuration,Configuration version,Status", offlineCsv[0]);
+            Assert.Equal(new[] { 4, 4, 4 }, new[] { allCsv.Length, onlineCsv.Length, offlineCsv.Length });
+            Assert.Equal("DS4308,T4308B,DS4308-SR00007ZZWW,PAAAJS00-001-R00,Checkout,2,Firmware,Failed", onlineCsv[2]);
+            Assert.Equal("DS4308,T4308B,DS4308-SR00007ZZWW,02Jan16,PAAAJS00-001-R00,Checkout,2,Failed", offlineCsv[2]);
+            Assert.Contains(@"\b\fs32 Staged Scanners", allRtf);
+            Assert.Contains(@"{Filter}\cell {Status: all}\cell", allRtf);
+            Assert.Contains(@"\b\fs32 Offline Scanners", offlineRtf);
+            Assert.Equal(",,,03Jan16,NBRMSAAX,Serial,1,Done", offlineCsv[3]);
+        }
+
         [Fact]
         public void DataViewSavesOneRowPerScanWithTheControlCharactersNamedWhenAsked()
         {
