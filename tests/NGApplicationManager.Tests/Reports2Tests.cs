@@ -5,6 +5,8 @@ using System.Linq;
 using System.Reflection;
 using NGReporter;
 using NGSolutionGlobals;
+using NGStatistics;
+using NGValidator;
 using Xunit;
 
 namespace NGApplicationManager.Tests
@@ -218,6 +220,41 @@ namespace NGApplicationManager.Tests
             Assert.Contains(@"{Plug-in}\cell {" + scanner.Plugin.FullName + @"}\cell", rtf);
             Assert.Contains(@"{Beeper Volume}\cell {Low}\cell {High}\cell", rtf);
             Assert.Contains(@"{UPC-A}\cell {Enable}\cell {Enable}\cell", rtf);
+        }
+
+        [Fact]
+        public void StatisticsReportPrintsTheScannersStatisticsGroupByGroup()
+        {
+            TestEnvironment.ImportPlugin("DS4308-1.scnplg");
+            string file = NewFile(".scnstc");
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "Reports2", "Lane4.scnstc"), file);
+            Validator.AddSelfHash(file);
+            StatScanner scanner;
+            Assert.Equal(GlobalEnumerations.ScannerObjectStates.SUCCESS, Manager.GetScannerStatistics(file, out scanner));
+            StatisticsReport report = ManagerReport<StatisticsReport>("StatisticsReportObj");
+            report.InitStatisticsReport();
+            StatisticsReportInfo info = new StatisticsReportInfo { ScannerName = scanner.Model, SerialNumber = scanner.SerialNumber, ModelNumber = scanner.Model,
+                DateOfManu = scanner.DateOfManu, PlugInName = scanner.Plugin.FullName, Notes = scanner.Notes, IsFullReport = true };
+            report.SetStatisticsInfo(info);
+            report.SetParamInfo(scanner);
+
+            string full = Saved(report.SaveRTFReport, ".rtf");
+            info.IsFullReport = false;
+            info.ExpList = new List<string> { "decode" };
+            string decoding = Saved(report.SaveRTFReport, ".rtf");
+
+            Assert.Contains(@"\b\fs32 Scanner Statistics", full);
+            Assert.Contains(@"{Serial number}\cell {L4308}\cell", full);
+            Assert.Contains(@"{Date of manufacture}\cell {12-Mar-2016}\cell", full);
+            Assert.Contains(@"\b\fs26 Usage\b0", full);
+            Assert.Contains(@"{15002}\cell {Power-ups}\cell {4}\cell", full);
+            Assert.Contains(@"{15003}\cell {Time in service}\cell {02:00:00}\cell", full);
+            Assert.Contains(@"\b\fs26 Decoding\b0", full);
+            Assert.Contains(@"{30030}\cell {Good decodes}\cell {310}\cell", full);
+            Assert.DoesNotContain("Events", full);
+            Assert.Contains("Lane 4 after the morning", full);
+            Assert.DoesNotContain("Usage", decoding);
+            Assert.Contains(@"{30030}\cell {Good decodes}\cell {310}\cell", decoding);
         }
 
         [Fact]
