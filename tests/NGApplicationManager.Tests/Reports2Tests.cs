@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using NGReporter;
+using NGScannerCommunication;
 using NGSolutionGlobals;
 using NGStatistics;
 using NGValidator;
@@ -43,16 +44,29 @@ namespace NGApplicationManager.Tests
         }
 
         /// <summary>
-        /// A staging session's scanners as the staging dialogs take them from two USB and one RS-232 scanner
-        /// (an RS-232 scanner has no family, host, serial number or model).
+        /// A staging session of two USB scanners (connected from Data/Reports2/Staging.xml, their configuration names read
+        /// off them) and one RS-232 scanner, taken as the staging dialogs take them: an RS-232 scanner has no family,
+        /// host, serial number or model.
         /// </summary>
         private static StagingReportInfo StagingInfo(StagingReportBase report)
         {
+            TestEnvironment.ImportPlugin("DS4308-1.scnplg");
+            TestEnvironment.ImportPlugin("DS4308-2.scnplg");
+            ScannerSimulation.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "Reports2", "Staging.xml"));
+            List<RSMScanner> usb = Manager.RSMControl.GetLocalScanners();
+            SPCIScanner rs232 = new SPCIScanner { DateOfManufacture = "03Jan16", Firmware = "NBRMSAAX", ConfigName = "Serial", ConfigFileVersion = "1", Activity = "Configuration", Status = "Done" };
             StagingReportInfo info = report.GetStagingReportInfo();
             info.StagingScannerList.Clear();
-            info.StagingScannerList.Add(new ScannerStagingInfo { scannerFamily = "DS4308", HostName = "", serialNumber = "T4308A", modelNumber = "DS4308-SR00007ZZWW", DateofManufacture = "01Jan16", FirmwareVersion = "PAAAJS00-002-R00", ConfigFileName = "Checkout", ConfigFileVersion = "2", Activity = "Configuration", Status = "Done" });
-            info.StagingScannerList.Add(new ScannerStagingInfo { scannerFamily = "DS4308", HostName = "", serialNumber = "T4308B", modelNumber = "DS4308-SR00007ZZWW", DateofManufacture = "02Jan16", FirmwareVersion = "PAAAJS00-001-R00", ConfigFileName = "Checkout", ConfigFileVersion = "2", Activity = "Firmware", Status = "Failed" });
-            info.StagingScannerList.Add(new ScannerStagingInfo { scannerFamily = "", HostName = "", serialNumber = "", modelNumber = "", DateofManufacture = "03Jan16", FirmwareVersion = "NBRMSAAX", ConfigFileName = "Serial", ConfigFileVersion = "1", Activity = "Configuration", Status = "Done" });
+            for (int i = 0; i < usb.Count; i++)
+            {
+                RSMScanner scanner = usb[i];
+                Assert.Equal(RSMStatus.OK, Manager.RefreshConfigName(ref scanner));
+                info.StagingScannerList.Add(new ScannerStagingInfo { scannerFamily = scanner.PlugIn.Family, HostName = "", serialNumber = scanner.SerialNumber, modelNumber = scanner.Model,
+                    DateofManufacture = scanner.DateOfManufacture, FirmwareVersion = scanner.Firmware, ConfigFileName = scanner.ConfigName.Trim(), ConfigFileVersion = "2",
+                    Activity = i == 0 ? "Configuration" : "Firmware", Status = i == 0 ? "Done" : "Failed" });
+            }
+            info.StagingScannerList.Add(new ScannerStagingInfo { scannerFamily = "", HostName = "", serialNumber = "", modelNumber = "", DateofManufacture = rs232.DateOfManufacture,
+                FirmwareVersion = rs232.Firmware, ConfigFileName = rs232.ConfigName, ConfigFileVersion = rs232.ConfigFileVersion, Activity = rs232.Activity, Status = rs232.Status });
             info.scannerCnt = 3;
             report.SetStagingReportInfo(info);
             return info;
