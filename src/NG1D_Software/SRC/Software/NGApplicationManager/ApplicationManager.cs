@@ -34,6 +34,7 @@ namespace NGApplicationManager
                 string FN = Path.GetFileNameWithoutExtension(Package.Filename);
                 if (!File.Exists(origFileName))
                     Package.Filename = Properties.NGApplicationManagerRes.SmsPackage + Package.Name + "_" + DateTime.Now.ToString("yyyy.MM.dd") + ".smspkg";
+                FN = Path.GetFileNameWithoutExtension(Package.Filename);
 
                 string messageBody = VendorInfo.GetText("sms-email-body");
                 messageBody = messageBody.Replace("%smsfilename%", FN).Replace("%notes%", Package.Notes);

@@ -224,6 +224,7 @@ namespace NGApplicationManager
                 if (!File.Exists(origPath))
                 {
                     Package.Filename = Properties.NGApplicationManagerRes.StagingPackage + Package.Name + "_" + DateTime.Now.ToString("yyyy.MM.dd") + ".sfdpkg";
+                    fname = Path.GetFileNameWithoutExtension(Package.Filename);
                 }
                 string emailText = VendorInfo.GetText("staging-email-body");
 
