@@ -471,6 +471,7 @@ namespace NGSolutionGlobals
 
         public enum StatDataTypes
         {
+            Counter,
             DynamicDowntime,
             DynamicEvents,
             DynamicString,
@@ -479,6 +480,7 @@ namespace NGSolutionGlobals
 
         public enum StatSlowestDecodeImageStates
         {
+            NoImage,
             Oversized,
             ValidImage
         }
