@@ -305,6 +305,7 @@ namespace NGApplicationManager
 
             newSMSpecificItem.Item = categoryLevelGroup;
             newCategoryLevelSpecific.Item = anchorGroup;
+            newRuleLevelSPecific.Item = ruleLevelGroup;
 
             tmpSCN.ScannerParameters.Add(newSMSpecificItem);
 
