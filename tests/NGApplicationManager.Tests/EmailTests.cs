@@ -6,7 +6,8 @@ using Xunit;
 namespace NGApplicationManager.Tests
 {
     /// <summary>
-    /// E-mail (jobs 70-74): each test points the mail stand-in at an outbox of its own and reads back what was sent.
+    /// E-mail (jobs 70, 72, 73; 71 and 74 need WPF): each test points the mail stand-in at an outbox of its own and reads
+    /// back what was sent. A package that cannot be saved is not mailed, and the call still answers true.
     /// </summary>
     public class EmailTests : IDisposable
     {
@@ -50,18 +51,37 @@ namespace NGApplicationManager.Tests
             Assert.False(Directory.Exists(_outbox) && Directory.GetFileSystemEntries(_outbox).Length > 0);
         }
 
-        /// <summary>A configuration of DS4308 saved as till.scncfg and opened again, then renamed without saving.</summary>
-        private static Scanner OpenedConfiguration(string fileName, out string path)
+        /// <summary>A new configuration "Till" of DS4308, saved.</summary>
+        private static string SavedConfiguration(string fileName)
         {
             Scanner scanner = Manager.GetScanner(TestEnvironment.ImportPlugin("DS4308-1.scnplg"));
             scanner.ConfigName = "Till";
             scanner.ConfigFileVersion = "2";
             scanner.Notes = "Front desk";
-            path = NewFile(fileName);
+            string path = NewFile(fileName);
             Assert.Equal(GlobalEnumerations.IOReturnCodes.Success, Manager.SaveScannerConfiguration(scanner, path));
-            scanner = Manager.GetScanner(path);
+            return path;
+        }
+
+        /// <summary>The saved configuration opened again, then renamed without saving.</summary>
+        private static Scanner OpenedConfiguration(string fileName, out string path)
+        {
+            path = SavedConfiguration(fileName);
+            Scanner scanner = Manager.GetScanner(path);
             scanner.ConfigName = "Till 2";
             return scanner;
+        }
+
+        /// <summary>A new, unsaved SMS or staging package "Line" whose one rule loads the given configuration into DS4308 scanners.</summary>
+        private static SMSPackage NewPackage(bool staging, string configuration)
+        {
+            SMSPackage package = staging ? Manager.GetSFDPackage() : Manager.GetSMSPackage();
+            package.Name = "Line";
+            package.Notes = "Night shift";
+            package.Rules[0].Plugin = TestEnvironment.ImportPlugin("DS4308-1.scnplg");
+            package.Rules[0].EnableConfigureScanner = true;
+            package.Rules[0].ConfigFileSource = configuration;
+            return package;
         }
 
         [Fact]
@@ -91,6 +111,38 @@ namespace NGApplicationManager.Tests
             Directory.CreateDirectory(Path.Combine(Paths.Temp, "email-blocked.scncfg"));
 
             Assert.False(Manager.EmailScannerConfiguration(scanner));
+
+            AssertNothingSent();
+        }
+
+        [Theory]
+        [InlineData(false, "SMS Package", ".smspkg", "SMS Package Options", "SMS package")]
+        [InlineData(true, "Staging Package", ".sfdpkg", "staging package options", "Staging package")]
+        public void UnsavedPackageIsMailedUnderItsDefaultNameAsAFileThatOpens(bool staging, string prefix, string extension, string subjectEnd, string bodyStart)
+        {
+            SMSPackage package = NewPackage(staging, SavedConfiguration("email" + extension + ".scncfg"));
+            string name = prefix + "Line_" + DateTime.Now.ToString("yyyy.MM.dd");
+            string subject, body;
+
+            Assert.True(staging ? Manager.EmailStagingPackage(package) : Manager.EmailSMSPackage(package));
+
+            string file = Path.Combine(Message(out subject, out body), name + extension);
+            SMSPackage mailed = staging ? Manager.GetSFDPackage(file, false) : Manager.GetSMSPackage(file, false);
+            Assert.Equal(staging ? GlobalEnumerations.SMSPackageStates.NO_ERROR : GlobalEnumerations.SMSPackageStates.PackageStatusOK, mailed.Status);
+            Assert.Equal(new[] { "Line", "Night shift", "Till" }, new[] { mailed.Name, mailed.Notes, Manager.GetScanner(mailed.Rules[0].ConfigFileSource).ConfigName });
+            Assert.Null(package.Filename);
+            Assert.Equal("Line - " + name + " " + subjectEnd, subject);
+            Assert.Equal(bodyStart + ": " + name + "\nNotes: Night shift", body);
+        }
+
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void PackageThatCannotBeSavedIsNotMailed(bool staging)
+        {
+            SMSPackage package = NewPackage(staging, NewFile("email-missing.scncfg"));
+
+            Assert.True(staging ? Manager.EmailStagingPackage(package) : Manager.EmailSMSPackage(package));
 
             AssertNothingSent();
         }
