@@ -550,6 +550,10 @@ namespace NGSolutionGlobals
 
         public enum ImageTypes
         {
+            BMP,
+            GIF,
+            JPG,
+            PNG
         }
 
         public enum LS2208ScannerTypes
