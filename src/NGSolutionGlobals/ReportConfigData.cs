@@ -5,7 +5,7 @@ namespace NGSolutionGlobals
 {
     public class ReportConfigData
     {
-        public List<DataViewInfo> DataViewScanItem { get; set; }
+        public List<DataViewInfo> DataViewScanItem { get; set; } = new List<DataViewInfo>();
 
         public ScannerEx DataViewScannerObj { get; set; }
 
