@@ -56,7 +56,7 @@ namespace NGApplicationManager
                         {
                             if (ScannerFirmwareVersion.Substring(0, 5).ToUpper() == updatePlugIn.Firmware.Substring(0, 5).ToUpper())
                             {
-                                updates.NewPlugins.Add(updatePlugIn);
+                                updates.PluginUpdates.Add(updatePlugIn);
                             }
                         }
                     }
@@ -108,7 +108,8 @@ namespace NGApplicationManager
             state.ResetWebQueryState();
 
             var e = new CheckForUpdatesCompleteEventArgs(updates.ApplicationUpdates, updates.NewPlugins, updates.PluginUpdates, GlobalEnumerations.CheckForUpdatesReturnCodes.Success);
-            NGEvents.GetManager().CheckForUpdateCompleteEventRaiser(e);
+            if (updates.IsValid)
+                NGEvents.GetManager().CheckForUpdateCompleteEventRaiser(e);
         }
 
         /// <summary>
@@ -557,6 +558,7 @@ namespace NGApplicationManager
                 state.InstallationError = true;
                 NGEvents.GetManager().InstallUpdateEventRaiser(new InstallUpdateEventArgs(GlobalEnumerations.InstallStates.Error, GlobalEnumerations.WebUpdateFileTypes.AppUpdate, updateComplete, corruptedPluginList));
                 RestoreAppUpdateChangesAndCleanUp(appUpdateList);
+                return;
             }
 
             NGEvents.GetManager().InstallUpdateEventRaiser(new InstallUpdateEventArgs(GlobalEnumerations.InstallStates.Success, GlobalEnumerations.WebUpdateFileTypes.AppUpdate, updateComplete, corruptedPluginList));
@@ -689,11 +691,11 @@ namespace NGApplicationManager
                 // delete the temp updated files
                 foreach (ApplicationUpdate updatedFile in appUpdateManifest.FileUpdates)
                 {
-                    if (File.Exists(updatedFile.AbsoluteTargetPath))
+                    if (File.Exists(updatedFile.AbsoluteTargetPath + ".123Update"))
                     {
                         try
                         {
-                            File.Delete(updatedFile.AbsoluteTargetPath);
+                            File.Delete(updatedFile.AbsoluteTargetPath + ".123Update");
                         }
                         catch
                         {

@@ -501,7 +501,8 @@ namespace NGApplicationManager
             state.ResetWebDownloadState();
 
             CheckForUpdatesCompleteEventArgs retArgs = new CheckForUpdatesCompleteEventArgs(webUpdates.ApplicationUpdates, webUpdates.NewPlugins, webUpdates.PluginUpdates, GlobalEnumerations.CheckForUpdatesReturnCodes.Successful);
-            NGEvents.GetManager().CheckForUpdateCompleteEventRaiser(retArgs);
+            if (webUpdates.IsValid)
+                NGEvents.GetManager().CheckForUpdateCompleteEventRaiser(retArgs);
             return webUpdates;
         }
 
