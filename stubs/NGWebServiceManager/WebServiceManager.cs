@@ -1,12 +1,10 @@
 // Stands in for the vendor's update web service (NGWebServiceManager.WebServiceManager).
 // It answers from a local catalogue folder, the `file:` URL given to SetServiceUrl
 // (the `preference/web-service/url` setting):
-//   index.xml      <catalogue username="..." password="...">
-//                    <plugin file="Plug-ins/X.zip" family="..." name="..." type="..." revision="..." build="1"
-//                            firmware="..." schema="1.0" models="A,B" />
-//                  </catalogue>
-//   manifest.xml   the application-update manifest (NGAppUpdateManifest's form), when there is an update
-//   the files index.xml and manifest.xml name; relative URLs are taken relative to the catalogue.
+//   index.xml       <catalogue username="..." password="..." />: the credentials the service accepts
+//   Plug-ins/       the plug-ins on offer (.scnplg files, PluginManager's format); the list is read from them
+//   manifest.xml    the application update (NGAppUpdateManifest's form), when there is one
+//   the files manifest.xml names; relative URLs are taken relative to the catalogue.
 // The service is reachable when index.xml can be read and holds the credentials given to AuthenticateServer.
 // Every query and download is answered on a worker thread, by the events the callers wait for.
 using System;
@@ -190,21 +188,19 @@ namespace NGWebServiceManager
         {
             Answer(() =>
             {
-                XElement index = ReadIndex();
                 PluginsListAvailableEventArgs a = new PluginsListAvailableEventArgs { uRLAvailableStatus = WebServiceQueryStatus.TimedOut };
-                if (index != null)
+                if (ReadIndex() != null)
                 {
-                    a.PluginVersionList = index.Elements("plugin").Select(ReadPlugin).Where(match).ToList();
+                    a.PluginVersionList = Directory.GetFiles(new Uri(_serviceUri, "Plug-ins").LocalPath, "*.scnplg").Select(ReadPlugin).Where(match).ToList();
                     a.uRLAvailableStatus = WebServiceQueryStatus.WebServiceQueryCompleted;
                 }
                 handler?.Invoke(this, a);
             });
         }
 
-        private ScannerPlugInVersion ReadPlugin(XElement plugin)
+        private static ScannerPlugInVersion ReadPlugin(string file)
         {
-            Uri file = new Uri(_serviceUri, (string)plugin.Attribute("file"));
-            FileInfo content = new FileInfo(file.LocalPath);
+            XElement plugin = XElement.Load(file);
             return new ScannerPlugInVersion
             {
                 Family = (string)plugin.Attribute("family"),
@@ -213,10 +209,10 @@ namespace NGWebServiceManager
                 Revision = (string)plugin.Attribute("revision"),
                 Build = (int)plugin.Attribute("build"),
                 Firmware = (string)plugin.Attribute("firmware"),
-                SchemaVersion = (double)plugin.Attribute("schema"),
-                Models = ((string)plugin.Attribute("models")).Split(',').ToList(),
-                Size = content.Exists ? (content.Length + 1023) / 1024 : 0,
-                DownloadURL = file.AbsoluteUri
+                SchemaVersion = (double)plugin.Attribute("schema-version"),
+                Models = plugin.Elements("model").Select(model => model.Value).ToList(),
+                Size = (new FileInfo(file).Length + 1023) / 1024,
+                DownloadURL = new Uri(file).AbsoluteUri
             };
         }
 

@@ -8,11 +8,15 @@ using NGSolutionGlobals;
 using NGWebServiceManager;
 using Xunit;
 using Codes = NGSolutionGlobals.GlobalEnumerations.CheckForUpdatesReturnCodes;
+using DownloadStates = NGSolutionGlobals.GlobalEnumerations.WebDownloadStates;
+using InstallStates = NGSolutionGlobals.GlobalEnumerations.InstallStates;
 
 namespace NGApplicationManager.Tests
 {
     /// <summary>
-    /// Web updates (jobs 63-69) against the catalogue in Data/Web, which the web-service stand-in serves.
+    /// Web updates (jobs 63-69) against the catalogue in Data/Web, which the web-service stand-in serves:
+    /// DS9908-WEB-R0002 updates DS9908-WEB-R0001 (installed by the tests that need it), DS3678 and LI4278 are new;
+    /// the application update brings Readme.txt and Notes.txt, the latter with a wrong checksum.
     /// </summary>
     public class WebUpdateTests
     {
@@ -36,29 +40,46 @@ namespace NGApplicationManager.Tests
             return manager;
         }
 
-        private static List<ApplicationUpdate> CheckApplicationUpdates(ApplicationManager manager)
-        {
-            using (Events events = new Events())
-            {
-                manager.CheckForApplicationUpdatesAsync();
-                return events.Until<CheckForUpdatesCompleteEventArgs>().Single().ApplicationUpdates;
-            }
-        }
-
-        private static List<ApplicationUpdate> DownloadedApplicationUpdates(ApplicationManager manager)
-        {
-            List<ApplicationUpdate> updates = CheckApplicationUpdates(manager);
-            using (Events events = new Events())
-            {
-                manager.DownloadAppUpdatesAsync(updates);
-                events.Until<WebDownloadStatusEventArgs>(e => e.State != GlobalEnumerations.WebDownloadStates.DownloadStarted);
-            }
-            return updates;
-        }
-
         private static string Target(string name)
         {
             return Path.Combine(Paths.App, name);
+        }
+
+        /// <summary>
+        /// Runs a check and returns its only event.
+        /// </summary>
+        private static CheckForUpdatesCompleteEventArgs Check(Action check)
+        {
+            using (Events events = new Events())
+            {
+                check();
+                return Assert.Single(events.Until<CheckForUpdatesCompleteEventArgs>());
+            }
+        }
+
+        /// <summary>
+        /// Runs a download and returns its states, the last ending it.
+        /// </summary>
+        private static string Download(Action download, Action<EventArgs> onRaised = null)
+        {
+            using (Events events = new Events())
+            {
+                events.OnRaised = onRaised ?? events.OnRaised;
+                download();
+                return string.Join(" ", events.Until<WebDownloadStatusEventArgs>(e => e.State != DownloadStates.DownloadStarted).Select(e => e.State));
+            }
+        }
+
+        /// <summary>
+        /// Runs an installation and returns its event that ends it.
+        /// </summary>
+        private static InstallUpdateEventArgs Install(Action install)
+        {
+            using (Events events = new Events())
+            {
+                install();
+                return events.Until<InstallUpdateEventArgs>(e => e.State != InstallStates.InProgress).Last();
+            }
         }
 
         [Theory]
@@ -71,13 +92,18 @@ namespace NGApplicationManager.Tests
         }
 
         [Fact]
-        public void CheckForApplicationUpdatesListsTheFilesThatDiffer()
+        public void CheckForAllUpdatesFindsTheChangedFilesANewerAndAnUnknownPlugin()
         {
             ApplicationManager manager = Connected();
+            TestEnvironment.ImportPlugin("../Web/DS9908-R0001.scnplg");
             File.Copy(Path.Combine(Catalogue, "Files", "Readme.txt"), Target("Readme.txt"), true);
             try
             {
-                Assert.Equal(new[] { Target("Notes.txt") }, CheckApplicationUpdates(manager).Select(u => u.AbsoluteTargetPath));
+                CheckForUpdatesCompleteEventArgs done = Check(() => manager.CheckForAllUpdates());
+                Assert.Equal(Codes.Successful, done.ReturnCode);
+                Assert.Equal(Target("Notes.txt"), Assert.Single(done.ApplicationUpdates).AbsoluteTargetPath);
+                Assert.Equal("DS9908-WEB-R0002", Assert.Single(done.PluginUpdates).FullNameEx);
+                Assert.Contains(done.NewPlugins, p => p.FullNameEx == "DS3678-WEB-R0001");
             }
             finally
             {
@@ -86,24 +112,52 @@ namespace NGApplicationManager.Tests
         }
 
         [Theory]
-        [InlineData("application", Codes.CheckForUpdatesError)]
-        [InlineData("family", Codes.InternetError)]
-        public void AnUnreachableServiceGivesOnlyAnErrorEvent(string check, Codes code)
+        [InlineData("DS9908", null, null)]
+        [InlineData(null, "DS9908-SR00004NZWW", null)]
+        [InlineData(null, "DS9908-SR00004NZWW", "PABCDS00-002-R00")]
+        [InlineData(null, "*", "PABCDS00-002-R00")]
+        public void CheckPlugInsUpdatesForAScannerFindsItsNewerPlugin(string family, string model, string firmware)
         {
-            ApplicationManager manager = Connect(Path.Combine(TestEnvironment.Root, "Offline"), "123scan");
-            Assert.False(manager.InitAppUpdateService());
-            using (Events events = new Events())
+            ApplicationManager manager = Connected();
+            TestEnvironment.ImportPlugin("../Web/DS9908-R0001.scnplg");
+            CheckForUpdatesCompleteEventArgs done = Check(() =>
             {
-                if (check == "family")
+                if (family != null)
                 {
-                    manager.CheckPlugInsUpdatesForScnFamilyAsync("DS9808");
+                    manager.CheckPlugInsUpdatesForScnFamilyAsync(family);
+                }
+                else if (firmware == null)
+                {
+                    manager.CheckPlugInsUpdatesForScnModelAsync(model);
                 }
                 else
                 {
-                    manager.CheckForApplicationUpdatesAsync();
+                    manager.CheckPlugInsUpdatesForScnFirmwareAsync(model, firmware);
                 }
-                Assert.Equal(code, Assert.Single(events.Until<CheckForUpdatesCompleteEventArgs>()).ReturnCode);
-            }
+            });
+            Assert.Equal(Codes.Success, done.ReturnCode);
+            Assert.Equal("DS9908-WEB-R0002", Assert.Single(done.PluginUpdates).FullNameEx);
+            Assert.Empty(done.NewPlugins);
+        }
+
+        [Theory]
+        [InlineData(false, Codes.CheckForUpdatesError)]
+        [InlineData(true, Codes.InternetError)]
+        public void AnUnreachableServiceGivesOnlyAnErrorEvent(bool byFamily, Codes code)
+        {
+            ApplicationManager manager = Connect(Path.Combine(TestEnvironment.Root, "Offline"), "123scan");
+            Assert.False(manager.InitAppUpdateService());
+            Assert.Equal(code, Check(() =>
+            {
+                if (byFamily)
+                {
+                    manager.CheckPlugInsUpdatesForScnFamilyAsync("DS9908");
+                }
+                else
+                {
+                    manager.CheckForNewAndUpdatedPlugInsAsync();
+                }
+            }).ReturnCode);
         }
 
         [Fact]
@@ -115,18 +169,14 @@ namespace NGApplicationManager.Tests
             WebServiceManager.DownLoadListEventHandler finish = (sender, a) => finished.Set();
             WebServiceManager.DownLoadListEventHandler cancel = (sender, a) =>
             {
-                // the manifest is being fetched: the query waits for the service
+                // the query waits while the service sends the manifest
                 manager.CancelUpdateProcess();
                 service.DownLoadListEvent += finish;
             };
             service.DownLoadListEvent += cancel;
             try
             {
-                using (Events events = new Events())
-                {
-                    manager.CheckForApplicationUpdatesAsync();
-                    Assert.Equal(Codes.CheckForUpdatesCancelled, Assert.Single(events.Until<CheckForUpdatesCompleteEventArgs>()).ReturnCode);
-                }
+                Assert.Equal(Codes.CheckForUpdatesCancelled, Check(manager.CheckForApplicationUpdatesAsync).ReturnCode);
                 Assert.True(finished.WaitOne(10000));
             }
             finally
@@ -137,37 +187,38 @@ namespace NGApplicationManager.Tests
         }
 
         [Fact]
-        public void DownloadAppUpdatesFetchesEachFileBesideItsTarget()
+        public void DownloadPutsPlugInsInTempAndApplicationFilesBesideTheirTargets()
         {
             ApplicationManager manager = Connected();
-            List<ApplicationUpdate> updates = CheckApplicationUpdates(manager);
-            using (Events events = new Events())
-            {
-                manager.DownloadAppUpdatesAsync(updates);
-                Assert.Equal("DownloadStarted DownloadComplete", string.Join(" ", events.Until<WebDownloadStatusEventArgs>(e => e.State != GlobalEnumerations.WebDownloadStates.DownloadStarted).Select(e => e.State)));
-            }
+            List<ScannerPlugInVersion> plugins = Check(() => manager.CheckPlugInsUpdatesForScnFamilyAsync("DS3678")).NewPlugins;
+            List<ApplicationUpdate> files = Check(manager.CheckForApplicationUpdatesAsync).ApplicationUpdates;
+
+            Assert.Equal("DownloadStarted DownloadComplete", Download(() => manager.DownloadPlugInsAsync(plugins)));
+            Assert.Equal("DownloadStarted DownloadComplete", Download(() => manager.DownloadAppUpdatesAsync(files)));
+
+            Assert.True(File.Exists(Path.Combine(Paths.Temp, "DS3678-R0001.scnplg")));
             foreach (string name in new[] { "Readme.txt", "Notes.txt" })
             {
                 Assert.Equal(File.ReadAllText(Path.Combine(Catalogue, "Files", name)), File.ReadAllText(Target(name) + ".123Update"));
             }
+            File.Delete(Path.Combine(Paths.Temp, "DS3678-R0001.scnplg"));
             manager.CancelUpdateProcess();
         }
 
         [Theory]
-        [InlineData("Readme.txt", GlobalEnumerations.InstallStates.Success)]
-        [InlineData("Notes.txt", GlobalEnumerations.InstallStates.Error)]
-        public void InstallAppUpdatesChecksEachFileAndMarksARestart(string name, GlobalEnumerations.InstallStates state)
+        [InlineData("Readme.txt", InstallStates.Success)]
+        [InlineData("Notes.txt", InstallStates.Error)]
+        public void InstallAppUpdatesChecksEachFileAndMarksARestart(string name, InstallStates state)
         {
             ApplicationManager manager = Connected();
-            List<ApplicationUpdate> install = DownloadedApplicationUpdates(manager).Where(u => u.AbsoluteTargetPath == Target(name)).ToList();
-            using (Events events = new Events())
-            {
-                manager.InstallAppUpdatesAsync(install);
-                InstallUpdateEventArgs done = events.Until<InstallUpdateEventArgs>(e => e.State != GlobalEnumerations.InstallStates.InProgress).Last();
-                Assert.Equal(state, done.State);
-                Assert.Equal(state == GlobalEnumerations.InstallStates.Success, done.UpdateComplete);
-            }
-            Assert.Equal(state == GlobalEnumerations.InstallStates.Success, File.Exists(Target(name) + ".123Update"));
+            List<ApplicationUpdate> files = Check(manager.CheckForApplicationUpdatesAsync).ApplicationUpdates;
+            Download(() => manager.DownloadAppUpdatesAsync(files));
+
+            InstallUpdateEventArgs done = Install(() => manager.InstallAppUpdatesAsync(files.Where(u => u.AbsoluteTargetPath == Target(name)).ToList()));
+            Assert.Equal(state, done.State);
+            Assert.Equal(state == InstallStates.Success, done.UpdateComplete);
+            Assert.Equal(state == InstallStates.Success, File.Exists(Target(name) + ".123Update"));
+
             manager.RestartForAppComponentUpgrade();
             Assert.True(manager.RestartOnApplicationExit);
             manager.RestartOnApplicationExit = false;
@@ -179,20 +230,16 @@ namespace NGApplicationManager.Tests
         {
             ApplicationManager manager = Connected();
             File.WriteAllText(Target("Readme.txt"), "Version 8");
-            List<ApplicationUpdate> updates = CheckApplicationUpdates(manager);
-            using (Events events = new Events())
+            List<ApplicationUpdate> files = Check(manager.CheckForApplicationUpdatesAsync).ApplicationUpdates;
+
+            // cancelled when the first file has arrived
+            Assert.Equal("DownloadStarted DownloadCancelled", Download(() => manager.DownloadAppUpdatesAsync(files), e =>
             {
-                events.OnRaised = e =>
+                if (e is WebDownloadProgressEventArgs)
                 {
-                    if (e is WebDownloadProgressEventArgs)
-                    {
-                        manager.CancelUpdateProcess();
-                    }
-                };
-                manager.DownloadAppUpdatesAsync(updates);
-                Assert.Equal(GlobalEnumerations.WebDownloadStates.DownloadCancelled,
-                    events.Until<WebDownloadStatusEventArgs>(e => e.State != GlobalEnumerations.WebDownloadStates.DownloadStarted).Last().State);
-            }
+                    manager.CancelUpdateProcess();
+                }
+            }));
             Assert.False(File.Exists(Target("Readme.txt") + ".123Update"));
             Assert.False(File.Exists(ManifestFile));
             Assert.Equal("Version 8", File.ReadAllText(Target("Readme.txt")));
