@@ -205,6 +205,18 @@ namespace NGApplicationManager.Tests
             manager.CancelUpdateProcess();
         }
 
+        [Fact]
+        public void InstallPlugInsImportsTheDownloadedPlugin()
+        {
+            ApplicationManager manager = Connected();
+            List<ScannerPlugInVersion> plugins = Check(() => manager.CheckPlugInsUpdatesForScnFamilyAsync("LI4278")).NewPlugins;
+            Download(() => manager.DownloadPlugInsAsync(plugins));
+
+            Assert.Equal(InstallStates.Success, Install(() => manager.InstallPlugInsAsync(plugins)).State);
+            Assert.True(manager.GetScannerPluginVersion("LI4278-WEB-R0001").IsAvailable);
+            Assert.False(File.Exists(Path.Combine(Paths.Temp, "LI4278-R0001.scnplg")));
+        }
+
         [Theory]
         [InlineData("Readme.txt", InstallStates.Success)]
         [InlineData("Notes.txt", InstallStates.Error)]
