@@ -181,7 +181,6 @@ namespace NGSolutionGlobals
             ACCESS_RIGHTS_ERROR,
             AccessDenied,
             Corrupted,
-            Discontinued,
             DiscontinuedPlugin,
             DiskFull,
             ERROR,
@@ -209,7 +208,6 @@ namespace NGSolutionGlobals
             NO_DISK_SPACE,
             NoSpace,
             OverwriteDenied,
-            PluginDiscontinued,
             ProcessUsing,
             READONLY,
             ReadingFailed,
@@ -221,9 +219,11 @@ namespace NGSolutionGlobals
             VersionMismatch,
             WritingFailed,
             BBCVERSIONINCOMPATIBLEWITHTHEAPPLICATION = VersionMismatch,
+            Discontinued = DiscontinuedPlugin,
             Found = Success,
             NoError = Success,
             OK = Success,
+            PluginDiscontinued = DiscontinuedPlugin,
             SUCCESS = Success,
             Saved = Success
         }
@@ -253,10 +253,10 @@ namespace NGSolutionGlobals
         public enum NGItemTypes
         {
             Group,
-            PARAMETER,
-            PARAM_GROUP,
             Parameter,
-            Property
+            Property,
+            PARAMETER = Parameter,
+            PARAM_GROUP = Group
         }
 
         public enum NGPluginTypes
@@ -384,7 +384,7 @@ namespace NGSolutionGlobals
 
         public static class ScanToneParameterOptions
         {
-            public static readonly string[] ALL_VALUES;
+            public static readonly string[] ALL_VALUES = { DEPENDENT_PARAMETER, DEPENDENT_PARAMETER_VALUE, ERASE_PARAMETER, FILE_HEADER_REGEX, FILE_SIZE, STATUS_PARAMETER };
 
             public const string DEPENDENT_PARAMETER = "DEPENDENT_PARAMETER";
 
@@ -471,6 +471,7 @@ namespace NGSolutionGlobals
 
         public enum StatDataTypes
         {
+            Counter,
             DynamicDowntime,
             DynamicEvents,
             DynamicString,
@@ -479,6 +480,7 @@ namespace NGSolutionGlobals
 
         public enum StatSlowestDecodeImageStates
         {
+            NoImage,
             Oversized,
             ValidImage
         }
