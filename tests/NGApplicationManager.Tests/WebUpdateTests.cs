@@ -258,6 +258,25 @@ namespace NGApplicationManager.Tests
             File.Delete(Target("Readme.txt"));
         }
 
+        [Fact]
+        public void AHistoryBlockIsPrependedAndShownFromTemp()
+        {
+            ApplicationManager manager = TestEnvironment.Manager;
+            string history = manager.GetUpdateHistoryFilePath();
+            Directory.CreateDirectory(Paths.LogPath);
+            string before = File.Exists(history) ? File.ReadAllText(history) : "";
+            WebUpdates updates = new WebUpdates();
+            updates.NewPlugins.Add(new ScannerPlugInVersion { Family = "DS9999", Name = "WEB", Revision = "R0007", Firmware = "PAAAAS00-001-R01" });
+
+            manager.UpdateCheckForUpdateHistory(updates);
+
+            string after = File.ReadAllText(history);
+            Assert.EndsWith(before, after);
+            Assert.Contains("DS9999-WEB-R0007", after.Substring(0, after.Length - before.Length));
+            Assert.True(manager.ShowCheckForUpdatesActivityReport(ref updates));
+            Assert.Equal(after, File.ReadAllText(Path.Combine(Paths.Temp, "CheckForUpdateHistoryReport.txt")));
+        }
+
         [Theory]
         [InlineData(1L, true)]
         [InlineData(1L << 50, false)]
