@@ -57,6 +57,21 @@ namespace NGApplicationManager.Tests
         }
 
         [Fact]
+        public void ImportedPluginReturnsNameAndFirmwareAndIsFound()
+        {
+            string file = PluginCopy("DS1001.scnplg", "DS1002.scnplg", "DS1001", "DS1002");
+            NGValidator.Validator.AddSelfHash(file);
+            string pluginName, firmwareName;
+
+            Assert.Equal(IOReturnCodes.Success, Manager.ImportPlugin(file, out pluginName, out firmwareName));
+            Assert.Equal("DS1002-GENERIC-R0001", pluginName);
+            Assert.Equal("DS100200-001-R00", firmwareName);
+            Assert.True(Manager.GetScannerPluginVersion(pluginName).IsAvailable);
+            Assert.Equal(IOReturnCodes.FileExist, Manager.ImportPlugin(file, out pluginName, out firmwareName));
+            Assert.Equal("DS1002-GENERIC-R0001", pluginName);
+        }
+
+        [Fact]
         public void ImportRefusesAnOlderSchemaACorruptFirmwareAndAnInstalledVersion()
         {
             ScannerPlugInVersion installed = TestEnvironment.ImportPlugin("LS2208.scnplg");

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
+using System.Reflection;
 using System.Linq;
 using System.Text.RegularExpressions;
 using NGReporter;
@@ -187,6 +188,25 @@ namespace NGApplicationManager.Tests
             Assert.Contains(@"{Code 128}\cell {Enable}\cell {Enable}\cell", File.ReadAllText(all));
             Assert.DoesNotContain("Code 128", File.ReadAllText(changed));
             Assert.DoesNotContain("Cable Type", File.ReadAllText(changed));
+        }
+
+        [Fact]
+        public void SMSReportRendersThePackageViewAndSavesIt()
+        {
+            SMSPackage package = Manager.GetSMSPackage();
+            package.Rules[0].Plugin = TestEnvironment.ImportPlugin("DS4308-1.scnplg");
+            package.EnableLogging = true;
+            Scanner scanner = Manager.GetSMSScannerDOM(package);
+            SMSReport report = (SMSReport)typeof(ApplicationManager).GetField("SMSReportObj", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Manager);
+            report.InitSMSReport();
+            report.SetParamInfo(scanner);
+            string file = NewFile(".rtf");
+
+            Manager.SaveSMSReport(file);
+
+            string rtf = File.ReadAllText(file);
+            Assert.Contains(package.Rules[0].Plugin.Models[0], rtf);
+            Assert.Contains(package.LogPath.Replace(@"\", @"\\"), rtf);
         }
 
         [Fact]
