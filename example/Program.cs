@@ -14,6 +14,10 @@ namespace Example
         public static void Main()
         {
             string root = Path.Combine(Path.GetTempPath(), "ngam-example");
+            if (Directory.Exists(root))
+            {
+                Directory.Delete(root, true);
+            }
             Paths.App = Path.Combine(root, "App");
             Paths.ApplicationData = Path.Combine(root, "AppData");
             Paths.Temp = Path.Combine(root, "Temp");
