@@ -188,6 +188,20 @@ namespace NGApplicationManager.Tests
         }
 
         [Fact]
+        public void LatestPluginOfADirectBluetoothScannerIsOneThatDownloadsItsFirmware()
+        {
+            string copy = PluginCopy("DS8178.scnplg", "DS8179.scnplg", "DS8178", "DS8179");
+            File.WriteAllText(copy, File.ReadAllText(copy).Replace("\"COMBINEDCFE\"", "\"SnapIn\""));
+            string pluginName = null;
+            PluginManager.GetPluginManager().ImportPlugin(copy, ref pluginName, ApplicationManager.GetCompatiblePluginVersions);
+            TestEnvironment.ImportPlugin("DS8178.scnplg");
+
+            Assert.Equal("DS8179-STANDARD-R0007", Manager.GetLatestScannerPluginVersionForDirectBTScanner("DS8179-SR7U2100SFW", "CAACJS00-007-R00").FullNameEx);
+            Assert.False(Manager.GetLatestScannerPluginVersionForDirectBTScanner(DS8178, "CAACJS00-007-R00").IsAvailable);
+            Assert.False(Manager.GetLatestScannerPluginVersionForDirectBTScanner(DS4308, "PAAAJS00-001-R00").IsAvailable);
+        }
+
+        [Fact]
         public void SupportedPluginOfAConnectedScannerIsItsModelsPlugin()
         {
             TestEnvironment.ImportPlugin("LS2208.scnplg");
