@@ -34,11 +34,15 @@ namespace NGPluginManager
         private List<string> _discontinuedPlugins;
         private List<ScannerPlugInVersion> _localPlugins;
 
-        private PluginManager(string pluginFolder, List<string> discontinuedPlugins)
+        private PluginManager(string pluginFolder, string logPath, List<string> discontinuedPlugins)
         {
             _pluginFolder = pluginFolder;
             _discontinuedPlugins = discontinuedPlugins;
             Directory.CreateDirectory(_pluginFolder);
+            Directory.CreateDirectory(logPath);
+            // the plug-in list and plug-in attribute reports are written there
+            Directory.CreateDirectory(Paths.ScannerPluginListPath);
+            Directory.CreateDirectory(Paths.AppDeveloperReportPath);
             RefreshLocalPluginList();
         }
 
@@ -51,7 +55,7 @@ namespace NGPluginManager
         {
             if (_pluginManager == null)
             {
-                _pluginManager = new PluginManager(pluginFolder, discontinuedPlugins);
+                _pluginManager = new PluginManager(pluginFolder, logPath, discontinuedPlugins);
             }
             return _pluginManager;
         }

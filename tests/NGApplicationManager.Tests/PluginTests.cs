@@ -297,7 +297,6 @@ namespace NGApplicationManager.Tests
             RunAsProgram();
             TestEnvironment.ImportPlugin("DS4308-1.scnplg");
             TestEnvironment.ImportPlugin("LS2208.scnplg");
-            Directory.CreateDirectory(Paths.ScannerPluginListPath);
 
             Assert.Equal(IOReturnCodes.SUCCESS_SHOW_PLUGIN_LIST, Manager.ShowPluginList());
             string report = File.ReadAllText(Directory.GetFiles(Paths.ScannerPluginListPath, "123Scan_Scanners_Plug-ins_*.txt").Single());
@@ -311,7 +310,6 @@ namespace NGApplicationManager.Tests
         public void DeveloperReportListsTheNumericParameters()
         {
             Scanner scanner = Manager.GetScanner(TestEnvironment.ImportPlugin("DS4308-1.scnplg"));
-            Directory.CreateDirectory(Paths.AppDeveloperReportPath);
 
             Assert.Equal(IOReturnCodes.SUCCESS_SHOW_PLUGIN_LIST, Manager.ShowPluginAttribReport(scanner));
             string report = File.ReadAllText(Path.Combine(Paths.AppDeveloperReportPath, "App Developer Report _ DS4308-STANDARD-R0010.txt"));

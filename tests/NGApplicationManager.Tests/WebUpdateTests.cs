@@ -263,7 +263,6 @@ namespace NGApplicationManager.Tests
         {
             ApplicationManager manager = TestEnvironment.Manager;
             string history = manager.GetUpdateHistoryFilePath();
-            Directory.CreateDirectory(Paths.LogPath);
             string before = File.Exists(history) ? File.ReadAllText(history) : "";
             WebUpdates updates = new WebUpdates();
             updates.NewPlugins.Add(new ScannerPlugInVersion { Family = "DS9999", Name = "WEB", Revision = "R0007", Firmware = "PAAAAS00-001-R01" });
