@@ -138,7 +138,7 @@ namespace NGApplicationManager.Tests
             for (int read = 0; read < 2; read++)
             {
                 Assert.Equal(new[] { "LS1203" }, ApplicationManager.GetDiscontinuedPlugins);
-                Assert.Equal(new[] { new Version("1.0"), new Version("1.1") }, ApplicationManager.GetCompatiblePluginVersions);
+                Assert.Equal(new[] { new Version("1.0000"), new Version("1.1000") }, ApplicationManager.GetCompatiblePluginVersions);
             }
         }
 
