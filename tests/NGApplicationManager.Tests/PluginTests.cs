@@ -222,15 +222,25 @@ namespace NGApplicationManager.Tests
             {
                 TestEnvironment.ImportPlugin(plugin);
             }
-            List<string> families = Manager.GetScannerFamilyList().Select(f => f.Name).ToList();
+            string mp7000 = PluginCopy("MP6000.scnplg", "MP7000.scnplg", "MP6000", "MP7000");
+            try
+            {
+                TestEnvironment.ImportPlugin(mp7000);
+                List<string> families = Manager.GetScannerFamilyList().Select(f => f.Name).ToList();
 
-            Assert.Equal("DS1001", families.Last());
-            Assert.Equal(families.Take(families.Count - 1).OrderBy(f => f), families.Take(families.Count - 1));
-            Assert.Contains("LS2208", families);
-            Assert.All(Manager.GetOfflineSFDSupportedScannerList().Keys, f => Assert.True(f.StartsWith("MP6") || f.StartsWith("MP7")));
-            Assert.Contains("MP6000", Manager.GetOfflineSFDSupportedScannerList().Keys);
-            Assert.DoesNotContain("MP6000", Manager.GetOfflineSFDUnsupportedScannerList().Keys);
-            Assert.Contains("DS4308", Manager.GetOfflineSFDUnsupportedScannerList().Keys);
+                Assert.Equal("DS1001", families.Last());
+                Assert.Equal(families.Take(families.Count - 1).OrderBy(f => f), families.Take(families.Count - 1));
+                Assert.Contains("LS2208", families);
+                Assert.All(Manager.GetOfflineSFDSupportedScannerList().Keys, f => Assert.True(f.StartsWith("MP6") || f.StartsWith("MP7")));
+                Assert.Subset(new HashSet<string>(Manager.GetOfflineSFDSupportedScannerList().Keys), new HashSet<string> { "MP6000", "MP7000" });
+                Assert.Empty(Manager.GetOfflineSFDUnsupportedScannerList().Keys.Intersect(new[] { "MP6000", "MP7000" }));
+                Assert.Contains("DS4308", Manager.GetOfflineSFDUnsupportedScannerList().Keys);
+            }
+            finally
+            {
+                File.Delete(LibraryFile("MP7000-STANDARD-R0003"));
+                Manager.RefreshPluginList();
+            }
         }
 
         [Fact]
