@@ -151,12 +151,13 @@ namespace NGApplicationManager.Tests
             object oneVersion = Restart(NewFolder(), m =>
             {
                 m.Resources.SetSettingNode("/appconfig/settings/config-file/compatible-versions", "1.1");
+                m.Resources.SetSettingNode("/appconfig/settings/config-file/special-version-models", "MP7000");
                 m.Init();
-                return string.Join(",", m.GetCompatibleConfigVersions) + "|" + m.GetDefaultConfigFileVersion + "|" + m.GetSpecialConfigFileVersion;
+                return string.Join(",", m.GetCompatibleConfigVersions) + "|" + m.GetDefaultConfigFileVersion + "|" + m.GetSpecialConfigFileVersion + "|" + string.Join(",", m.GetSpecilaConfigScannerModels);
             });
 
             // the special version, not among the compatible ones, falls back to the default
-            Assert.Equal("1.1|1.1|1.1", oneVersion);
+            Assert.Equal("1.1|1.1|1.1|MP7000", oneVersion);
         }
 
         [Fact]

@@ -186,7 +186,7 @@ namespace NGApplicationManager
                 }
                 else
                 {
-                    _specilConfigScannerModels.Add(specialconfigModelList.Trim());
+                    _specilConfigScannerModels = new List<string> { specialconfigModelList.Trim() };
                 }
               
             }
