@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Xml.Linq;
 using NGSMSPackage;
 using NGSolutionGlobals;
 
@@ -11,7 +12,8 @@ namespace NGSFDManager
     // plug-in, each with its configuration: its own, or the defaults the caller saved for it.
     // The staging folder of a flash drive is <drive><GlobalConstants.STAGING_FLASH_DRIVE_STAGING_FILEPATH>. It holds
     // Package.sfd (the package.xml of the package, without saved defaults) and for each rule the folder
-    // Staging_Files-<device name> with the rule's configuration as <device name>.STGCFG and, when the rule updates the
+    // Staging_Files-<device name> with the rule's configuration as <device name>.STGCFG (its metadata given an empty
+    // <serial-number/> where it has none, as the files that the scanners write there name theirs) and, when the rule updates the
     // firmware, the firmware files of its plug-in.
     public class SFDManager
     {
@@ -87,7 +89,13 @@ namespace NGSFDManager
                     Directory.CreateDirectory(deviceFolder);
                     string configuration = SMSPackageManager.ConfigurationOf(rule, savedScannerList);
                     if (configuration != null)
-                        File.Copy(configuration, deviceFolder + "\\" + rule.DeviceName + ConfigurationExtension, true);
+                    {
+                        XDocument device = XDocument.Load(configuration, LoadOptions.PreserveWhitespace);
+                        XElement metadata = device.Root.Element("metadata");
+                        if (metadata.Element("serial-number") == null)
+                            metadata.Add(new XElement("serial-number"));
+                        device.Save(deviceFolder + "\\" + rule.DeviceName + ConfigurationExtension, SaveOptions.DisableFormatting);
+                    }
                     if (rule.EnableFirmwareDownload && !copyFirmware(rule.Plugin, deviceFolder))
                         return GlobalEnumerations.IOReturnCodes.Corrupted;
                 }

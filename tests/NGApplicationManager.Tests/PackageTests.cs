@@ -223,15 +223,28 @@ namespace NGApplicationManager.Tests
         [Fact]
         public void StagingFolderGivesOneRootWithTheOtherConfigurationsAsItsChildren()
         {
-            TestEnvironment.ImportPlugin("DS4308-1.scnplg");
+            ScannerPlugInVersion plugin = TestEnvironment.ImportPlugin("DS4308-1.scnplg");
+            Scanner configuration = Manager.GetScanner(plugin);
+            configuration.ConfigName = "Dock";
+            SMSPackage package = StagingPackage(plugin);
+            package.Rules[0].ConfigFileSource = Path.Combine(Folder("Browse"), "Dock.scncfg");
+            Assert.Equal(IOReturnCodes.Success, Manager.SaveScannerConfiguration(configuration, package.Rules[0].ConfigFileSource));
+            string drive = Folder("BrowseDrive") + Path.DirectorySeparatorChar;
+            Assert.Equal(IOReturnCodes.NoError, Manager.SaveSFDPackage(package, drive));
+            // what two scanners wrote back after staging
+            string device = Path.Combine(drive + GlobalConstants.STAGING_FLASH_DRIVE_STAGING_FILEPATH, "Staging_Files-Device Group 1");
+            File.Copy(DataFile(Path.Combine("Staging_Files-ABC", "B.STGCFG")), Path.Combine(device, "S1002.STGCFG"));
+            File.Copy(DataFile(Path.Combine("Staging_Files-ABC", "C.STGCFG")), Path.Combine(device, "S1003.STGCFG"));
 
-            KeyValuePair<RSMScanner, List<RSMScanner>> tree = Manager.GetSFDScannerTreeFromPath(DataFile("")).Single();
+            KeyValuePair<RSMScanner, List<RSMScanner>> tree = Manager.GetSFDScannerTreeFromPath(drive).Single();
 
-            Assert.Equal("S1001", tree.Key.SerialNumber);
+            Assert.Equal("Dock", tree.Key.ConfigName);
             Assert.Equal(tree.Key, tree.Value[0]);
             Assert.All(tree.Value.Skip(1), s => Assert.Equal(1, s.ParentScannerID));
             // under Mono the root's own file comes back as a child too: its path is joined with a backslash, Directory.GetFiles joins with '/'
-            Assert.Equal(new[] { "S1001", "S1002", "S1003" }, tree.Value.Select(s => s.SerialNumber).Distinct().OrderBy(s => s));
+            Assert.Equal(new[] { "S1002", "S1003" }, tree.Value.Skip(1).Select(s => s.SerialNumber).Where(s => s != "").OrderBy(s => s));
+            // a folder holding the device folders themselves, as the scanners left them
+            Assert.Equal("S1001", Manager.GetSFDScannerTreeFromPath(DataFile("")).Single().Key.SerialNumber);
         }
 
         #endregion
