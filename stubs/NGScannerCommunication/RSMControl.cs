@@ -24,7 +24,7 @@ namespace NGScannerCommunication
 {
     public class RSMControl
     {
-        private const string UsbDevicesKey = @"SYSTEM\CurrentControlSet\Enum\USB";
+        internal const string UsbDevicesKey = @"SYSTEM\CurrentControlSet\Enum\USB";
         private static RSMControl _instance;
         private IScannerDataProvider _dataProvider;
         private HashSet<object> _pendingRequests = new HashSet<object>();

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Security;
 using System.Xml.Linq;
+using Microsoft.Win32;
 using NGSolutionGlobals;
 
 namespace NGScannerCommunication
@@ -146,6 +147,14 @@ namespace NGScannerCommunication
             {
                 Scanners = usb;
                 RS232Scanners = rs232;
+            }
+            // as Windows does, the registry keeps each USB device plugged in: Enum\USB\VID_<vendor>&PID_<product>\<serial>
+            using (RegistryKey devices = Registry.LocalMachine.CreateSubKey(RSMControl.UsbDevicesKey))
+            {
+                foreach (SimulatedScanner scanner in usb.Where(s => s.ParentId == 0))
+                {
+                    devices.CreateSubKey("VID_05E0&PID_" + scanner.Id.ToString("X4") + "\\" + scanner.Serial).Close();
+                }
             }
         }
 

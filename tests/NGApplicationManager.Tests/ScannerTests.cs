@@ -153,13 +153,6 @@ namespace NGApplicationManager.Tests
             // the registry trigger count and interval as the code has them when the registry sets none
             const int triggerCount = 300, interval = 42;
             string devices = UsbDevicesKey + @"\VID_05E0&PID_1200";
-            using (RegistryKey key = Registry.LocalMachine.CreateSubKey(devices))
-            {
-                for (int i = 0; i < triggerCount; i++)
-                {
-                    key.CreateSubKey("GONE" + i).Close();
-                }
-            }
             Connect("Plain.xml");
             List<int> warnings = new List<int>();
             int connects = 0;
@@ -170,16 +163,29 @@ namespace NGApplicationManager.Tests
             manager.RSMControl.ScannersFound += discovered;
             try
             {
-                Assert.False(manager.IsTooManyScannerEntriesInRegistry());
-                Registry.LocalMachine.CreateSubKey(devices + @"\GONE" + triggerCount).Close();
-                Assert.True(manager.IsTooManyScannerEntriesInRegistry());
-
-                for (connects = 1; connects <= 2 * interval; connects++)
+                for (connects = 1; connects <= 3 * interval; connects++)
                 {
+                    if (connects == interval + 1)
+                    {
+                        // a check has run on the connected scanners alone; now devices plugged in before, up to the trigger count, then one more
+                        using (RegistryKey usb = Registry.LocalMachine.OpenSubKey(UsbDevicesKey))
+                        using (RegistryKey key = Registry.LocalMachine.CreateSubKey(devices))
+                        {
+                            int present = usb.GetSubKeyNames().Where(k => k.StartsWith("VID_05E0", StringComparison.OrdinalIgnoreCase)).Sum(k => usb.OpenSubKey(k).GetSubKeyNames().Length);
+                            for (int i = present; i < triggerCount; i++)
+                            {
+                                key.CreateSubKey("GONE" + i).Close();
+                            }
+                        }
+                        Assert.False(manager.IsTooManyScannerEntriesInRegistry());
+                        Registry.LocalMachine.CreateSubKey(devices + @"\GONE" + triggerCount).Close();
+                        Assert.True(manager.IsTooManyScannerEntriesInRegistry());
+                    }
                     manager.RSMControl.GetLocalScannersAsync(Guid.NewGuid());
                     Assert.True(found.WaitOne(5000));
                 }
                 Assert.Equal(2, warnings.Count);
+                Assert.True(warnings[0] > interval);
                 Assert.Equal(interval, warnings[1] - warnings[0]);
             }
             finally
@@ -189,7 +195,7 @@ namespace NGApplicationManager.Tests
                 Registry.LocalMachine.DeleteSubKeyTree(devices);
             }
         }
-    
+
         [Fact]
         public void ComPortsOfTheHostComeBackSorted()
         {
