@@ -379,7 +379,7 @@ namespace NGApplicationManager.Tests
         {
             List<BarcodeList> barcodes = Manager.GetBarcodeListForMDF();
 
-            Assert.Equal(3, Manager.BarcodeListObj.Count);
+            Assert.Equal(new[] { "BARCODE 128", "STANDARD BARCODE 25 (INTERLEAVED)", "EAN-13" }, Manager.BarcodeListObj.Select(o => o.Name));
             Assert.Equal(new[] { "BARCODE 128", "STANDARD BARCODE 25 (INTERLEAVED)" }, barcodes.Select(o => o.Name));
         }
 
