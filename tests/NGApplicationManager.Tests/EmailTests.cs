@@ -116,8 +116,8 @@ namespace NGApplicationManager.Tests
         }
 
         [Theory]
-        [InlineData(false, "SMS Package", ".smspkg", "SMS Package Options", "SMS package")]
-        [InlineData(true, "Staging Package", ".sfdpkg", "staging package options", "Staging package")]
+        [InlineData(false, "SMS Package_", ".smspkg", "SMS Package Options", "SMS package")]
+        [InlineData(true, "Staging Package_", ".sfdpkg", "staging package options", "Staging package")]
         public void UnsavedPackageIsMailedUnderItsDefaultNameAsAFileThatOpens(bool staging, string prefix, string extension, string subjectEnd, string bodyStart)
         {
             SMSPackage package = NewPackage(staging, SavedConfiguration("email" + extension + ".scncfg"));

@@ -113,6 +113,10 @@ namespace NGApplicationManager.Tests
             Assert.Equal(scanner.RawParameterDictionary.Values.OrderBy(p => int.Parse(p.ID)), Reachable(scanner.ScannerParameters).OrderBy(p => int.Parse(p.ID)));
             Assert.Contains(scanner.RawParameterDictionary.Values, p => p.CurrentValue.Value == package.Rules[0].Plugin.Models[0]);
             Assert.Contains(scanner.RawParameterDictionary.Values, p => p.CurrentValue.Value == package.LogPath);
+            // a rule that does not repeat shows no reoccurrence interval; one that repeats shows it
+            Assert.DoesNotContain(scanner.RawParameterDictionary.Values, p => p.Title == Properties.NGApplicationManagerRes.ReoccurrenceInterval_Message);
+            package.Rules[0].RecurrentPattern = new ParameterValue("Every day", "Daily");
+            Assert.Contains(Manager.GetSMSScannerDOM(package).RawParameterDictionary.Values, p => p.Title == Properties.NGApplicationManagerRes.ReoccurrenceInterval_Message && p.CurrentValue.Value == "Every day");
         }
 
         #endregion

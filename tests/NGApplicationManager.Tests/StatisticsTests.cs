@@ -156,7 +156,9 @@ namespace NGApplicationManager.Tests
             List<string> lines = File.ReadAllLines(csv).ToList();
             int header = lines.IndexOf(NGApplicationManagerRes.IdTitleValue);
             Assert.Equal(new[] { "15002,Power-ups,12", "30030,Good decodes,1500", "30036,Downtime,01:01:40", "" }, lines.Skip(header + 1).Take(4));
-            Assert.StartsWith(NGApplicationManagerRes.PrintedDate + DateTime.Now.ToString("yyyy.MM.dd"), lines[header + 5]);
+            Assert.Equal(new[] { "Scanner Plug-in: " + scanner.Plugin.FullName, "Scanner Firmware: " + scanner.FirmwareDisplayName }, lines.Skip(2).Take(2));
+            Assert.Contains("Time Stamp: " + scanner.TimeStamp.ToString("yyyy.MM.dd HH:mm:ss"), lines);
+            Assert.StartsWith("Printed Date: " + DateTime.Now.ToString("yyyy.MM.dd"), lines[header + 5]);
             Assert.Equal(IOReturnCodes.INVALID_PATH, manager.ExportStatisticsToCSV(scanner, Path.Combine(TestEnvironment.Root, "no-such-folder", "statistics.csv")));
         }
 

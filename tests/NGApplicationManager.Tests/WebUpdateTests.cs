@@ -266,13 +266,14 @@ namespace NGApplicationManager.Tests
             string history = manager.GetUpdateHistoryFilePath();
             string before = File.Exists(history) ? File.ReadAllText(history) : "";
             WebUpdates updates = new WebUpdates();
-            updates.NewPlugins.Add(new ScannerPlugInVersion { Family = "DS9999", Name = "WEB", Revision = "R0007", Firmware = "PAAAAS00-001-R01" });
+            updates.NewPlugins.Add(new ScannerPlugInVersion { Family = "DS9999", Name = "WEB", Revision = "R0007", Firmware = "PAAAAS00-001-R01", Build = 4 });
 
             manager.UpdateCheckForUpdateHistory(updates);
 
             string after = File.ReadAllText(history);
             Assert.EndsWith(before, after);
             Assert.Contains("DS9999-WEB-R0007", after.Substring(0, after.Length - before.Length));
+            Assert.Contains("Firmware PAAAAS00-001-R01 [Build 4]", after);
             Assert.True(manager.ShowCheckForUpdatesActivityReport(ref updates));
             Assert.Equal(after, File.ReadAllText(Path.Combine(Paths.Temp, "CheckForUpdateHistoryReport.txt")));
         }
