@@ -28,6 +28,13 @@ namespace Example
 
             // what the scanner driver's installer writes
             Registry.SetValue(@"HKEY_CURRENT_USER\Software\CoreScanner", "Version", "3.5.0.0");
+            // what the application's installer puts into its data folder: the codec specifications
+            foreach (string file in Directory.GetFiles(Path.Combine(Paths.ResourceFilePath, "Specifications"), "*", SearchOption.AllDirectories))
+            {
+                string target = Paths.ApplicationData + file.Substring(Paths.ResourceFilePath.Length);
+                Directory.CreateDirectory(Path.GetDirectoryName(target));
+                File.Copy(file, target);
+            }
 
             ApplicationManager manager = ApplicationManager.GetManager();
             manager.Init();
