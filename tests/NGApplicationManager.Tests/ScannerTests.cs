@@ -221,6 +221,7 @@ namespace NGApplicationManager.Tests
 
             Assert.Equal(GlobalEnumerations.ScannerObjectStates.OK, configuration.State);
             Assert.Equal("Line7", configuration.ConfigName);
+            Assert.Equal("Line7".PadRight(16), Simulated(imager).Attributes["616"].StoredValue);
             Assert.Equal(new[] { "0", "1", "2", "5" }, new[] { "1", "8", "140", "669" }.Select(id => configuration.RawParameterDictionary[id].CurrentValue.Value));
         }
 

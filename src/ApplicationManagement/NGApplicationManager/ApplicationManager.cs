@@ -606,7 +606,7 @@ namespace NGApplicationManager
                     DecodeSynapseBuffer(tempScanner, string.Empty);
                 }
                 rsmControl.EnterPrivilegeModeWhenProgramming = false;
-                rsmControl.SetAttributes(ConnectedScanner, "<attrib_list><attribute><id>616</id><datatype>S</datatype><value>" + System.Security.SecurityElement.Escape(tempScanner.ConfigName.PadRight(16, ' ')) + "'</value></attribute></attrib_list>", true);
+                rsmControl.SetAttributes(ConnectedScanner, "<attrib_list><attribute><id>616</id><datatype>S</datatype><value>" + System.Security.SecurityElement.Escape(tempScanner.ConfigName.PadRight(16, ' ')) + "</value></attribute></attrib_list>", true);
                 rsmControl.EnterPrivilegeModeWhenProgramming = true;
                 if (tempScanner.ConfigName.Trim() == Properties.NGApplicationManagerRes.FactoryDefaults)
                 {
