@@ -73,6 +73,7 @@ namespace NGApplicationManager.Tests
             ObservableCollection<ADFRule> edited = new ObservableCollection<ADFRule>(Library().Values.Where(r => r.Name != rule.Name));
             Assert.Equal(IO.Success, Manager.SaveADFLibrary(edited));
             Assert.DoesNotContain(Library().Values, r => r.Name == rule.Name);
+            Assert.Equal(IO.ReadingFailed, Manager.SaveADFLibrary(new ObservableCollection<ADFRule> { rule, rule.Clone() }));
         }
 
         [Fact]

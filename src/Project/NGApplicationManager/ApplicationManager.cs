@@ -864,8 +864,8 @@ namespace NGApplicationManager
 
             try
             {
-                ADFRuleMachine.Instance.SaveRuleToLibrary(reqRuleLibrary);
-                return GlobalEnumerations.IOReturnCodes.Success;
+                if (ADFRuleMachine.Instance.SaveRuleToLibrary(reqRuleLibrary))
+                    return GlobalEnumerations.IOReturnCodes.Success;
             }
             catch (Exception /*e*/)
             { }
