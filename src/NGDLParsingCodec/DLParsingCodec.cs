@@ -68,7 +68,7 @@ namespace NGDLParsingCodec
         {
             HexBuffer hex = new HexBuffer(buffer);
             List<DLParsingRule> rules = new List<DLParsingRule>();
-            while (!hex.AtEnd)
+            while (hex.Remaining > 1)
             {
                 DLParsingRule rule = new DLParsingRule();
                 rule.Actions.AddRange(hex.ReadBytes(hex.Read()).Select(b => (int)b));

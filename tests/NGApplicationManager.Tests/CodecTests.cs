@@ -213,14 +213,15 @@ namespace NGApplicationManager.Tests
             Scanner scanner = NewScanner();
             DLParsingParaCat dlp = scanner.DLParsingParameterCat;
             Assert.True(dlp.IsDefault);
+            dlp.Rules.Add(new DLParsingRule { RuleName = "No actions yet" });
             dlp.Rules.Add(new DLParsingRule { RuleName = "Name first", Actions = { 3, 4 } });
 
             Scanner reopened = Manager.GetScanner(Save(scanner, "dlp.scncfg"));
             DLParsingParaCat reopenedDlp = reopened.DLParsingParameterCat;
 
-            Assert.Equal("0x02 0x01 0x02 0x02 0x03 0x04 0x00 ", Value(scanner, "646"));
-            Assert.Equal(new[] { "Untitled", "Name first" }, reopenedDlp.Rules.Select(o => o.RuleName));
-            Assert.Equal(new[] { 3, 4 }, reopenedDlp.Rules[1].Actions);
+            Assert.Equal("0x02 0x01 0x02 0x00 0x02 0x03 0x04 0x00 ", Value(scanner, "646"));
+            Assert.Equal(new[] { "Untitled", "No actions yet", "Name first" }, reopenedDlp.Rules.Select(o => o.RuleName));
+            Assert.Equal(new[] { 3, 4 }, reopenedDlp.Rules[2].Actions);
             Assert.Equal(GlobalEnumerations.DataFormattingSettings.DataFormat, reopenedDlp.DLSetting);
             Manager.ResetToDefaults(reopenedDlp);
             Assert.True(reopenedDlp.IsDefault);
