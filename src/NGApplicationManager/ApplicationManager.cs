@@ -140,7 +140,7 @@ namespace NGApplicationManager {
                 try {
                     FileInfo fInfo = new FileInfo(FilePath);
                     DriveInfo dInfo = new DriveInfo(FilePath.Substring(0, 1));
-                    if (dInfo.AvailableFreeSpace - fInfo.Length > Size) {
+                    if (dInfo.AvailableFreeSpace + fInfo.Length > Size) {
                         return IOReturnCodes.OK;
                     } else {
                         return IOReturnCodes.NOT_ENOUGH_SPACE;
@@ -511,10 +511,12 @@ namespace NGApplicationManager {
                     }
                     // Write the configuration to the file
                     XmlTextWriter objTextWriter = new XmlTextWriter(filePath, System.Text.Encoding.UTF8);
-                    objTextWriter.Formatting = Formatting.Indented;
-                    objXmlDocument.Save(objTextWriter);
-                    objTextWriter.Flush();
-                    objTextWriter.Close();
+                    using (objTextWriter) {
+                        objTextWriter.Formatting = Formatting.Indented;
+                        objXmlDocument.Save(objTextWriter);
+                        objTextWriter.Flush();
+                        objTextWriter.Close();
+                    }
                     objTextWriter = null;
                     if (saveMode == EConfigurationProtocols.CONFIGFILE) {
                         objScanner.ConfigFileName = filePath;

@@ -94,7 +94,8 @@ namespace NGApplicationManager
                     foreach (string key in tempScanner.ConfigOptionsDictionary["100302"].ParaValues.Keys)
                     {
                         newValue = int.MaxValue;
-                        int.TryParse(tempScanner.ConfigOptionsDictionary["100302"].ParaValues[key].Caption, out newValue);
+                        if (!int.TryParse(tempScanner.ConfigOptionsDictionary["100302"].ParaValues[key].Caption, out newValue))
+                            newValue = int.MaxValue;
                         if (newValue > maxPageBarcode)
                             remvItem.Add(key);
                     }

@@ -400,7 +400,7 @@ namespace NGApplicationManager
                 }
                 catch (System.Exception)
                 {
-
+                    tScanner.State = GlobalEnumerations.ScannerObjectStates.ADFProcessingError;
                 }
                 try
                 {
@@ -425,7 +425,7 @@ namespace NGApplicationManager
                 }
                 catch (System.Exception)
                 {
-
+                    tScanner.State = GlobalEnumerations.ScannerObjectStates.ADFProcessingError;
                 }
 
                 try
@@ -462,7 +462,7 @@ namespace NGApplicationManager
                 }
                 catch (System.Exception)
                 {
-
+                    tScanner.State = GlobalEnumerations.ScannerObjectStates.MDFProcessingError;
                 }
 
                 if (root.SelectSingleNode("/scannerconfig/metadata/config-options") != null)

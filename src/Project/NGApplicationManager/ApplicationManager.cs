@@ -144,6 +144,7 @@ namespace NGApplicationManager
                 if (string.IsNullOrEmpty(configFileVersionText))
                     return GlobalEnumerations.IOReturnCodes.Success;
                 Version configVersion = new Version(configFileVersionText);
+                compatibleVersion = configVersion;
 
                 return GetCompatibleConfigVersions.Contains(configVersion) ? GlobalEnumerations.IOReturnCodes.Success : GlobalEnumerations.IOReturnCodes.VersionMismatch;
             }
@@ -297,8 +298,10 @@ namespace NGApplicationManager
                 {
                     RegistryKey k = mainUSBKey.OpenSubKey(s);
                     numberOfMatchingSubKeys += k.GetSubKeyNames().Length;
+                    k.Close();
                 }
             }
+            mainUSBKey.Close();
 
             if (numberOfMatchingSubKeys > TriggerForScannerEntriesInRegistryCount)
                 return true;
@@ -726,6 +729,7 @@ namespace NGApplicationManager
 
                         reduce = !reduce;
                     }
+                    p.Dispose();
                 }
                 catch (Exception /*e*/)
                 { }

@@ -75,7 +75,7 @@ namespace NGApplicationManager
                 string regularExpr = scanTone.ParaValues[GlobalEnumerations.ScanToneParameterOptions.FILE_HEADER_REGEX].Caption;
                 string header = "";
                 int byteBuffer = 0;
-                long burstSize = regularExpr.Length * 2 < fi.Length ? regularExpr.Length * 2 : fi.Length;
+                long burstSize = regularExpr.Length * 2 < fi.Length ? regularExpr.Length * 2 : fi.Length - 1;
 
                 int crcRunning = 0;
 

@@ -676,7 +676,7 @@ namespace NGApplicationManager
             }
             catch
             {
-
+                rsmControl.EnterPrivilegeModeWhenProgramming = true;
             }
         }
         public RSMScanner SelectImagingScanner(RSMScanner rsmScanner, ObservableCollection<ScannerEx> scannerList)

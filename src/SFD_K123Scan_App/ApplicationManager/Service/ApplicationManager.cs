@@ -92,7 +92,7 @@ namespace NGApplicationManager
             try
             {
                 string reportName = NGApplicationManagerRes.K123ScanScannersPlu_Message + DateTime.Now.ToString("yyyy.MM.dd") + "_" +
-                                    DateTime.Now.ToString("hh-mm-ss") + ".txt";
+                                    DateTime.Now.ToString("HH-mm-ss") + ".txt";
                 if (File.Exists(Paths.ScannerPluginListPath + reportName))
                     File.Delete(Paths.ScannerPluginListPath + reportName);
                 File.WriteAllText(Paths.ScannerPluginListPath + reportName, sbFinalString.ToString());
