@@ -72,6 +72,7 @@ namespace NGApplicationManager
                             
                 if (tempScanner.State != GlobalEnumerations.ScannerObjectStates.OK)
                 {                    
+                    SPCIControl.ReleaseScanner(ConnectedScanner);
                     return tempScanner;
                 }
 
