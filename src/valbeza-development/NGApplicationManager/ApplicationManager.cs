@@ -94,7 +94,7 @@ namespace NGApplicationManager
         {
             try
             {
-                PrintObject.DocumentSequence = SingleBarcodeReportObj.LoadFixedReportReport(GlobalEnumerations.ReportTypes.ScanVaultFlashDriveChecklist);
+                PrintObject.DocumentSequence = DefaultsBarcodeReportObj.LoadFixedReportReport(GlobalEnumerations.ReportTypes.BiopticFlashDriveChecklist);
             }
             catch (Exception ex)
             {
