@@ -43,6 +43,11 @@ namespace NGApplicationManager.Tests
             return File.ReadAllText(file);
         }
 
+        private static string Saved(Func<string, bool> save, string extension)
+        {
+            return Saved(file => Assert.True(save(file)), extension);
+        }
+
         /// <summary>
         /// A staging session of two USB scanners (connected from Data/Reports2/Staging.xml, their configuration names read
         /// off them) and one RS-232 scanner, taken as the staging dialogs take them: an RS-232 scanner has no family,
@@ -280,6 +285,9 @@ namespace NGApplicationManager.Tests
             try
             {
                 Manager.SaveStagingReport(file);
+                Assert.False(Manager.SaveStagingScannerListReport(file));
+                Assert.False(Manager.SaveOnlineStagingScannerListReport(file));
+                Assert.False(Manager.SaveOfflineStagingScannerListReport(file));
             }
             finally
             {

@@ -686,7 +686,7 @@ namespace NGApplicationManager
 
         }
 
-        public void SaveStagingScannerListReport(string fileName)
+        public bool SaveStagingScannerListReport(string fileName)
         {
             try
             {
@@ -699,12 +699,15 @@ namespace NGApplicationManager
                     StagingScannerListReportObj.SaveRTFReport(fileName);
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                NGReporter.ReporterUtil.LogError(ex.ToString(), ex);
+                return false;
             }
+            return true;
         }
 
-        public void SaveOnlineStagingScannerListReport(string fileName)
+        public bool SaveOnlineStagingScannerListReport(string fileName)
         {
             try
             {
@@ -717,12 +720,15 @@ namespace NGApplicationManager
                     StagingOnlineScannerListReportObj.SaveRTFReport(fileName);
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                NGReporter.ReporterUtil.LogError(ex.ToString(), ex);
+                return false;
             }
+            return true;
         }
 
-        public void SaveOfflineStagingScannerListReport(string fileName)
+        public bool SaveOfflineStagingScannerListReport(string fileName)
         {
             StagingOfflineScannerListReportObj.IsOnlineList = false;
             try
@@ -736,9 +742,12 @@ namespace NGApplicationManager
                     StagingOfflineScannerListReportObj.SaveRTFReport(fileName);
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                NGReporter.ReporterUtil.LogError(ex.ToString(), ex);
+                return false;
             }
+            return true;
         }
 
 
