@@ -69,13 +69,17 @@ namespace NGApplicationManager
                 Double bottom = 100;
                 Double top = 100;
 
-                Double.TryParse(GetManager().Resources.PreferenceGet("100103"), out left);
+                if (!Double.TryParse(GetManager().Resources.PreferenceGet("100103"), out left))
+                    left = 100;
                 PrintObject.LeftMargin = (Double)(left / 100);
-                Double.TryParse(GetManager().Resources.PreferenceGet("100104"), out right);
+                if (!Double.TryParse(GetManager().Resources.PreferenceGet("100104"), out right))
+                    right = 100;
                 PrintObject.RightMargin = (Double)(right / 100);
-                Double.TryParse(GetManager().Resources.PreferenceGet("100101"), out top);
+                if (!Double.TryParse(GetManager().Resources.PreferenceGet("100101"), out top))
+                    top = 100;
                 PrintObject.TopMargin = (Double)(top / 100);
-                Double.TryParse(GetManager().Resources.PreferenceGet("100102"), out bottom);
+                if (!Double.TryParse(GetManager().Resources.PreferenceGet("100102"), out bottom))
+                    bottom = 100;
                 PrintObject.BottomMargin = (Double)(bottom / 100);
                 
                 byte paperIndex = 0;
@@ -133,13 +137,17 @@ namespace NGApplicationManager
                 Double bottom = 100;
                 Double top = 100;
 
-                Double.TryParse(GetManager().Resources.PreferenceGet("100103"), out left);
+                if (!Double.TryParse(GetManager().Resources.PreferenceGet("100103"), out left))
+                    left = 100;
                 PrintObject.LeftMargin = (Double)(left / 100);
-                Double.TryParse(GetManager().Resources.PreferenceGet("100104"), out right);
+                if (!Double.TryParse(GetManager().Resources.PreferenceGet("100104"), out right))
+                    right = 100;
                 PrintObject.RightMargin = (Double)(right / 100);
-                Double.TryParse(GetManager().Resources.PreferenceGet("100101"), out top);
+                if (!Double.TryParse(GetManager().Resources.PreferenceGet("100101"), out top))
+                    top = 100;
                 PrintObject.TopMargin = (Double)(top / 100);
-                Double.TryParse(GetManager().Resources.PreferenceGet("100102"), out bottom);
+                if (!Double.TryParse(GetManager().Resources.PreferenceGet("100102"), out bottom))
+                    bottom = 100;
                 PrintObject.BottomMargin = (Double)(bottom / 100);
                 byte paperIndex = 0;
                 byte.TryParse(GetManager().Resources.PreferenceGet("100100"), out paperIndex);

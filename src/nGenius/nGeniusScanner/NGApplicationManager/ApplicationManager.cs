@@ -230,13 +230,17 @@ namespace NGApplicationManager
                 double TopMarg = 100;
                 double BottomMarg = 100;
 
-                double.TryParse(GetManager().Resources.PreferenceGet("100103"), out leftMarg);
+                if (!double.TryParse(GetManager().Resources.PreferenceGet("100103"), out leftMarg))
+                    leftMarg = 100;
                 PrintObject.LeftMargin = (double)leftMarg / 100;
-                double.TryParse(GetManager().Resources.PreferenceGet("100104"), out RightMarg);
+                if (!double.TryParse(GetManager().Resources.PreferenceGet("100104"), out RightMarg))
+                    RightMarg = 100;
                 PrintObject.RightMargin = (double)RightMarg / 100;
-                double.TryParse(GetManager().Resources.PreferenceGet("100101"), out TopMarg);
+                if (!double.TryParse(GetManager().Resources.PreferenceGet("100101"), out TopMarg))
+                    TopMarg = 100;
                 PrintObject.TopMargin = (double)TopMarg / 100;
-                double.TryParse(GetManager().Resources.PreferenceGet("100102"), out BottomMarg);
+                if (!double.TryParse(GetManager().Resources.PreferenceGet("100102"), out BottomMarg))
+                    BottomMarg = 100;
                 PrintObject.BottomMargin = (double)BottomMarg / 100;
 
                 byte PageSizeIndex = (byte)0;
@@ -339,13 +343,17 @@ namespace NGApplicationManager
                 double TopMarg = 100;
                 double BottomMarg = 100;
 
-                double.TryParse(GetManager().Resources.PreferenceGet("100103"), out leftMarg);
+                if (!double.TryParse(GetManager().Resources.PreferenceGet("100103"), out leftMarg))
+                    leftMarg = 100;
                 PrintObject.LeftMargin = (double)leftMarg / 100;
-                double.TryParse(GetManager().Resources.PreferenceGet("100104"), out RightMarg);
+                if (!double.TryParse(GetManager().Resources.PreferenceGet("100104"), out RightMarg))
+                    RightMarg = 100;
                 PrintObject.RightMargin = (double)RightMarg / 100;
-                double.TryParse(GetManager().Resources.PreferenceGet("100101"), out TopMarg);
+                if (!double.TryParse(GetManager().Resources.PreferenceGet("100101"), out TopMarg))
+                    TopMarg = 100;
                 PrintObject.TopMargin = (double)TopMarg / 100;
-                double.TryParse(GetManager().Resources.PreferenceGet("100102"), out BottomMarg);
+                if (!double.TryParse(GetManager().Resources.PreferenceGet("100102"), out BottomMarg))
+                    BottomMarg = 100;
                 PrintObject.BottomMargin = (double)BottomMarg / 100;
 
                 byte PageSizeIndex = (byte)0;
@@ -469,13 +477,17 @@ namespace NGApplicationManager
                 double TopMarg = 100;
                 double BottomMarg = 100;
 
-                double.TryParse(GetManager().Resources.PreferenceGet("100103"), out leftMarg);
+                if (!double.TryParse(GetManager().Resources.PreferenceGet("100103"), out leftMarg))
+                    leftMarg = 100;
                 PrintObject.LeftMargin = (double)leftMarg / 100;
-                double.TryParse(GetManager().Resources.PreferenceGet("100104"), out RightMarg);
+                if (!double.TryParse(GetManager().Resources.PreferenceGet("100104"), out RightMarg))
+                    RightMarg = 100;
                 PrintObject.RightMargin = (double)RightMarg / 100;
-                double.TryParse(GetManager().Resources.PreferenceGet("100101"), out TopMarg);
+                if (!double.TryParse(GetManager().Resources.PreferenceGet("100101"), out TopMarg))
+                    TopMarg = 100;
                 PrintObject.TopMargin = (double)TopMarg / 100;
-                double.TryParse(GetManager().Resources.PreferenceGet("100102"), out BottomMarg);
+                if (!double.TryParse(GetManager().Resources.PreferenceGet("100102"), out BottomMarg))
+                    BottomMarg = 100;
                 PrintObject.BottomMargin = (double)BottomMarg / 100;
 
                 byte PageSizeIndex = (byte)0;
@@ -603,13 +615,17 @@ namespace NGApplicationManager
                 double TopMarg = 100;
                 double BottomMarg = 100;
 
-                double.TryParse(GetManager().Resources.PreferenceGet("100103"), out leftMarg);
+                if (!double.TryParse(GetManager().Resources.PreferenceGet("100103"), out leftMarg))
+                    leftMarg = 100;
                 PrintObject.LeftMargin = (double)leftMarg / 100;
-                double.TryParse(GetManager().Resources.PreferenceGet("100104"), out RightMarg);
+                if (!double.TryParse(GetManager().Resources.PreferenceGet("100104"), out RightMarg))
+                    RightMarg = 100;
                 PrintObject.RightMargin = (double)RightMarg / 100;
-                double.TryParse(GetManager().Resources.PreferenceGet("100101"), out TopMarg);
+                if (!double.TryParse(GetManager().Resources.PreferenceGet("100101"), out TopMarg))
+                    TopMarg = 100;
                 PrintObject.TopMargin = (double)TopMarg / 100;
-                double.TryParse(GetManager().Resources.PreferenceGet("100102"), out BottomMarg);
+                if (!double.TryParse(GetManager().Resources.PreferenceGet("100102"), out BottomMarg))
+                    BottomMarg = 100;
                 PrintObject.BottomMargin = (double)BottomMarg / 100;
 
                 byte PageSizeIndex = (byte)0;

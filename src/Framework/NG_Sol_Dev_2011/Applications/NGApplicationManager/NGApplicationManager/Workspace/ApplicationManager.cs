@@ -129,16 +129,20 @@ namespace NGApplicationManager
                 double leftMargin = 100, rightMargin = 100,
                     topMargin = 100, bottomMargin = 100;
 
-                double.TryParse(GetManager().Resources.PreferenceGet("100103"), out leftMargin);
+                if (!double.TryParse(GetManager().Resources.PreferenceGet("100103"), out leftMargin))
+                    leftMargin = 100;
                 PrintObject.LeftMargin = leftMargin / 100;
 
-                double.TryParse(GetManager().Resources.PreferenceGet("100104"), out rightMargin);
+                if (!double.TryParse(GetManager().Resources.PreferenceGet("100104"), out rightMargin))
+                    rightMargin = 100;
                 PrintObject.RightMargin = rightMargin / 100;
 
-                double.TryParse(GetManager().Resources.PreferenceGet("100101"), out topMargin);
+                if (!double.TryParse(GetManager().Resources.PreferenceGet("100101"), out topMargin))
+                    topMargin = 100;
                 PrintObject.TopMargin = topMargin / 100;
 
-                double.TryParse(GetManager().Resources.PreferenceGet("100102"), out bottomMargin);
+                if (!double.TryParse(GetManager().Resources.PreferenceGet("100102"), out bottomMargin))
+                    bottomMargin = 100;
                 PrintObject.BottomMargin = bottomMargin / 100;
 
                 byte pageSizeIndex = 0;
@@ -471,16 +475,20 @@ namespace NGApplicationManager
                 double leftMargin = 100, rightMargin = 100, topMargin = 100,
                     bottomMargin = 100;
 
-                double.TryParse(GetManager().Resources.PreferenceGet("100103"), out leftMargin);
+                if (!double.TryParse(GetManager().Resources.PreferenceGet("100103"), out leftMargin))
+                    leftMargin = 100;
                 PrintObject.LeftMargin = leftMargin / 100;
 
-                double.TryParse(GetManager().Resources.PreferenceGet("100104"), out rightMargin);
+                if (!double.TryParse(GetManager().Resources.PreferenceGet("100104"), out rightMargin))
+                    rightMargin = 100;
                 PrintObject.RightMargin = rightMargin / 100;
 
-                double.TryParse(GetManager().Resources.PreferenceGet("100101"), out topMargin);
+                if (!double.TryParse(GetManager().Resources.PreferenceGet("100101"), out topMargin))
+                    topMargin = 100;
                 PrintObject.TopMargin = topMargin / 100;
 
-                double.TryParse(GetManager().Resources.PreferenceGet("100102"), out bottomMargin);
+                if (!double.TryParse(GetManager().Resources.PreferenceGet("100102"), out bottomMargin))
+                    bottomMargin = 100;
                 PrintObject.BottomMargin = bottomMargin / 100;
 
 
@@ -537,16 +545,20 @@ namespace NGApplicationManager
                 double leftMargin = 100, rightMargin = 100, topMargin = 100,
                     bottomMargin = 100;
 
-                double.TryParse(GetManager().Resources.PreferenceGet("100103"), out leftMargin);
+                if (!double.TryParse(GetManager().Resources.PreferenceGet("100103"), out leftMargin))
+                    leftMargin = 100;
                 PrintObject.LeftMargin = leftMargin / 100;
 
-                double.TryParse(GetManager().Resources.PreferenceGet("100104"), out rightMargin);
+                if (!double.TryParse(GetManager().Resources.PreferenceGet("100104"), out rightMargin))
+                    rightMargin = 100;
                 PrintObject.RightMargin = rightMargin / 100;
 
-                double.TryParse(GetManager().Resources.PreferenceGet("100101"), out topMargin);
+                if (!double.TryParse(GetManager().Resources.PreferenceGet("100101"), out topMargin))
+                    topMargin = 100;
                 PrintObject.TopMargin = topMargin / 100;
 
-                double.TryParse(GetManager().Resources.PreferenceGet("100102"), out bottomMargin);
+                if (!double.TryParse(GetManager().Resources.PreferenceGet("100102"), out bottomMargin))
+                    bottomMargin = 100;
                 PrintObject.BottomMargin = bottomMargin / 100;
 
 
@@ -603,16 +615,20 @@ namespace NGApplicationManager
                 double leftMargin = 100, rightMargin = 100, topMargin = 100,
                     bottomMargin = 100;
 
-                double.TryParse(GetManager().Resources.PreferenceGet("100103"), out leftMargin);
+                if (!double.TryParse(GetManager().Resources.PreferenceGet("100103"), out leftMargin))
+                    leftMargin = 100;
                 PrintObject.LeftMargin = leftMargin / 100;
 
-                double.TryParse(GetManager().Resources.PreferenceGet("100104"), out rightMargin);
+                if (!double.TryParse(GetManager().Resources.PreferenceGet("100104"), out rightMargin))
+                    rightMargin = 100;
                 PrintObject.RightMargin = rightMargin / 100;
 
-                double.TryParse(GetManager().Resources.PreferenceGet("100101"), out topMargin);
+                if (!double.TryParse(GetManager().Resources.PreferenceGet("100101"), out topMargin))
+                    topMargin = 100;
                 PrintObject.TopMargin = topMargin / 100;
 
-                double.TryParse(GetManager().Resources.PreferenceGet("100102"), out bottomMargin);
+                if (!double.TryParse(GetManager().Resources.PreferenceGet("100102"), out bottomMargin))
+                    bottomMargin = 100;
                 PrintObject.BottomMargin = bottomMargin / 100;
 
 
