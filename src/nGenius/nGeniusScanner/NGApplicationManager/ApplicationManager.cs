@@ -284,7 +284,7 @@ namespace NGApplicationManager
         {
             try
             {
-                if (fileName.EndsWith(".csv"))
+                if (fileName.ToLower().EndsWith(".csv"))
                 {
                     DataViewReportObj.SaveCSVReport(fileName);
                 }

@@ -187,7 +187,7 @@ namespace NGApplicationManager
         {
             try
             {
-                if (fileName.EndsWith(".csv"))
+                if (fileName.ToLower().EndsWith(".csv"))
                 {
                     StagingReportObj.SaveCSVReport(fileName);
                 }
@@ -706,7 +706,7 @@ namespace NGApplicationManager
         {
             try
             {
-                if (fileName.EndsWith(".csv"))
+                if (fileName.ToLower().EndsWith(".csv"))
                 {
                     StagingScannerListReportObj.SaveCSVReport(fileName);
                 }
@@ -727,7 +727,7 @@ namespace NGApplicationManager
         {
             try
             {
-                if (fileName.EndsWith(".csv"))
+                if (fileName.ToLower().EndsWith(".csv"))
                 {
                     StagingOnlineScannerListReportObj.SaveCSVReport(fileName);
                 }
@@ -749,7 +749,7 @@ namespace NGApplicationManager
             StagingOfflineScannerListReportObj.IsOnlineList = false;
             try
             {
-                if (fileName.EndsWith(".csv"))
+                if (fileName.ToLower().EndsWith(".csv"))
                 {
                     StagingOfflineScannerListReportObj.SaveOfflineCSVReport(fileName);
                 }
