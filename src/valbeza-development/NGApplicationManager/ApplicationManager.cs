@@ -219,7 +219,7 @@ namespace NGApplicationManager
             return true;
         }
 
-        public void SaveStatisticsReport(string fileName)
+        public bool SaveStatisticsReport(string fileName)
         {
             try
             {
@@ -228,7 +228,9 @@ namespace NGApplicationManager
             catch (Exception ex)
             {
                 NGReporter.ReporterUtil.LogError(ex.ToString(), ex);
+                return false;
             }
+            return true;
         }
 
         public void PrintStatisticsReport(ref NGPrint PrintObject)

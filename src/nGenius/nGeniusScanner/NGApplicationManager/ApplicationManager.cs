@@ -21,7 +21,7 @@ namespace NGApplicationManager
 {
     public partial class ApplicationManager : ISFDApplicationManagerHelper, IScannerDataProvider
     {
-        public void SaveSingleBarcodeReport(string fileName)
+        public bool SaveSingleBarcodeReport(string fileName)
         {
             try
             {
@@ -129,14 +129,15 @@ namespace NGApplicationManager
                         }
                         break;
                     default:
-                        break;
+                        return false;
                 }
             }
             catch (Exception exc)
             {
                 ReporterUtil.LogError(exc.ToString(), exc);
+                return false;
             }
-
+            return true;
         }
 
         public bool RefreshDataViewReportPrintDialog(ReportConfigData ReportData, ref NGPrint PrintObject)
