@@ -54,7 +54,7 @@ namespace NGReporter
                     y = top;
                     continue;
                 }
-                foreach (FrameworkElement element in Elements(block, width))
+                foreach (FrameworkElement element in Elements(block, width - block.Indent * Dips))
                 {
                     element.Measure(new Size(width, double.PositiveInfinity));
                     if (y + element.DesiredSize.Height > footerTop && y > top)
