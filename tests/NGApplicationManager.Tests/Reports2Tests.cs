@@ -284,7 +284,7 @@ namespace NGApplicationManager.Tests
             ReporterUtil.LoggingEnabled = true;
             try
             {
-                Manager.SaveStagingReport(file);
+                Assert.False(Manager.SaveStagingReport(file));
                 Assert.False(Manager.SaveStagingScannerListReport(file));
                 Assert.False(Manager.SaveOnlineStagingScannerListReport(file));
                 Assert.False(Manager.SaveOfflineStagingScannerListReport(file));

@@ -281,7 +281,7 @@ namespace NGApplicationManager
             DataViewReportObj.PrintReport();
         }
 
-        public void SaveDataViewReport(string fileName)
+        public bool SaveDataViewReport(string fileName)
         {
             try
             {
@@ -297,10 +297,12 @@ namespace NGApplicationManager
             catch (Exception exc)
             {
                 ReporterUtil.LogError(exc.ToString(), exc);
+                return false;
             }
+            return true;
         }
 
-        public void SaveCSVDataViewReport(string fileName)
+        public bool SaveCSVDataViewReport(string fileName)
         {
             try
             {
@@ -309,7 +311,9 @@ namespace NGApplicationManager
             catch (Exception exc)
             {
                 ReporterUtil.LogError(exc.ToString(), exc);
+                return false;
             }
+            return true;
         }
 
 
@@ -422,7 +426,7 @@ namespace NGApplicationManager
 
             return true;
         }
-        public void SaveDLParsingReport(string fileName)
+        public bool SaveDLParsingReport(string fileName)
         {
             try
             {
@@ -431,7 +435,9 @@ namespace NGApplicationManager
             catch (Exception exc)
             {
                 ReporterUtil.LogError(exc.ToString(), exc);
+                return false;
             }
+            return true;
         }
         public void PrintDLParsingReport(ref NGPrint PrintObject)
         {
@@ -559,7 +565,7 @@ namespace NGApplicationManager
 
             return true;
         }
-        public void SaveUDIParsingReport(string fileName)
+        public bool SaveUDIParsingReport(string fileName)
         {
             try
             {
@@ -568,7 +574,9 @@ namespace NGApplicationManager
             catch (Exception exc)
             {
                 ReporterUtil.LogError(exc.ToString(), exc);
+                return false;
             }
+            return true;
         }
         public void PrintUDIParsingReport(ref NGPrint PrintObject)
         {
@@ -685,7 +693,7 @@ namespace NGApplicationManager
 
             return true;
         }
-        public void SaveBiOpticReport(string fileName)
+        public bool SaveBiOpticReport(string fileName)
         {
             try
             {
@@ -694,7 +702,9 @@ namespace NGApplicationManager
             catch (Exception exc)
             {
                 ReporterUtil.LogError(exc.ToString(), exc);
+                return false;
             }
+            return true;
         }
         public void PrintBiOpticReport(ref NGPrint PrintObject)
         {

@@ -183,7 +183,7 @@ namespace NGApplicationManager
 
         }
 
-        public void SaveStagingReport(string fileName)
+        public bool SaveStagingReport(string fileName)
         {
             try
             {
@@ -199,10 +199,12 @@ namespace NGApplicationManager
             catch (Exception ex)
             {
                 NGReporter.ReporterUtil.LogError(ex.ToString(), ex);
+                return false;
             }
+            return true;
         }
 
-        public void SaveCSVStagingReport(string fileName)
+        public bool SaveCSVStagingReport(string fileName)
         {
             try
             {
@@ -211,7 +213,9 @@ namespace NGApplicationManager
             catch (Exception ex)
             {
                 NGReporter.ReporterUtil.LogError(ex.ToString(), ex);
+                return false;
             }
+            return true;
         }
 
         public bool RefreshStagingScannerListReportPrintDialog(ReportConfigData ReportData, ref NGPrint PrintObject)
