@@ -69,13 +69,17 @@ namespace NGApplicationManager
                 Double bottom = 100;
                 Double top = 100;
 
-                Double.TryParse(GetManager().Resources.PreferenceGet("100103"), out left);
+                if (!Double.TryParse(GetManager().Resources.PreferenceGet("100103"), out left))
+                    left = 100;
                 PrintObject.LeftMargin = (Double)(left / 100);
-                Double.TryParse(GetManager().Resources.PreferenceGet("100104"), out right);
+                if (!Double.TryParse(GetManager().Resources.PreferenceGet("100104"), out right))
+                    right = 100;
                 PrintObject.RightMargin = (Double)(right / 100);
-                Double.TryParse(GetManager().Resources.PreferenceGet("100101"), out top);
+                if (!Double.TryParse(GetManager().Resources.PreferenceGet("100101"), out top))
+                    top = 100;
                 PrintObject.TopMargin = (Double)(top / 100);
-                Double.TryParse(GetManager().Resources.PreferenceGet("100102"), out bottom);
+                if (!Double.TryParse(GetManager().Resources.PreferenceGet("100102"), out bottom))
+                    bottom = 100;
                 PrintObject.BottomMargin = (Double)(bottom / 100);
                 
                 byte paperIndex = 0;
@@ -94,7 +98,7 @@ namespace NGApplicationManager
         {
             try
             {
-                PrintObject.DocumentSequence = SingleBarcodeReportObj.LoadFixedReportReport(GlobalEnumerations.ReportTypes.ScanVaultFlashDriveChecklist);
+                PrintObject.DocumentSequence = DefaultsBarcodeReportObj.LoadFixedReportReport(GlobalEnumerations.ReportTypes.BiopticFlashDriveChecklist);
             }
             catch (Exception ex)
             {
@@ -133,13 +137,17 @@ namespace NGApplicationManager
                 Double bottom = 100;
                 Double top = 100;
 
-                Double.TryParse(GetManager().Resources.PreferenceGet("100103"), out left);
+                if (!Double.TryParse(GetManager().Resources.PreferenceGet("100103"), out left))
+                    left = 100;
                 PrintObject.LeftMargin = (Double)(left / 100);
-                Double.TryParse(GetManager().Resources.PreferenceGet("100104"), out right);
+                if (!Double.TryParse(GetManager().Resources.PreferenceGet("100104"), out right))
+                    right = 100;
                 PrintObject.RightMargin = (Double)(right / 100);
-                Double.TryParse(GetManager().Resources.PreferenceGet("100101"), out top);
+                if (!Double.TryParse(GetManager().Resources.PreferenceGet("100101"), out top))
+                    top = 100;
                 PrintObject.TopMargin = (Double)(top / 100);
-                Double.TryParse(GetManager().Resources.PreferenceGet("100102"), out bottom);
+                if (!Double.TryParse(GetManager().Resources.PreferenceGet("100102"), out bottom))
+                    bottom = 100;
                 PrintObject.BottomMargin = (Double)(bottom / 100);
                 byte paperIndex = 0;
                 byte.TryParse(GetManager().Resources.PreferenceGet("100100"), out paperIndex);
@@ -211,7 +219,7 @@ namespace NGApplicationManager
             return true;
         }
 
-        public void SaveStatisticsReport(string fileName)
+        public bool SaveStatisticsReport(string fileName)
         {
             try
             {
@@ -220,7 +228,9 @@ namespace NGApplicationManager
             catch (Exception ex)
             {
                 NGReporter.ReporterUtil.LogError(ex.ToString(), ex);
+                return false;
             }
+            return true;
         }
 
         public void PrintStatisticsReport(ref NGPrint PrintObject)

@@ -21,7 +21,7 @@ namespace NGApplicationManager
 {
     public partial class ApplicationManager : ISFDApplicationManagerHelper, IScannerDataProvider
     {
-        public void SaveSingleBarcodeReport(string fileName)
+        public bool SaveSingleBarcodeReport(string fileName)
         {
             try
             {
@@ -129,14 +129,15 @@ namespace NGApplicationManager
                         }
                         break;
                     default:
-                        break;
+                        return false;
                 }
             }
             catch (Exception exc)
             {
                 ReporterUtil.LogError(exc.ToString(), exc);
+                return false;
             }
-
+            return true;
         }
 
         public bool RefreshDataViewReportPrintDialog(ReportConfigData ReportData, ref NGPrint PrintObject)
@@ -230,13 +231,17 @@ namespace NGApplicationManager
                 double TopMarg = 100;
                 double BottomMarg = 100;
 
-                double.TryParse(GetManager().Resources.PreferenceGet("100103"), out leftMarg);
+                if (!double.TryParse(GetManager().Resources.PreferenceGet("100103"), out leftMarg))
+                    leftMarg = 100;
                 PrintObject.LeftMargin = (double)leftMarg / 100;
-                double.TryParse(GetManager().Resources.PreferenceGet("100104"), out RightMarg);
+                if (!double.TryParse(GetManager().Resources.PreferenceGet("100104"), out RightMarg))
+                    RightMarg = 100;
                 PrintObject.RightMargin = (double)RightMarg / 100;
-                double.TryParse(GetManager().Resources.PreferenceGet("100101"), out TopMarg);
+                if (!double.TryParse(GetManager().Resources.PreferenceGet("100101"), out TopMarg))
+                    TopMarg = 100;
                 PrintObject.TopMargin = (double)TopMarg / 100;
-                double.TryParse(GetManager().Resources.PreferenceGet("100102"), out BottomMarg);
+                if (!double.TryParse(GetManager().Resources.PreferenceGet("100102"), out BottomMarg))
+                    BottomMarg = 100;
                 PrintObject.BottomMargin = (double)BottomMarg / 100;
 
                 byte PageSizeIndex = (byte)0;
@@ -276,11 +281,11 @@ namespace NGApplicationManager
             DataViewReportObj.PrintReport();
         }
 
-        public void SaveDataViewReport(string fileName)
+        public bool SaveDataViewReport(string fileName)
         {
             try
             {
-                if (fileName.EndsWith(".csv"))
+                if (fileName.ToLower().EndsWith(".csv"))
                 {
                     DataViewReportObj.SaveCSVReport(fileName);
                 }
@@ -292,10 +297,12 @@ namespace NGApplicationManager
             catch (Exception exc)
             {
                 ReporterUtil.LogError(exc.ToString(), exc);
+                return false;
             }
+            return true;
         }
 
-        public void SaveCSVDataViewReport(string fileName)
+        public bool SaveCSVDataViewReport(string fileName)
         {
             try
             {
@@ -304,7 +311,9 @@ namespace NGApplicationManager
             catch (Exception exc)
             {
                 ReporterUtil.LogError(exc.ToString(), exc);
+                return false;
             }
+            return true;
         }
 
 
@@ -339,13 +348,17 @@ namespace NGApplicationManager
                 double TopMarg = 100;
                 double BottomMarg = 100;
 
-                double.TryParse(GetManager().Resources.PreferenceGet("100103"), out leftMarg);
+                if (!double.TryParse(GetManager().Resources.PreferenceGet("100103"), out leftMarg))
+                    leftMarg = 100;
                 PrintObject.LeftMargin = (double)leftMarg / 100;
-                double.TryParse(GetManager().Resources.PreferenceGet("100104"), out RightMarg);
+                if (!double.TryParse(GetManager().Resources.PreferenceGet("100104"), out RightMarg))
+                    RightMarg = 100;
                 PrintObject.RightMargin = (double)RightMarg / 100;
-                double.TryParse(GetManager().Resources.PreferenceGet("100101"), out TopMarg);
+                if (!double.TryParse(GetManager().Resources.PreferenceGet("100101"), out TopMarg))
+                    TopMarg = 100;
                 PrintObject.TopMargin = (double)TopMarg / 100;
-                double.TryParse(GetManager().Resources.PreferenceGet("100102"), out BottomMarg);
+                if (!double.TryParse(GetManager().Resources.PreferenceGet("100102"), out BottomMarg))
+                    BottomMarg = 100;
                 PrintObject.BottomMargin = (double)BottomMarg / 100;
 
                 byte PageSizeIndex = (byte)0;
@@ -413,7 +426,7 @@ namespace NGApplicationManager
 
             return true;
         }
-        public void SaveDLParsingReport(string fileName)
+        public bool SaveDLParsingReport(string fileName)
         {
             try
             {
@@ -422,7 +435,9 @@ namespace NGApplicationManager
             catch (Exception exc)
             {
                 ReporterUtil.LogError(exc.ToString(), exc);
+                return false;
             }
+            return true;
         }
         public void PrintDLParsingReport(ref NGPrint PrintObject)
         {
@@ -469,13 +484,17 @@ namespace NGApplicationManager
                 double TopMarg = 100;
                 double BottomMarg = 100;
 
-                double.TryParse(GetManager().Resources.PreferenceGet("100103"), out leftMarg);
+                if (!double.TryParse(GetManager().Resources.PreferenceGet("100103"), out leftMarg))
+                    leftMarg = 100;
                 PrintObject.LeftMargin = (double)leftMarg / 100;
-                double.TryParse(GetManager().Resources.PreferenceGet("100104"), out RightMarg);
+                if (!double.TryParse(GetManager().Resources.PreferenceGet("100104"), out RightMarg))
+                    RightMarg = 100;
                 PrintObject.RightMargin = (double)RightMarg / 100;
-                double.TryParse(GetManager().Resources.PreferenceGet("100101"), out TopMarg);
+                if (!double.TryParse(GetManager().Resources.PreferenceGet("100101"), out TopMarg))
+                    TopMarg = 100;
                 PrintObject.TopMargin = (double)TopMarg / 100;
-                double.TryParse(GetManager().Resources.PreferenceGet("100102"), out BottomMarg);
+                if (!double.TryParse(GetManager().Resources.PreferenceGet("100102"), out BottomMarg))
+                    BottomMarg = 100;
                 PrintObject.BottomMargin = (double)BottomMarg / 100;
 
                 byte PageSizeIndex = (byte)0;
@@ -546,7 +565,7 @@ namespace NGApplicationManager
 
             return true;
         }
-        public void SaveUDIParsingReport(string fileName)
+        public bool SaveUDIParsingReport(string fileName)
         {
             try
             {
@@ -555,7 +574,9 @@ namespace NGApplicationManager
             catch (Exception exc)
             {
                 ReporterUtil.LogError(exc.ToString(), exc);
+                return false;
             }
+            return true;
         }
         public void PrintUDIParsingReport(ref NGPrint PrintObject)
         {
@@ -603,13 +624,17 @@ namespace NGApplicationManager
                 double TopMarg = 100;
                 double BottomMarg = 100;
 
-                double.TryParse(GetManager().Resources.PreferenceGet("100103"), out leftMarg);
+                if (!double.TryParse(GetManager().Resources.PreferenceGet("100103"), out leftMarg))
+                    leftMarg = 100;
                 PrintObject.LeftMargin = (double)leftMarg / 100;
-                double.TryParse(GetManager().Resources.PreferenceGet("100104"), out RightMarg);
+                if (!double.TryParse(GetManager().Resources.PreferenceGet("100104"), out RightMarg))
+                    RightMarg = 100;
                 PrintObject.RightMargin = (double)RightMarg / 100;
-                double.TryParse(GetManager().Resources.PreferenceGet("100101"), out TopMarg);
+                if (!double.TryParse(GetManager().Resources.PreferenceGet("100101"), out TopMarg))
+                    TopMarg = 100;
                 PrintObject.TopMargin = (double)TopMarg / 100;
-                double.TryParse(GetManager().Resources.PreferenceGet("100102"), out BottomMarg);
+                if (!double.TryParse(GetManager().Resources.PreferenceGet("100102"), out BottomMarg))
+                    BottomMarg = 100;
                 PrintObject.BottomMargin = (double)BottomMarg / 100;
 
                 byte PageSizeIndex = (byte)0;
@@ -668,7 +693,7 @@ namespace NGApplicationManager
 
             return true;
         }
-        public void SaveBiOpticReport(string fileName)
+        public bool SaveBiOpticReport(string fileName)
         {
             try
             {
@@ -677,7 +702,9 @@ namespace NGApplicationManager
             catch (Exception exc)
             {
                 ReporterUtil.LogError(exc.ToString(), exc);
+                return false;
             }
+            return true;
         }
         public void PrintBiOpticReport(ref NGPrint PrintObject)
         {

@@ -129,16 +129,20 @@ namespace NGApplicationManager
                 double leftMargin = 100, rightMargin = 100,
                     topMargin = 100, bottomMargin = 100;
 
-                double.TryParse(GetManager().Resources.PreferenceGet("100103"), out leftMargin);
+                if (!double.TryParse(GetManager().Resources.PreferenceGet("100103"), out leftMargin))
+                    leftMargin = 100;
                 PrintObject.LeftMargin = leftMargin / 100;
 
-                double.TryParse(GetManager().Resources.PreferenceGet("100104"), out rightMargin);
+                if (!double.TryParse(GetManager().Resources.PreferenceGet("100104"), out rightMargin))
+                    rightMargin = 100;
                 PrintObject.RightMargin = rightMargin / 100;
 
-                double.TryParse(GetManager().Resources.PreferenceGet("100101"), out topMargin);
+                if (!double.TryParse(GetManager().Resources.PreferenceGet("100101"), out topMargin))
+                    topMargin = 100;
                 PrintObject.TopMargin = topMargin / 100;
 
-                double.TryParse(GetManager().Resources.PreferenceGet("100102"), out bottomMargin);
+                if (!double.TryParse(GetManager().Resources.PreferenceGet("100102"), out bottomMargin))
+                    bottomMargin = 100;
                 PrintObject.BottomMargin = bottomMargin / 100;
 
                 byte pageSizeIndex = 0;
@@ -179,11 +183,11 @@ namespace NGApplicationManager
 
         }
 
-        public void SaveStagingReport(string fileName)
+        public bool SaveStagingReport(string fileName)
         {
             try
             {
-                if (fileName.EndsWith(".csv"))
+                if (fileName.ToLower().EndsWith(".csv"))
                 {
                     StagingReportObj.SaveCSVReport(fileName);
                 }
@@ -195,10 +199,12 @@ namespace NGApplicationManager
             catch (Exception ex)
             {
                 NGReporter.ReporterUtil.LogError(ex.ToString(), ex);
+                return false;
             }
+            return true;
         }
 
-        public void SaveCSVStagingReport(string fileName)
+        public bool SaveCSVStagingReport(string fileName)
         {
             try
             {
@@ -207,7 +213,9 @@ namespace NGApplicationManager
             catch (Exception ex)
             {
                 NGReporter.ReporterUtil.LogError(ex.ToString(), ex);
+                return false;
             }
+            return true;
         }
 
         public bool RefreshStagingScannerListReportPrintDialog(ReportConfigData ReportData, ref NGPrint PrintObject)
@@ -471,16 +479,20 @@ namespace NGApplicationManager
                 double leftMargin = 100, rightMargin = 100, topMargin = 100,
                     bottomMargin = 100;
 
-                double.TryParse(GetManager().Resources.PreferenceGet("100103"), out leftMargin);
+                if (!double.TryParse(GetManager().Resources.PreferenceGet("100103"), out leftMargin))
+                    leftMargin = 100;
                 PrintObject.LeftMargin = leftMargin / 100;
 
-                double.TryParse(GetManager().Resources.PreferenceGet("100104"), out rightMargin);
+                if (!double.TryParse(GetManager().Resources.PreferenceGet("100104"), out rightMargin))
+                    rightMargin = 100;
                 PrintObject.RightMargin = rightMargin / 100;
 
-                double.TryParse(GetManager().Resources.PreferenceGet("100101"), out topMargin);
+                if (!double.TryParse(GetManager().Resources.PreferenceGet("100101"), out topMargin))
+                    topMargin = 100;
                 PrintObject.TopMargin = topMargin / 100;
 
-                double.TryParse(GetManager().Resources.PreferenceGet("100102"), out bottomMargin);
+                if (!double.TryParse(GetManager().Resources.PreferenceGet("100102"), out bottomMargin))
+                    bottomMargin = 100;
                 PrintObject.BottomMargin = bottomMargin / 100;
 
 
@@ -537,16 +549,20 @@ namespace NGApplicationManager
                 double leftMargin = 100, rightMargin = 100, topMargin = 100,
                     bottomMargin = 100;
 
-                double.TryParse(GetManager().Resources.PreferenceGet("100103"), out leftMargin);
+                if (!double.TryParse(GetManager().Resources.PreferenceGet("100103"), out leftMargin))
+                    leftMargin = 100;
                 PrintObject.LeftMargin = leftMargin / 100;
 
-                double.TryParse(GetManager().Resources.PreferenceGet("100104"), out rightMargin);
+                if (!double.TryParse(GetManager().Resources.PreferenceGet("100104"), out rightMargin))
+                    rightMargin = 100;
                 PrintObject.RightMargin = rightMargin / 100;
 
-                double.TryParse(GetManager().Resources.PreferenceGet("100101"), out topMargin);
+                if (!double.TryParse(GetManager().Resources.PreferenceGet("100101"), out topMargin))
+                    topMargin = 100;
                 PrintObject.TopMargin = topMargin / 100;
 
-                double.TryParse(GetManager().Resources.PreferenceGet("100102"), out bottomMargin);
+                if (!double.TryParse(GetManager().Resources.PreferenceGet("100102"), out bottomMargin))
+                    bottomMargin = 100;
                 PrintObject.BottomMargin = bottomMargin / 100;
 
 
@@ -603,16 +619,20 @@ namespace NGApplicationManager
                 double leftMargin = 100, rightMargin = 100, topMargin = 100,
                     bottomMargin = 100;
 
-                double.TryParse(GetManager().Resources.PreferenceGet("100103"), out leftMargin);
+                if (!double.TryParse(GetManager().Resources.PreferenceGet("100103"), out leftMargin))
+                    leftMargin = 100;
                 PrintObject.LeftMargin = leftMargin / 100;
 
-                double.TryParse(GetManager().Resources.PreferenceGet("100104"), out rightMargin);
+                if (!double.TryParse(GetManager().Resources.PreferenceGet("100104"), out rightMargin))
+                    rightMargin = 100;
                 PrintObject.RightMargin = rightMargin / 100;
 
-                double.TryParse(GetManager().Resources.PreferenceGet("100101"), out topMargin);
+                if (!double.TryParse(GetManager().Resources.PreferenceGet("100101"), out topMargin))
+                    topMargin = 100;
                 PrintObject.TopMargin = topMargin / 100;
 
-                double.TryParse(GetManager().Resources.PreferenceGet("100102"), out bottomMargin);
+                if (!double.TryParse(GetManager().Resources.PreferenceGet("100102"), out bottomMargin))
+                    bottomMargin = 100;
                 PrintObject.BottomMargin = bottomMargin / 100;
 
 
@@ -686,11 +706,11 @@ namespace NGApplicationManager
 
         }
 
-        public void SaveStagingScannerListReport(string fileName)
+        public bool SaveStagingScannerListReport(string fileName)
         {
             try
             {
-                if (fileName.EndsWith(".csv"))
+                if (fileName.ToLower().EndsWith(".csv"))
                 {
                     StagingScannerListReportObj.SaveCSVReport(fileName);
                 }
@@ -699,16 +719,19 @@ namespace NGApplicationManager
                     StagingScannerListReportObj.SaveRTFReport(fileName);
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                NGReporter.ReporterUtil.LogError(ex.ToString(), ex);
+                return false;
             }
+            return true;
         }
 
-        public void SaveOnlineStagingScannerListReport(string fileName)
+        public bool SaveOnlineStagingScannerListReport(string fileName)
         {
             try
             {
-                if (fileName.EndsWith(".csv"))
+                if (fileName.ToLower().EndsWith(".csv"))
                 {
                     StagingOnlineScannerListReportObj.SaveCSVReport(fileName);
                 }
@@ -717,17 +740,20 @@ namespace NGApplicationManager
                     StagingOnlineScannerListReportObj.SaveRTFReport(fileName);
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                NGReporter.ReporterUtil.LogError(ex.ToString(), ex);
+                return false;
             }
+            return true;
         }
 
-        public void SaveOfflineStagingScannerListReport(string fileName)
+        public bool SaveOfflineStagingScannerListReport(string fileName)
         {
             StagingOfflineScannerListReportObj.IsOnlineList = false;
             try
             {
-                if (fileName.EndsWith(".csv"))
+                if (fileName.ToLower().EndsWith(".csv"))
                 {
                     StagingOfflineScannerListReportObj.SaveOfflineCSVReport(fileName);
                 }
@@ -736,9 +762,12 @@ namespace NGApplicationManager
                     StagingOfflineScannerListReportObj.SaveRTFReport(fileName);
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                NGReporter.ReporterUtil.LogError(ex.ToString(), ex);
+                return false;
             }
+            return true;
         }
 
 
