@@ -118,7 +118,7 @@ namespace NGApplicationManager
                 if (SupportedBarcodesDictionary.ContainsKey("PBC-DATAMATRIX"))
                 {
                     int customerMaxDTMChars = 1500;
-                    int.TryParse(_AppResource.GetSettingNode("/appconfig/settings/reporter/max-dtm-chars"), out customerMaxDTMChars);
+                    if (int.TryParse(_AppResource.GetSettingNode("/appconfig/settings/reporter/max-dtm-chars"), out int setting)) customerMaxDTMChars = setting;
                     int maxDTMchar = SupportedBarcodesDictionary["PBC-DATAMATRIX"].MaxCharLength;
                     if (maxDTMchar > customerMaxDTMChars)
                     {
@@ -133,7 +133,7 @@ namespace NGApplicationManager
                 if (SupportedBarcodesDictionary.ContainsKey("PBC-PDF417"))             
                 {
                     int customerMaxPDFChars = 1700;
-                    int.TryParse(_AppResource.GetSettingNode("/appconfig/settings/reporter/max-pdf-chars"), out customerMaxPDFChars);
+                    if (int.TryParse(_AppResource.GetSettingNode("/appconfig/settings/reporter/max-pdf-chars"), out int setting)) customerMaxPDFChars = setting;
                     int maxPDFchar = SupportedBarcodesDictionary["PBC-PDF417"].MaxCharLength;
 
                     if (maxPDFchar > customerMaxPDFChars)
@@ -149,7 +149,7 @@ namespace NGApplicationManager
                 if (SupportedBarcodesDictionary.ContainsKey("PBC-CODE128CONCAT"))                
                 {                    
                     int customerMaxConcatChars = 20;
-                    int.TryParse(_AppResource.GetSettingNode("/appconfig/settings/reporter/max-concat-chars"), out customerMaxConcatChars);
+                    if (int.TryParse(_AppResource.GetSettingNode("/appconfig/settings/reporter/max-concat-chars"), out int setting)) customerMaxConcatChars = setting;
                     int maxConcatChar = SupportedBarcodesDictionary["PBC-CODE128CONCAT"].MaxCharLength;
                     if (maxConcatChar > customerMaxConcatChars)
                     {
@@ -166,7 +166,7 @@ namespace NGApplicationManager
                     BarcodeReportObj.Max1DChars = SupportedBarcodesDictionary["PBC-CODE128"].MaxCharLength;
 
                     int customerMax1DChars = 20;
-                    int.TryParse(_AppResource.GetSettingNode("/appconfig/settings/reporter/max-1d-chars"), out customerMax1DChars);
+                    if (int.TryParse(_AppResource.GetSettingNode("/appconfig/settings/reporter/max-1d-chars"), out int setting)) customerMax1DChars = setting;
                     int max1Dchar = SupportedBarcodesDictionary["PBC-CODE128"].MaxCharLength;
 
                     if (max1Dchar > customerMax1DChars)
@@ -219,26 +219,27 @@ namespace NGApplicationManager
                     int customerMaxBarcodeMil = 11;
                     int customerMaxBarcodeMilL = 11; //landscape
                     int customerMaxBarcode1LngMilL = 11; //landscape
+                    int setting;
 
-                    int.TryParse(_AppResource.GetSettingNode("/appconfig/settings/reporter/max-1-barcode-height"), out customerMaxBarcodeHeight);
-                    int.TryParse(_AppResource.GetSettingNode("/appconfig/settings/reporter/max-2-barcode-height"), out customerMaxBarcodeHeight2);
-                    int.TryParse(_AppResource.GetSettingNode("/appconfig/settings/reporter/max-4-barcode-height"), out customerMaxBarcodeHeight4);
-                    int.TryParse(_AppResource.GetSettingNode("/appconfig/settings/reporter/max-6-barcode-height"), out customerMaxBarcodeHeight6);
-                    int.TryParse(_AppResource.GetSettingNode("/appconfig/settings/reporter/max-8-barcode-height"), out customerMaxBarcodeHeight8);
-                    int.TryParse(_AppResource.GetSettingNode("/appconfig/settings/reporter/max-10-barcode-height"), out customerMaxBarcodeHeight10);
-                    int.TryParse(_AppResource.GetSettingNode("/appconfig/settings/reporter/max-12-barcode-height"), out customerMaxBarcodeHeight12);
-                    int.TryParse(_AppResource.GetSettingNode("/appconfig/settings/reporter/max-14-barcode-height"), out customerMaxBarcodeHeight14);
-                    int.TryParse(_AppResource.GetSettingNode("/appconfig/settings/reporter/max-16-barcode-height"), out customerMaxBarcodeHeight16);
+                    if (int.TryParse(_AppResource.GetSettingNode("/appconfig/settings/reporter/max-1-barcode-height"), out setting)) customerMaxBarcodeHeight = setting;
+                    if (int.TryParse(_AppResource.GetSettingNode("/appconfig/settings/reporter/max-2-barcode-height"), out setting)) customerMaxBarcodeHeight2 = setting;
+                    if (int.TryParse(_AppResource.GetSettingNode("/appconfig/settings/reporter/max-4-barcode-height"), out setting)) customerMaxBarcodeHeight4 = setting;
+                    if (int.TryParse(_AppResource.GetSettingNode("/appconfig/settings/reporter/max-6-barcode-height"), out setting)) customerMaxBarcodeHeight6 = setting;
+                    if (int.TryParse(_AppResource.GetSettingNode("/appconfig/settings/reporter/max-8-barcode-height"), out setting)) customerMaxBarcodeHeight8 = setting;
+                    if (int.TryParse(_AppResource.GetSettingNode("/appconfig/settings/reporter/max-10-barcode-height"), out setting)) customerMaxBarcodeHeight10 = setting;
+                    if (int.TryParse(_AppResource.GetSettingNode("/appconfig/settings/reporter/max-12-barcode-height"), out setting)) customerMaxBarcodeHeight12 = setting;
+                    if (int.TryParse(_AppResource.GetSettingNode("/appconfig/settings/reporter/max-14-barcode-height"), out setting)) customerMaxBarcodeHeight14 = setting;
+                    if (int.TryParse(_AppResource.GetSettingNode("/appconfig/settings/reporter/max-16-barcode-height"), out setting)) customerMaxBarcodeHeight16 = setting;
                     
-                    int.TryParse(_AppResource.GetSettingNode("/appconfig/settings/reporter/max-1-barcode-height-landscape"), out customerMaxBarcodeHeight1L);
-                    int.TryParse(_AppResource.GetSettingNode("/appconfig/settings/reporter/max-2-barcode-height-landscape"), out customerMaxBarcodeHeight2L);
-                    int.TryParse(_AppResource.GetSettingNode("/appconfig/settings/reporter/max-4-barcode-height-landscape"), out customerMaxBarcodeHeight4L);
-                    int.TryParse(_AppResource.GetSettingNode("/appconfig/settings/reporter/max-6-barcode-height-landscape"), out customerMaxBarcodeHeight6L);
+                    if (int.TryParse(_AppResource.GetSettingNode("/appconfig/settings/reporter/max-1-barcode-height-landscape"), out setting)) customerMaxBarcodeHeight1L = setting;
+                    if (int.TryParse(_AppResource.GetSettingNode("/appconfig/settings/reporter/max-2-barcode-height-landscape"), out setting)) customerMaxBarcodeHeight2L = setting;
+                    if (int.TryParse(_AppResource.GetSettingNode("/appconfig/settings/reporter/max-4-barcode-height-landscape"), out setting)) customerMaxBarcodeHeight4L = setting;
+                    if (int.TryParse(_AppResource.GetSettingNode("/appconfig/settings/reporter/max-6-barcode-height-landscape"), out setting)) customerMaxBarcodeHeight6L = setting;
 
 
-                    int.TryParse(_AppResource.GetSettingNode("/appconfig/settings/reporter/max-barcode-mil"), out customerMaxBarcodeMil);
-                    int.TryParse(_AppResource.GetSettingNode("/appconfig/settings/reporter/max-barcode-mil-landscape"), out customerMaxBarcodeMilL);
-                    int.TryParse(_AppResource.GetSettingNode("/appconfig/settings/reporter/max-1-barcode-mil-landscape"), out customerMaxBarcode1LngMilL);
+                    if (int.TryParse(_AppResource.GetSettingNode("/appconfig/settings/reporter/max-barcode-mil"), out setting)) customerMaxBarcodeMil = setting;
+                    if (int.TryParse(_AppResource.GetSettingNode("/appconfig/settings/reporter/max-barcode-mil-landscape"), out setting)) customerMaxBarcodeMilL = setting;
+                    if (int.TryParse(_AppResource.GetSettingNode("/appconfig/settings/reporter/max-1-barcode-mil-landscape"), out setting)) customerMaxBarcode1LngMilL = setting;
 
                     Dictionary<string, int> maxBarcodeHeights = new Dictionary<string, int>();
                     maxBarcodeHeights.Add("1", customerMaxBarcodeHeight);
