@@ -300,7 +300,7 @@ namespace NGApplicationManager
                 byte.TryParse(ScannerObj.ConfigOptionsDictionary["100100"].CurrentValue.Value, out paperIndex);
                 PrintObject.PageSizeListIndex = paperIndex;
     
-                BarcodeReportObj.GetMaxBarcodesPerPage(BarcodeReportObj.PaperSizeIndex, BarcodeReportObj.PageOrientation, ref maxBarcodesPerPage);
+                BarcodeReportObj.GetMaxBarcodesPerPage(PrintObject.PageSizeListIndex, PrintObject.Landscape ? 1 : 0, ref maxBarcodesPerPage);
                 
                 Dictionary<string, string> maxBarcodeDict = BarcodeReportObj.GetBarcodesPerPageList();
 
