@@ -382,7 +382,7 @@ namespace NGApplicationManager
         
                 //reporter diagonal layout
                 bool bdiagonalLayout = true;
-                bool.TryParse(_AppResource.GetSettingNode("/appconfig/settings/reporter/diagonal-layout"), out bdiagonalLayout);
+                if (bool.TryParse(_AppResource.GetSettingNode("/appconfig/settings/reporter/diagonal-layout"), out bool diagonalLayout)) bdiagonalLayout = diagonalLayout;
                 BarcodeReportObj.DiagonalLayout = bdiagonalLayout;
                               
 
