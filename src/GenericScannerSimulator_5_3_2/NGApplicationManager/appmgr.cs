@@ -449,8 +449,9 @@ namespace NGApplicationManager
             {
                 BarcodeReportObj.SaveRTFReport(fileName);
             }
-            catch (Exception)
-            {                
+            catch (Exception ex)
+            {
+                ReporterUtil.LogError(ex.ToString(), ex);
             }
         }
 
