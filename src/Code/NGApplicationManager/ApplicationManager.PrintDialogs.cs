@@ -118,13 +118,14 @@ namespace NGApplicationManager
                 PrintObject.Landscape = landscape == 1;
 
                 double left = 100, right = 100, top = 100, bottom = 100;
-                double.TryParse(GetManager().Resources.PreferenceGet("100103"), out left);
+                double margin;
+                if (double.TryParse(GetManager().Resources.PreferenceGet("100103"), out margin)) left = margin;
                 PrintObject.LeftMargin = left / 100;
-                double.TryParse(GetManager().Resources.PreferenceGet("100104"), out right);
+                if (double.TryParse(GetManager().Resources.PreferenceGet("100104"), out margin)) right = margin;
                 PrintObject.RightMargin = right / 100;
-                double.TryParse(GetManager().Resources.PreferenceGet("100101"), out top);
+                if (double.TryParse(GetManager().Resources.PreferenceGet("100101"), out margin)) top = margin;
                 PrintObject.TopMargin = top / 100;
-                double.TryParse(GetManager().Resources.PreferenceGet("100102"), out bottom);
+                if (double.TryParse(GetManager().Resources.PreferenceGet("100102"), out margin)) bottom = margin;
                 PrintObject.BottomMargin = bottom / 100;
 
                 byte page = 0;

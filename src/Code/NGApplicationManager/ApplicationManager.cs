@@ -276,17 +276,18 @@ namespace NGApplicationManager
                 double right = 100;
                 double top = 100;
                 double bottom = 100;
+                double margin;
 
-                double.TryParse(GetManager().Resources.PreferenceGet("100103"), out left);
+                if (double.TryParse(GetManager().Resources.PreferenceGet("100103"), out margin)) left = margin;
                 PrintObject.LeftMargin = (double) left/100;
 
-                double.TryParse(GetManager().Resources.PreferenceGet("100104"), out right);
+                if (double.TryParse(GetManager().Resources.PreferenceGet("100104"), out margin)) right = margin;
                 PrintObject.RightMargin = (double) right/100;
 
-                double.TryParse(GetManager().Resources.PreferenceGet("100101"), out top);
+                if (double.TryParse(GetManager().Resources.PreferenceGet("100101"), out margin)) top = margin;
                 PrintObject.TopMargin = (double) top/100;
 
-                double.TryParse(GetManager().Resources.PreferenceGet("100102"), out bottom);
+                if (double.TryParse(GetManager().Resources.PreferenceGet("100102"), out margin)) bottom = margin;
                 PrintObject.BottomMargin = (double) bottom/100;
                     
                 byte page = 0;
@@ -361,17 +362,18 @@ namespace NGApplicationManager
                 double right = 100;
                 double top = 100;
                 double bottom = 100;
+                double margin;
 
-                double.TryParse(GetManager().Resources.PreferenceGet("100103"), out left);
+                if (double.TryParse(GetManager().Resources.PreferenceGet("100103"), out margin)) left = margin;
                 PrintObject.LeftMargin = (double)left / 100;
 
-                double.TryParse(GetManager().Resources.PreferenceGet("100104"), out right);
+                if (double.TryParse(GetManager().Resources.PreferenceGet("100104"), out margin)) right = margin;
                 PrintObject.RightMargin = (double)right / 100;
 
-                double.TryParse(GetManager().Resources.PreferenceGet("100101"), out top);
+                if (double.TryParse(GetManager().Resources.PreferenceGet("100101"), out margin)) top = margin;
                 PrintObject.TopMargin = (double)top / 100;
 
-                double.TryParse(GetManager().Resources.PreferenceGet("100102"), out bottom);
+                if (double.TryParse(GetManager().Resources.PreferenceGet("100102"), out margin)) bottom = margin;
                 PrintObject.BottomMargin = (double)bottom / 100;
                 
                 byte page = 0;
@@ -472,17 +474,18 @@ namespace NGApplicationManager
                 double right = 100;
                 double top = 100;
                 double bottom = 100;
+                double margin;
 
-                double.TryParse(GetManager().Resources.PreferenceGet("100103"), out left);
+                if (double.TryParse(GetManager().Resources.PreferenceGet("100103"), out margin)) left = margin;
                 PrintObject.LeftMargin = (double)left / 100;
 
-                double.TryParse(GetManager().Resources.PreferenceGet("100104"), out right);
+                if (double.TryParse(GetManager().Resources.PreferenceGet("100104"), out margin)) right = margin;
                 PrintObject.RightMargin = (double)right / 100;
 
-                double.TryParse(GetManager().Resources.PreferenceGet("100101"), out top);
+                if (double.TryParse(GetManager().Resources.PreferenceGet("100101"), out margin)) top = margin;
                 PrintObject.TopMargin = (double)top / 100;
 
-                double.TryParse(GetManager().Resources.PreferenceGet("100102"), out bottom);
+                if (double.TryParse(GetManager().Resources.PreferenceGet("100102"), out margin)) bottom = margin;
                 PrintObject.BottomMargin = (double)bottom / 100;
                 
                 byte page = 0;
@@ -616,17 +619,18 @@ namespace NGApplicationManager
                 double right = 100;
                 double top = 100;
                 double bottom = 100;
+                double margin;
 
-                double.TryParse(GetManager().Resources.PreferenceGet("100103"), out left);
+                if (double.TryParse(GetManager().Resources.PreferenceGet("100103"), out margin)) left = margin;
                 PrintObject.LeftMargin = (double)left / 100;
 
-                double.TryParse(GetManager().Resources.PreferenceGet("100104"), out right);
+                if (double.TryParse(GetManager().Resources.PreferenceGet("100104"), out margin)) right = margin;
                 PrintObject.RightMargin = (double)right / 100;
 
-                double.TryParse(GetManager().Resources.PreferenceGet("100101"), out top);
+                if (double.TryParse(GetManager().Resources.PreferenceGet("100101"), out margin)) top = margin;
                 PrintObject.TopMargin = (double)top / 100;
 
-                double.TryParse(GetManager().Resources.PreferenceGet("100102"), out bottom);
+                if (double.TryParse(GetManager().Resources.PreferenceGet("100102"), out margin)) bottom = margin;
                 PrintObject.BottomMargin = (double)bottom / 100;
                 
                 byte page = 0;

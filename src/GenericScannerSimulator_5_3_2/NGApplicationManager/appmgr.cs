@@ -636,17 +636,18 @@ namespace NGApplicationManager
                 double barcodeRM = 100;
                 double barcodeBM = 100;
                 double barcodeTM = 100;
+                double margin;
 
-                double.TryParse(GetManager().Resources.PreferenceGet("100103"), out barcodeLM);
+                if (double.TryParse(GetManager().Resources.PreferenceGet("100103"), out margin)) barcodeLM = margin;
                 PrintObject.LeftMargin = (double)barcodeLM / 100;
 
-                double.TryParse(GetManager().Resources.PreferenceGet("100104"), out barcodeRM);
+                if (double.TryParse(GetManager().Resources.PreferenceGet("100104"), out margin)) barcodeRM = margin;
                 PrintObject.RightMargin = (double)barcodeRM / 100;
 
-                double.TryParse(GetManager().Resources.PreferenceGet("100101"), out barcodeTM);
+                if (double.TryParse(GetManager().Resources.PreferenceGet("100101"), out margin)) barcodeTM = margin;
                 PrintObject.TopMargin = (double)barcodeTM / 100;
 
-                double.TryParse(GetManager().Resources.PreferenceGet("100102"), out barcodeBM);
+                if (double.TryParse(GetManager().Resources.PreferenceGet("100102"), out margin)) barcodeBM = margin;
                 PrintObject.BottomMargin = (double)barcodeBM / 100;
 
                 byte paperIndex = 0;

@@ -100,16 +100,17 @@ namespace NGApplicationManager
                 }
 
                 double _leftMargin = 100, _rightMargin = 100, _bottomMargin = 100, _topMargin = 100;
-                double.TryParse(GetManager().Resources.PreferenceGet("100103"), out _leftMargin);
+                double margin;
+                if (double.TryParse(GetManager().Resources.PreferenceGet("100103"), out margin)) _leftMargin = margin;
                 PrintObject.LeftMargin = _leftMargin / 100;
 
-                double.TryParse(GetManager().Resources.PreferenceGet("100104"), out _rightMargin);
+                if (double.TryParse(GetManager().Resources.PreferenceGet("100104"), out margin)) _rightMargin = margin;
                 PrintObject.RightMargin = _rightMargin / 100;
 
-                double.TryParse(GetManager().Resources.PreferenceGet("100101"), out _topMargin);
+                if (double.TryParse(GetManager().Resources.PreferenceGet("100101"), out margin)) _topMargin = margin;
                 PrintObject.TopMargin = _topMargin / 100;
 
-                double.TryParse(GetManager().Resources.PreferenceGet("100102"), out _bottomMargin);
+                if (double.TryParse(GetManager().Resources.PreferenceGet("100102"), out margin)) _bottomMargin = margin;
                 PrintObject.BottomMargin = _bottomMargin / 100;
 
                 byte _paperSizeIndex = 0;
@@ -205,16 +206,17 @@ namespace NGApplicationManager
                 }
 
                 double _leftMargin = 100, _rightMargin = 100, _bottomMargin = 100, _topMargin = 100;
-                double.TryParse(GetManager().Resources.PreferenceGet("100103"), out _leftMargin);
+                double margin;
+                if (double.TryParse(GetManager().Resources.PreferenceGet("100103"), out margin)) _leftMargin = margin;
                 PrintObject.LeftMargin = _leftMargin / 100;
 
-                double.TryParse(GetManager().Resources.PreferenceGet("100104"), out _rightMargin);
+                if (double.TryParse(GetManager().Resources.PreferenceGet("100104"), out margin)) _rightMargin = margin;
                 PrintObject.RightMargin = _rightMargin / 100;
 
-                double.TryParse(GetManager().Resources.PreferenceGet("100101"), out _topMargin);
+                if (double.TryParse(GetManager().Resources.PreferenceGet("100101"), out margin)) _topMargin = margin;
                 PrintObject.TopMargin = _topMargin / 100;
 
-                double.TryParse(GetManager().Resources.PreferenceGet("100102"), out _bottomMargin);
+                if (double.TryParse(GetManager().Resources.PreferenceGet("100102"), out margin)) _bottomMargin = margin;
                 PrintObject.BottomMargin = _bottomMargin / 100;
 
                 byte _paperSizeIndex = 0;
@@ -285,16 +287,17 @@ namespace NGApplicationManager
                 }
 
                 double _leftMargin = 100, _rightMargin = 100, _bottomMargin = 100, _topMargin = 100;
-                double.TryParse(GetManager().Resources.PreferenceGet("100103"), out _leftMargin);
+                double margin;
+                if (double.TryParse(GetManager().Resources.PreferenceGet("100103"), out margin)) _leftMargin = margin;
                 PrintObject.LeftMargin = _leftMargin / 100;
 
-                double.TryParse(GetManager().Resources.PreferenceGet("100104"), out _rightMargin);
+                if (double.TryParse(GetManager().Resources.PreferenceGet("100104"), out margin)) _rightMargin = margin;
                 PrintObject.RightMargin = _rightMargin / 100;
 
-                double.TryParse(GetManager().Resources.PreferenceGet("100101"), out _topMargin);
+                if (double.TryParse(GetManager().Resources.PreferenceGet("100101"), out margin)) _topMargin = margin;
                 PrintObject.TopMargin = _topMargin / 100;
 
-                double.TryParse(GetManager().Resources.PreferenceGet("100102"), out _bottomMargin);
+                if (double.TryParse(GetManager().Resources.PreferenceGet("100102"), out margin)) _bottomMargin = margin;
                 PrintObject.BottomMargin = _bottomMargin / 100;
 
                 byte _paperSizeIndex = 0;
@@ -393,16 +396,17 @@ namespace NGApplicationManager
                 }
 
                 double _leftMargin = 100, _rightMargin = 100, _bottomMargin = 100, _topMargin = 100;
-                double.TryParse(GetManager().Resources.PreferenceGet("100103"), out _leftMargin);
+                double margin;
+                if (double.TryParse(GetManager().Resources.PreferenceGet("100103"), out margin)) _leftMargin = margin;
                 PrintObject.LeftMargin = _leftMargin / 100;
 
-                double.TryParse(GetManager().Resources.PreferenceGet("100104"), out _rightMargin);
+                if (double.TryParse(GetManager().Resources.PreferenceGet("100104"), out margin)) _rightMargin = margin;
                 PrintObject.RightMargin = _rightMargin / 100;
 
-                double.TryParse(GetManager().Resources.PreferenceGet("100101"), out _topMargin);
+                if (double.TryParse(GetManager().Resources.PreferenceGet("100101"), out margin)) _topMargin = margin;
                 PrintObject.TopMargin = _topMargin / 100;
 
-                double.TryParse(GetManager().Resources.PreferenceGet("100102"), out _bottomMargin);
+                if (double.TryParse(GetManager().Resources.PreferenceGet("100102"), out margin)) _bottomMargin = margin;
                 PrintObject.BottomMargin = _bottomMargin / 100;
 
                 byte _paperSizeIndex = 0;
@@ -498,16 +502,17 @@ namespace NGApplicationManager
                 }
 
                 double _leftMargin = 100, _rightMargin = 100, _bottomMargin = 100, _topMargin = 100;
-                double.TryParse(GetManager().Resources.PreferenceGet("100103"), out _leftMargin);
+                double margin;
+                if (double.TryParse(GetManager().Resources.PreferenceGet("100103"), out margin)) _leftMargin = margin;
                 PrintObject.LeftMargin = _leftMargin / 100;
 
-                double.TryParse(GetManager().Resources.PreferenceGet("100104"), out _rightMargin);
+                if (double.TryParse(GetManager().Resources.PreferenceGet("100104"), out margin)) _rightMargin = margin;
                 PrintObject.RightMargin = _rightMargin / 100;
 
-                double.TryParse(GetManager().Resources.PreferenceGet("100101"), out _topMargin);
+                if (double.TryParse(GetManager().Resources.PreferenceGet("100101"), out margin)) _topMargin = margin;
                 PrintObject.TopMargin = _topMargin / 100;
 
-                double.TryParse(GetManager().Resources.PreferenceGet("100102"), out _bottomMargin);
+                if (double.TryParse(GetManager().Resources.PreferenceGet("100102"), out margin)) _bottomMargin = margin;
                 PrintObject.BottomMargin = _bottomMargin / 100;
 
                 byte _paperSizeIndex = 0;
@@ -603,16 +608,17 @@ namespace NGApplicationManager
                 }
 
                 double _leftMargin = 100, _rightMargin = 100, _bottomMargin = 100, _topMargin = 100;
-                double.TryParse(GetManager().Resources.PreferenceGet("100103"), out _leftMargin);
+                double margin;
+                if (double.TryParse(GetManager().Resources.PreferenceGet("100103"), out margin)) _leftMargin = margin;
                 PrintObject.LeftMargin = _leftMargin / 100;
 
-                double.TryParse(GetManager().Resources.PreferenceGet("100104"), out _rightMargin);
+                if (double.TryParse(GetManager().Resources.PreferenceGet("100104"), out margin)) _rightMargin = margin;
                 PrintObject.RightMargin = _rightMargin / 100;
 
-                double.TryParse(GetManager().Resources.PreferenceGet("100101"), out _topMargin);
+                if (double.TryParse(GetManager().Resources.PreferenceGet("100101"), out margin)) _topMargin = margin;
                 PrintObject.TopMargin = _topMargin / 100;
 
-                double.TryParse(GetManager().Resources.PreferenceGet("100102"), out _bottomMargin);
+                if (double.TryParse(GetManager().Resources.PreferenceGet("100102"), out margin)) _bottomMargin = margin;
                 PrintObject.BottomMargin = _bottomMargin / 100;
 
                 byte _paperSizeIndex = 0;
