@@ -272,17 +272,18 @@ namespace NGApplicationManager
                 double barcodeRM = 100;
                 double barcodeBM = 100;
                 double barcodeTM = 100;
+                double margin;
 
-                double.TryParse(ScannerObj.ConfigOptionsDictionary["100103"].CurrentValue.Value, out barcodeLM);
+                if (double.TryParse(ScannerObj.ConfigOptionsDictionary["100103"].CurrentValue.Value, out margin)) barcodeLM = margin;
                 PrintObject.LeftMargin = (double)barcodeLM / 100;
 
-                double.TryParse(ScannerObj.ConfigOptionsDictionary["100104"].CurrentValue.Value, out barcodeRM);
+                if (double.TryParse(ScannerObj.ConfigOptionsDictionary["100104"].CurrentValue.Value, out margin)) barcodeRM = margin;
                 PrintObject.RightMargin = (double)barcodeRM / 100;
 
-                double.TryParse(ScannerObj.ConfigOptionsDictionary["100101"].CurrentValue.Value, out barcodeTM);
+                if (double.TryParse(ScannerObj.ConfigOptionsDictionary["100101"].CurrentValue.Value, out margin)) barcodeTM = margin;
                 PrintObject.TopMargin = (double)barcodeTM / 100;
 
-                double.TryParse(ScannerObj.ConfigOptionsDictionary["100102"].CurrentValue.Value, out barcodeBM);
+                if (double.TryParse(ScannerObj.ConfigOptionsDictionary["100102"].CurrentValue.Value, out margin)) barcodeBM = margin;
                 PrintObject.BottomMargin = (double)barcodeBM / 100;
 
                 int landscape = 0;
@@ -557,17 +558,18 @@ namespace NGApplicationManager
                 double barcodeRM = 100;
                 double barcodeBM = 100;
                 double barcodeTM = 100;
+                double margin;
 
-                double.TryParse(ScannerObj.ConfigOptionsDictionary["100103"].CurrentValue.Value, out barcodeLM);
+                if (double.TryParse(ScannerObj.ConfigOptionsDictionary["100103"].CurrentValue.Value, out margin)) barcodeLM = margin;
                 PrintObject.LeftMargin = (double)barcodeLM / 100;
 
-                double.TryParse(ScannerObj.ConfigOptionsDictionary["100104"].CurrentValue.Value, out barcodeRM);
+                if (double.TryParse(ScannerObj.ConfigOptionsDictionary["100104"].CurrentValue.Value, out margin)) barcodeRM = margin;
                 PrintObject.RightMargin = (double)barcodeRM / 100;
 
-                double.TryParse(ScannerObj.ConfigOptionsDictionary["100101"].CurrentValue.Value, out barcodeTM);
+                if (double.TryParse(ScannerObj.ConfigOptionsDictionary["100101"].CurrentValue.Value, out margin)) barcodeTM = margin;
                 PrintObject.TopMargin = (double)barcodeTM / 100;
 
-                double.TryParse(ScannerObj.ConfigOptionsDictionary["100102"].CurrentValue.Value, out barcodeBM);
+                if (double.TryParse(ScannerObj.ConfigOptionsDictionary["100102"].CurrentValue.Value, out margin)) barcodeBM = margin;
                 PrintObject.BottomMargin = (double)barcodeBM / 100;
 
                 byte paperIndex = 0;
