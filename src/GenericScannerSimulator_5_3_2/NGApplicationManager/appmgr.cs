@@ -118,7 +118,7 @@ namespace NGApplicationManager
                 if (SupportedBarcodesDictionary.ContainsKey("PBC-DATAMATRIX"))
                 {
                     int customerMaxDTMChars = 1500;
-                    int.TryParse(_AppResource.GetSettingNode("/appconfig/settings/reporter/max-dtm-chars"), out customerMaxDTMChars);
+                    if (int.TryParse(_AppResource.GetSettingNode("/appconfig/settings/reporter/max-dtm-chars"), out int setting)) customerMaxDTMChars = setting;
                     int maxDTMchar = SupportedBarcodesDictionary["PBC-DATAMATRIX"].MaxCharLength;
                     if (maxDTMchar > customerMaxDTMChars)
                     {
@@ -133,7 +133,7 @@ namespace NGApplicationManager
                 if (SupportedBarcodesDictionary.ContainsKey("PBC-PDF417"))             
                 {
                     int customerMaxPDFChars = 1700;
-                    int.TryParse(_AppResource.GetSettingNode("/appconfig/settings/reporter/max-pdf-chars"), out customerMaxPDFChars);
+                    if (int.TryParse(_AppResource.GetSettingNode("/appconfig/settings/reporter/max-pdf-chars"), out int setting)) customerMaxPDFChars = setting;
                     int maxPDFchar = SupportedBarcodesDictionary["PBC-PDF417"].MaxCharLength;
 
                     if (maxPDFchar > customerMaxPDFChars)
@@ -149,7 +149,7 @@ namespace NGApplicationManager
                 if (SupportedBarcodesDictionary.ContainsKey("PBC-CODE128CONCAT"))                
                 {                    
                     int customerMaxConcatChars = 20;
-                    int.TryParse(_AppResource.GetSettingNode("/appconfig/settings/reporter/max-concat-chars"), out customerMaxConcatChars);
+                    if (int.TryParse(_AppResource.GetSettingNode("/appconfig/settings/reporter/max-concat-chars"), out int setting)) customerMaxConcatChars = setting;
                     int maxConcatChar = SupportedBarcodesDictionary["PBC-CODE128CONCAT"].MaxCharLength;
                     if (maxConcatChar > customerMaxConcatChars)
                     {
@@ -166,7 +166,7 @@ namespace NGApplicationManager
                     BarcodeReportObj.Max1DChars = SupportedBarcodesDictionary["PBC-CODE128"].MaxCharLength;
 
                     int customerMax1DChars = 20;
-                    int.TryParse(_AppResource.GetSettingNode("/appconfig/settings/reporter/max-1d-chars"), out customerMax1DChars);
+                    if (int.TryParse(_AppResource.GetSettingNode("/appconfig/settings/reporter/max-1d-chars"), out int setting)) customerMax1DChars = setting;
                     int max1Dchar = SupportedBarcodesDictionary["PBC-CODE128"].MaxCharLength;
 
                     if (max1Dchar > customerMax1DChars)
@@ -219,26 +219,27 @@ namespace NGApplicationManager
                     int customerMaxBarcodeMil = 11;
                     int customerMaxBarcodeMilL = 11; //landscape
                     int customerMaxBarcode1LngMilL = 11; //landscape
+                    int setting;
 
-                    int.TryParse(_AppResource.GetSettingNode("/appconfig/settings/reporter/max-1-barcode-height"), out customerMaxBarcodeHeight);
-                    int.TryParse(_AppResource.GetSettingNode("/appconfig/settings/reporter/max-2-barcode-height"), out customerMaxBarcodeHeight2);
-                    int.TryParse(_AppResource.GetSettingNode("/appconfig/settings/reporter/max-4-barcode-height"), out customerMaxBarcodeHeight4);
-                    int.TryParse(_AppResource.GetSettingNode("/appconfig/settings/reporter/max-6-barcode-height"), out customerMaxBarcodeHeight6);
-                    int.TryParse(_AppResource.GetSettingNode("/appconfig/settings/reporter/max-8-barcode-height"), out customerMaxBarcodeHeight8);
-                    int.TryParse(_AppResource.GetSettingNode("/appconfig/settings/reporter/max-10-barcode-height"), out customerMaxBarcodeHeight10);
-                    int.TryParse(_AppResource.GetSettingNode("/appconfig/settings/reporter/max-12-barcode-height"), out customerMaxBarcodeHeight12);
-                    int.TryParse(_AppResource.GetSettingNode("/appconfig/settings/reporter/max-14-barcode-height"), out customerMaxBarcodeHeight14);
-                    int.TryParse(_AppResource.GetSettingNode("/appconfig/settings/reporter/max-16-barcode-height"), out customerMaxBarcodeHeight16);
+                    if (int.TryParse(_AppResource.GetSettingNode("/appconfig/settings/reporter/max-1-barcode-height"), out setting)) customerMaxBarcodeHeight = setting;
+                    if (int.TryParse(_AppResource.GetSettingNode("/appconfig/settings/reporter/max-2-barcode-height"), out setting)) customerMaxBarcodeHeight2 = setting;
+                    if (int.TryParse(_AppResource.GetSettingNode("/appconfig/settings/reporter/max-4-barcode-height"), out setting)) customerMaxBarcodeHeight4 = setting;
+                    if (int.TryParse(_AppResource.GetSettingNode("/appconfig/settings/reporter/max-6-barcode-height"), out setting)) customerMaxBarcodeHeight6 = setting;
+                    if (int.TryParse(_AppResource.GetSettingNode("/appconfig/settings/reporter/max-8-barcode-height"), out setting)) customerMaxBarcodeHeight8 = setting;
+                    if (int.TryParse(_AppResource.GetSettingNode("/appconfig/settings/reporter/max-10-barcode-height"), out setting)) customerMaxBarcodeHeight10 = setting;
+                    if (int.TryParse(_AppResource.GetSettingNode("/appconfig/settings/reporter/max-12-barcode-height"), out setting)) customerMaxBarcodeHeight12 = setting;
+                    if (int.TryParse(_AppResource.GetSettingNode("/appconfig/settings/reporter/max-14-barcode-height"), out setting)) customerMaxBarcodeHeight14 = setting;
+                    if (int.TryParse(_AppResource.GetSettingNode("/appconfig/settings/reporter/max-16-barcode-height"), out setting)) customerMaxBarcodeHeight16 = setting;
                     
-                    int.TryParse(_AppResource.GetSettingNode("/appconfig/settings/reporter/max-1-barcode-height-landscape"), out customerMaxBarcodeHeight1L);
-                    int.TryParse(_AppResource.GetSettingNode("/appconfig/settings/reporter/max-2-barcode-height-landscape"), out customerMaxBarcodeHeight2L);
-                    int.TryParse(_AppResource.GetSettingNode("/appconfig/settings/reporter/max-4-barcode-height-landscape"), out customerMaxBarcodeHeight4L);
-                    int.TryParse(_AppResource.GetSettingNode("/appconfig/settings/reporter/max-6-barcode-height-landscape"), out customerMaxBarcodeHeight6L);
+                    if (int.TryParse(_AppResource.GetSettingNode("/appconfig/settings/reporter/max-1-barcode-height-landscape"), out setting)) customerMaxBarcodeHeight1L = setting;
+                    if (int.TryParse(_AppResource.GetSettingNode("/appconfig/settings/reporter/max-2-barcode-height-landscape"), out setting)) customerMaxBarcodeHeight2L = setting;
+                    if (int.TryParse(_AppResource.GetSettingNode("/appconfig/settings/reporter/max-4-barcode-height-landscape"), out setting)) customerMaxBarcodeHeight4L = setting;
+                    if (int.TryParse(_AppResource.GetSettingNode("/appconfig/settings/reporter/max-6-barcode-height-landscape"), out setting)) customerMaxBarcodeHeight6L = setting;
 
 
-                    int.TryParse(_AppResource.GetSettingNode("/appconfig/settings/reporter/max-barcode-mil"), out customerMaxBarcodeMil);
-                    int.TryParse(_AppResource.GetSettingNode("/appconfig/settings/reporter/max-barcode-mil-landscape"), out customerMaxBarcodeMilL);
-                    int.TryParse(_AppResource.GetSettingNode("/appconfig/settings/reporter/max-1-barcode-mil-landscape"), out customerMaxBarcode1LngMilL);
+                    if (int.TryParse(_AppResource.GetSettingNode("/appconfig/settings/reporter/max-barcode-mil"), out setting)) customerMaxBarcodeMil = setting;
+                    if (int.TryParse(_AppResource.GetSettingNode("/appconfig/settings/reporter/max-barcode-mil-landscape"), out setting)) customerMaxBarcodeMilL = setting;
+                    if (int.TryParse(_AppResource.GetSettingNode("/appconfig/settings/reporter/max-1-barcode-mil-landscape"), out setting)) customerMaxBarcode1LngMilL = setting;
 
                     Dictionary<string, int> maxBarcodeHeights = new Dictionary<string, int>();
                     maxBarcodeHeights.Add("1", customerMaxBarcodeHeight);
@@ -271,17 +272,18 @@ namespace NGApplicationManager
                 double barcodeRM = 100;
                 double barcodeBM = 100;
                 double barcodeTM = 100;
+                double margin;
 
-                double.TryParse(ScannerObj.ConfigOptionsDictionary["100103"].CurrentValue.Value, out barcodeLM);
+                if (double.TryParse(ScannerObj.ConfigOptionsDictionary["100103"].CurrentValue.Value, out margin)) barcodeLM = margin;
                 PrintObject.LeftMargin = (double)barcodeLM / 100;
 
-                double.TryParse(ScannerObj.ConfigOptionsDictionary["100104"].CurrentValue.Value, out barcodeRM);
+                if (double.TryParse(ScannerObj.ConfigOptionsDictionary["100104"].CurrentValue.Value, out margin)) barcodeRM = margin;
                 PrintObject.RightMargin = (double)barcodeRM / 100;
 
-                double.TryParse(ScannerObj.ConfigOptionsDictionary["100101"].CurrentValue.Value, out barcodeTM);
+                if (double.TryParse(ScannerObj.ConfigOptionsDictionary["100101"].CurrentValue.Value, out margin)) barcodeTM = margin;
                 PrintObject.TopMargin = (double)barcodeTM / 100;
 
-                double.TryParse(ScannerObj.ConfigOptionsDictionary["100102"].CurrentValue.Value, out barcodeBM);
+                if (double.TryParse(ScannerObj.ConfigOptionsDictionary["100102"].CurrentValue.Value, out margin)) barcodeBM = margin;
                 PrintObject.BottomMargin = (double)barcodeBM / 100;
 
                 int landscape = 0;
@@ -299,7 +301,7 @@ namespace NGApplicationManager
                 byte.TryParse(ScannerObj.ConfigOptionsDictionary["100100"].CurrentValue.Value, out paperIndex);
                 PrintObject.PageSizeListIndex = paperIndex;
     
-                BarcodeReportObj.GetMaxBarcodesPerPage(BarcodeReportObj.PaperSizeIndex, BarcodeReportObj.PageOrientation, ref maxBarcodesPerPage);
+                BarcodeReportObj.GetMaxBarcodesPerPage(PrintObject.PageSizeListIndex, PrintObject.Landscape ? 1 : 0, ref maxBarcodesPerPage);
                 
                 Dictionary<string, string> maxBarcodeDict = BarcodeReportObj.GetBarcodesPerPageList();
 
@@ -381,7 +383,7 @@ namespace NGApplicationManager
         
                 //reporter diagonal layout
                 bool bdiagonalLayout = true;
-                bool.TryParse(_AppResource.GetSettingNode("/appconfig/settings/reporter/diagonal-layout"), out bdiagonalLayout);
+                if (bool.TryParse(_AppResource.GetSettingNode("/appconfig/settings/reporter/diagonal-layout"), out bool diagonalLayout)) bdiagonalLayout = diagonalLayout;
                 BarcodeReportObj.DiagonalLayout = bdiagonalLayout;
                               
 
@@ -448,8 +450,9 @@ namespace NGApplicationManager
             {
                 BarcodeReportObj.SaveRTFReport(fileName);
             }
-            catch (Exception)
-            {                
+            catch (Exception ex)
+            {
+                ReporterUtil.LogError(ex.ToString(), ex);
             }
         }
 
@@ -555,17 +558,18 @@ namespace NGApplicationManager
                 double barcodeRM = 100;
                 double barcodeBM = 100;
                 double barcodeTM = 100;
+                double margin;
 
-                double.TryParse(ScannerObj.ConfigOptionsDictionary["100103"].CurrentValue.Value, out barcodeLM);
+                if (double.TryParse(ScannerObj.ConfigOptionsDictionary["100103"].CurrentValue.Value, out margin)) barcodeLM = margin;
                 PrintObject.LeftMargin = (double)barcodeLM / 100;
 
-                double.TryParse(ScannerObj.ConfigOptionsDictionary["100104"].CurrentValue.Value, out barcodeRM);
+                if (double.TryParse(ScannerObj.ConfigOptionsDictionary["100104"].CurrentValue.Value, out margin)) barcodeRM = margin;
                 PrintObject.RightMargin = (double)barcodeRM / 100;
 
-                double.TryParse(ScannerObj.ConfigOptionsDictionary["100101"].CurrentValue.Value, out barcodeTM);
+                if (double.TryParse(ScannerObj.ConfigOptionsDictionary["100101"].CurrentValue.Value, out margin)) barcodeTM = margin;
                 PrintObject.TopMargin = (double)barcodeTM / 100;
 
-                double.TryParse(ScannerObj.ConfigOptionsDictionary["100102"].CurrentValue.Value, out barcodeBM);
+                if (double.TryParse(ScannerObj.ConfigOptionsDictionary["100102"].CurrentValue.Value, out margin)) barcodeBM = margin;
                 PrintObject.BottomMargin = (double)barcodeBM / 100;
 
                 byte paperIndex = 0;
@@ -634,17 +638,18 @@ namespace NGApplicationManager
                 double barcodeRM = 100;
                 double barcodeBM = 100;
                 double barcodeTM = 100;
+                double margin;
 
-                double.TryParse(GetManager().Resources.PreferenceGet("100103"), out barcodeLM);
+                if (double.TryParse(GetManager().Resources.PreferenceGet("100103"), out margin)) barcodeLM = margin;
                 PrintObject.LeftMargin = (double)barcodeLM / 100;
 
-                double.TryParse(GetManager().Resources.PreferenceGet("100104"), out barcodeRM);
+                if (double.TryParse(GetManager().Resources.PreferenceGet("100104"), out margin)) barcodeRM = margin;
                 PrintObject.RightMargin = (double)barcodeRM / 100;
 
-                double.TryParse(GetManager().Resources.PreferenceGet("100101"), out barcodeTM);
+                if (double.TryParse(GetManager().Resources.PreferenceGet("100101"), out margin)) barcodeTM = margin;
                 PrintObject.TopMargin = (double)barcodeTM / 100;
 
-                double.TryParse(GetManager().Resources.PreferenceGet("100102"), out barcodeBM);
+                if (double.TryParse(GetManager().Resources.PreferenceGet("100102"), out margin)) barcodeBM = margin;
                 PrintObject.BottomMargin = (double)barcodeBM / 100;
 
                 byte paperIndex = 0;
