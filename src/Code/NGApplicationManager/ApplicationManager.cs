@@ -27,7 +27,7 @@ namespace NGApplicationManager
         /// <summary>
         /// Saves a CSV-file of the staging scanner list.
         /// </summary>
-        public void SaveCSVStagingScannerListReport(string fileName)
+        public bool SaveCSVStagingScannerListReport(string fileName)
         {
             try
             {
@@ -36,13 +36,15 @@ namespace NGApplicationManager
             catch (System.Exception e)
             {
                 ReporterUtil.LogError(e.ToString(), e);
+                return false;
             }
+            return true;
         }
 
         /// <summary>
         /// Saves a CSV-file of the staging Online scanner list.
         /// </summary>
-        public void SaveOnlineCSVStagingScannerListReport(string fileName)
+        public bool SaveOnlineCSVStagingScannerListReport(string fileName)
         {
             try
             {
@@ -51,7 +53,9 @@ namespace NGApplicationManager
             catch (System.Exception e)
             {
                 ReporterUtil.LogError(e.ToString(), e);
+                return false;
             }
+            return true;
         }
         #endregion
 

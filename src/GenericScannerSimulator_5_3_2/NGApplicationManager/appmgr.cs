@@ -444,7 +444,7 @@ namespace NGApplicationManager
         }
 
        
-        public void SaveBarcodeReport(string fileName, int ReportType)
+        public bool SaveBarcodeReport(string fileName, int ReportType)
         {
             try
             {
@@ -453,7 +453,9 @@ namespace NGApplicationManager
             catch (Exception ex)
             {
                 ReporterUtil.LogError(ex.ToString(), ex);
+                return false;
             }
+            return true;
         }
 
         public bool RefreshSummaryReportPrintDialog(Scanner ScannerObj, ref NGPrint PrintObject)
@@ -712,7 +714,7 @@ namespace NGApplicationManager
             SMSReportObj.PrintReport();
         }
 
-        public void SaveSMSReport(string fileName)
+        public bool SaveSMSReport(string fileName)
         {
             try
             {
@@ -721,10 +723,12 @@ namespace NGApplicationManager
             catch (Exception ex)
             {
                 ReporterUtil.LogError(ex.ToString(), ex);
+                return false;
             }
+            return true;
         }
 
-        public void SaveSummaryReport(string fileName)
+        public bool SaveSummaryReport(string fileName)
         {
             try
             {
@@ -733,10 +737,12 @@ namespace NGApplicationManager
             catch (Exception ex)
             {
                 ReporterUtil.LogError(ex.ToString(), ex);
+                return false;
             }
+            return true;
         }
 
-        public void SaveSummaryReport(string fileName, bool IsOnlyChangedFromDef)
+        public bool SaveSummaryReport(string fileName, bool IsOnlyChangedFromDef)
         {
             try
             {
@@ -746,7 +752,9 @@ namespace NGApplicationManager
             catch (Exception ex)
             {
                 ReporterUtil.LogError(ex.ToString(), ex);
+                return false;
             }
+            return true;
         }
         #endregion
     }
