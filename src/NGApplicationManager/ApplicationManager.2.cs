@@ -276,8 +276,8 @@ namespace NGApplicationManager
 
                         if (!versionComparisonResult)
                         {
-                            //if the comparison resulted in inconclusive result i.e both version are greater than each other, add it to updated plugins list
-                            if (string.Compare(availablePlugin.Revision, localPlugins[pluginFamilyIndex].ScannerPlugInList[pluginIndex].ScannerPlugInVersionList.Last().Value.Revision) < 0)
+                            //if the comparison resulted in inconclusive result, add it to updated plugins list only when it is newer than the oldest local version
+                            if (string.Compare(availablePlugin.Revision, localPlugins[pluginFamilyIndex].ScannerPlugInList[pluginIndex].ScannerPlugInVersionList.Last().Value.Revision) > 0)
                                 updatedPlugins.Add(availablePlugin);
                         }
                     }

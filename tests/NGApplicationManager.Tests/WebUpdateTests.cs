@@ -18,6 +18,7 @@ namespace NGApplicationManager.Tests
     /// DS9908-WEB-R0002 updates DS9908-WEB-R0001 (installed by the tests that need it), DS3678 and LI4278 are new
     /// (DS9908-WEB-R0002 and DS3678 of plug-in schema 1.1);
     /// the application update brings Readme.txt and Notes.txt, the latter with a wrong checksum.
+    /// Data/Web/Older offers only DS9908-WEB-R0000.
     /// </summary>
     public class WebUpdateTests
     {
@@ -138,6 +139,17 @@ namespace NGApplicationManager.Tests
             });
             Assert.Equal(Codes.Success, done.ReturnCode);
             Assert.Equal("DS9908-WEB-R0002", Assert.Single(done.PluginUpdates).FullNameEx);
+            Assert.Empty(done.NewPlugins);
+        }
+
+        [Fact]
+        public void APluginOlderThanTheInstalledOneIsNoUpdate()
+        {
+            ApplicationManager manager = Connect(Path.Combine(Catalogue, "Older"), "123scan");
+            Assert.True(manager.InitAppUpdateService());
+            TestEnvironment.ImportPlugin("../Web/DS9908-R0001.scnplg");
+            CheckForUpdatesCompleteEventArgs done = Check(() => manager.CheckPlugInsUpdatesForScnFamilyAsync("DS9908"));
+            Assert.Empty(done.PluginUpdates);
             Assert.Empty(done.NewPlugins);
         }
 
