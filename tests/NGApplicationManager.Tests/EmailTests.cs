@@ -7,7 +7,7 @@ namespace NGApplicationManager.Tests
 {
     /// <summary>
     /// E-mail (jobs 70, 72, 73; 71 and 74 need WPF): each test points the mail stand-in at an outbox of its own and reads
-    /// back what was sent. A package that cannot be saved is not mailed, and the call still answers true.
+    /// back what was sent. A package that cannot be saved is not mailed, and the call answers false.
     /// </summary>
     public class EmailTests : IDisposable
     {
@@ -142,7 +142,7 @@ namespace NGApplicationManager.Tests
         {
             SMSPackage package = NewPackage(staging, NewFile("email-missing.scncfg"));
 
-            Assert.True(staging ? Manager.EmailStagingPackage(package) : Manager.EmailSMSPackage(package));
+            Assert.False(staging ? Manager.EmailStagingPackage(package) : Manager.EmailSMSPackage(package));
 
             AssertNothingSent();
         }

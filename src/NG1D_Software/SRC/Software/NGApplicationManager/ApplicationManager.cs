@@ -40,7 +40,7 @@ namespace NGApplicationManager
                 messageBody = messageBody.Replace("%smsfilename%", FN).Replace("%notes%", Package.Notes);
 
                 string tempFile = Path.GetTempFileName();
-                Directory.CreateDirectory(tempFile + ".sms");
+                DirectoryInfo tempFolder = Directory.CreateDirectory(tempFile + ".sms");
                 tempFile = tempFile + ".sms\\" + Path.GetFileName(Package.Filename);
 
                 if (File.Exists(tempFile))
@@ -51,11 +51,13 @@ namespace NGApplicationManager
                     }
                     catch (Exception ex)
                     {                        
+                        Package.Filename = origFileName;
                         return false;
                     }
                 }
 
-                if (SaveSMSPackage(Package, tempFile, false) == GlobalEnumerations.IOReturnCodes.Saved)
+                bool saved = SaveSMSPackage(Package, tempFile, false) == GlobalEnumerations.IOReturnCodes.Saved;
+                if (saved)
                 {
 
                     EmailClient emailClient = new EmailClient();
@@ -66,7 +68,11 @@ namespace NGApplicationManager
 
                 }
 
+                tempFolder.Delete(true);
+                File.Delete(Path.ChangeExtension(tempFolder.FullName, null));
                 Package.Filename = origFileName;
+                if (!saved)
+                    return false;
 
             }
             catch (Exception ex)

@@ -242,6 +242,7 @@ namespace NGApplicationManager
                     }
                     catch (Exception)
                     {
+                        Package.Filename = origPath;
                         return false;
                     }
                 }
@@ -255,7 +256,11 @@ namespace NGApplicationManager
                     email.SendEmail(new ArrayList(), Package.Name + " - " + fname + " " + Properties.NGApplicationManagerRes.StagingPackageOption_Message
                         , attachments, emailText);
                 }
+                dirTemp.Delete(true);
+                File.Delete(Path.ChangeExtension(dirTemp.FullName, null));
                 Package.Filename = origPath;
+                if (result != GlobalEnumerations.IOReturnCodes.NoError)
+                    return false;
             }
             catch
             {
