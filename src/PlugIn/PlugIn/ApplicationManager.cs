@@ -255,7 +255,7 @@ namespace NGApplicationManager
                         }
                     }
                     else
-                        Status = IOReturnCodes.OK;
+                        Status = IOReturnCodes.ErrorImportPlugin;
                 }
             }
             else
