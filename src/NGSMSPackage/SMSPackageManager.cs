@@ -170,7 +170,7 @@ namespace NGSMSPackage
             {
                 using (ZipArchive archive = new ZipArchive(File.Create(fileName), ZipArchiveMode.Create))
                 {
-                    foreach (string plugin in rules.Select(r => PluginFile(pluginFullname(r))).Distinct().Where(File.Exists))
+                    foreach (string plugin in rules.Select(r => pluginFileOf(package, r)).Distinct().Where(File.Exists))
                     {
                         archive.CreateEntryFromFile(plugin, package.GlobalData.PluginFolder + "/" + Path.GetFileName(plugin));
                     }
@@ -208,12 +208,12 @@ namespace NGSMSPackage
                 new XElement("notes", package.Notes),
                 writeValue("execution-mode", package.ExecutionMode),
                 writeValue("log-method", package.LogMethod),
-                rules.Select(rule => describeRule(rule, configurations)));
+                rules.Select(rule => describeRule(package, rule, configurations)));
         }
 
-        private static XElement describeRule(SMSRule rule, Dictionary<int, string> configurations)
+        private static XElement describeRule(SMSPackage package, SMSRule rule, Dictionary<int, string> configurations)
         {
-            string plugin = PluginFile(pluginFullname(rule));
+            string plugin = pluginFileOf(package, rule);
             string configuration = ConfigurationOf(rule, configurations);
             return new XElement("rule",
                 new XAttribute("id", rule.Id),
@@ -250,6 +250,18 @@ namespace NGSMSPackage
         private static string pluginFullname(SMSRule rule)
         {
             return rule.Plugin != null && rule.Plugin.IsAvailable ? rule.Plugin.FullNameEx : rule.PluginFullname;
+        }
+
+        /// <summary>
+        /// The plug-in file of a rule: the library's, else the copy its opened package carries
+        /// (a plug-in-file name in the package's plug-in folder; a staging package's rules hold its full path).
+        /// </summary>
+        private static string pluginFileOf(SMSPackage package, SMSRule rule)
+        {
+            string plugin = PluginFile(pluginFullname(rule));
+            if (File.Exists(plugin) || rule.PluginFilename == null || pluginFullname(rule) != rule.PluginFullname)
+                return plugin;
+            return Path.Combine(package.ExtractedFilePath + "\\" + package.GlobalData.PluginFolder, rule.PluginFilename);
         }
 
         /// <summary>

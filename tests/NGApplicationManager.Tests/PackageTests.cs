@@ -275,6 +275,18 @@ namespace NGApplicationManager.Tests
         }
 
         [Fact]
+        public void PackageSavedAgainKeepsThePluginItCarriesThatTheLibraryLacks()
+        {
+            string file = Path.Combine(Folder("Carried"), "Carried.smspkg");
+            Manager.SaveSMSPackage(Manager.GetSMSPackage(DataFile("Carried.smspkg"), false), file, false);
+
+            SMSPackage again = Manager.GetSMSPackage(file, false);
+
+            Assert.Equal("DS9998-STANDARD-R0001.scnplg", again.Rules[0].PluginFilename);
+            Assert.True(File.Exists(Path.Combine(again.ExtractedFilePath, again.GlobalData.PluginFolder, again.Rules[0].PluginFilename)));
+        }
+
+        [Fact]
         public void CorruptPackageFileIsNotFound()
         {
             string file = Path.Combine(Folder("Corrupt"), "Bad.pkg");
