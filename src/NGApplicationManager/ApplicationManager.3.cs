@@ -358,7 +358,7 @@ namespace NGApplicationManager
                                                               ScannerObject.Model,
                                                               ScannerObject.SerialNumber,
                                                               ScannerObject.TimeStamp.ToString("yyyy.MM.dd"),
-                                                              ScannerObject.TimeStamp.ToString("hh-mm-ss"),
+                                                              ScannerObject.TimeStamp.ToString("HH-mm-ss"),
                                                               ".scnstc");
                     FileName = Path.GetFileNameWithoutExtension(ScannerObject.Filename);
                 }
@@ -491,7 +491,7 @@ namespace NGApplicationManager
                         Scanner.Filename = Filename;
                         Scanner.Firmware = item.Firmware;
                         Scanner.DateOfManu = item.DateOfManu;
-                        DateModified = File.GetLastAccessTime(Filename);
+                        DateModified = File.GetLastWriteTime(Filename);
                     }
                     else
                     {
@@ -500,7 +500,7 @@ namespace NGApplicationManager
                     returnState = statisticsManager.GetStatisticDataFromFile(ref Scanner);
 
                     if (Path.GetDirectoryName(Filename).ToUpper().Contains(Environment.GetFolderPath(Environment.SpecialFolder.InternetCache).ToUpper()) ||
-                        Path.GetDirectoryName(Filename).ToUpper().Contains(Path.GetTempPath().ToUpper()))
+                        (Path.GetDirectoryName(Filename) + Path.DirectorySeparatorChar).ToUpper().Contains(Path.GetTempPath().ToUpper()))
                     {
                         Scanner.Filename = Paths.StatisticsPath + @"\" + Path.GetFileName(Filename);
                     }
