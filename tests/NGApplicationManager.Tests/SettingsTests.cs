@@ -202,7 +202,8 @@ namespace NGApplicationManager.Tests
         public void ASavedOrOpenedFileHeadsTheRecentFilesAndTheEleventhDropsTheOldest()
         {
             Scanner scanner = Manager.GetScanner(TestEnvironment.ImportPlugin("LS2208.scnplg"));
-            string folder = NewFolder();
+            // files in the temp folder stay off the list, so these are saved beside the tests
+            string folder = Directory.CreateDirectory(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Recent", Guid.NewGuid().ToString("N"))).FullName;
             List<string> saved = new List<string>();
             for (int i = 0; i < 11; i++)
             {

@@ -139,9 +139,10 @@ namespace NGApplicationManager
                     }
                 }
             }
+            XmlReader configReader = null;
             try
             {
-                XmlReader configReader = XmlReader.Create(Paths.App + "\\AppConfig.xml");
+                configReader = XmlReader.Create(Paths.App + "\\AppConfig.xml");
                 using (Stream file = assembly.GetManifestResourceStream(assembly.GetName().Name + ".AppConfigInternal.xml"))
                 {
                     XmlReader internalReader = XmlReader.Create(file);
@@ -172,8 +173,11 @@ namespace NGApplicationManager
             }
             catch(Exception)
             {
+                if (configReader != null)
+                    configReader.Close();
                 System.Windows.Forms.MessageBox.Show(NGApplicationManagerRes.ApplicationConfigura_Message2, NGApplicationManagerRes.ApplicationConfigura_Message1, MessageBoxButtons.OK, MessageBoxIcon.Error);
                 System.Windows.Forms.Application.Exit();
+                throw;
             }
         }
 
@@ -509,7 +513,7 @@ namespace NGApplicationManager
 
             //don't save the files which were opened from the temp path
             string directory = new FileInfo(newFileItem.FilenameWithPath).Directory.ToString().ToUpper();
-            if (directory == Paths.SystemTemp.ToUpper() || directory == Paths.Temp.ToUpper() || directory.Contains(Path.GetTempPath()))
+            if (directory == Paths.SystemTemp.ToUpper() || directory == Paths.Temp.ToUpper() || directory.Contains(Path.GetTempPath().ToUpper()))
                 return;
 
             //Checks if we already have 10 files on the list, if so delete the last one of it
