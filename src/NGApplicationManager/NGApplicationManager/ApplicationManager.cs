@@ -166,6 +166,7 @@ namespace NGApplicationManager
                 }
 
                 //Write the file
+                XmlTextWriter xmlwritter = null;
                 try
                 {
                     if (File.Exists(Filename))
@@ -173,7 +174,7 @@ namespace NGApplicationManager
                         File.Delete(Filename);
                     }
 
-                    XmlTextWriter xmlwritter = new XmlTextWriter(Filename, Encoding.UTF8);
+                    xmlwritter = new XmlTextWriter(Filename, Encoding.UTF8);
 
                     //Give a little bit formatting to the file if possible
                     xmlwritter.Formatting = Formatting.Indented;
@@ -184,6 +185,8 @@ namespace NGApplicationManager
                 }
                 catch (Exception exp)
                 {
+                    try { if (xmlwritter != null) xmlwritter.Close(); }
+                    catch (Exception) {/* closing releases the file even when it fails */ }
                     if (exp is UnauthorizedAccessException)
                     {
                         return GlobalEnumerations.IOReturnCodes.AccessDenied;
