@@ -48,10 +48,10 @@ namespace NGWebServiceManager
         {
             new XElement("manifest", new XAttribute("version", Version),
                 FileUpdates.Select(update => new XElement("file",
-                    new XAttribute("source", update.AbsoluteSourcePath),
+                    update.AbsoluteSourcePath == null ? null : new XAttribute("source", update.AbsoluteSourcePath),
                     new XAttribute("target", update.AbsoluteTargetPath),
                     new XAttribute("size", update.SizeInBytes),
-                    new XAttribute("md5", update.CheckSum)))).Save(manifestFile);
+                    update.CheckSum == null ? null : new XAttribute("md5", update.CheckSum)))).Save(manifestFile);
             return true;
         }
     }
