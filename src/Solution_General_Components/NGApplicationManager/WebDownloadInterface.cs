@@ -46,23 +46,30 @@ namespace NGApplicationManager
             Thread.Sleep(1000);
                 nge.WebUpdateEventRaiser(e);
             Thread.Sleep(1000); //If you didn’t slept, the whole thing will be done in a moment
+                e.UpdateProgress(GlobalEnumerations.WebUpdateStages.WU_DOWNLOADING_UPDATE_INFORMATION, 20);
                 nge.WebUpdateEventRaiser(e);
             Thread.Sleep(1000);
+                e.UpdateProgress(GlobalEnumerations.WebUpdateStages.WU_DOWNLOADING_UPDATE_INFORMATION, 40);
                 nge.WebUpdateEventRaiser(e);
             Thread.Sleep(1000);
+                e.UpdateProgress(GlobalEnumerations.WebUpdateStages.WU_DOWNLOADING_UPDATE_INFORMATION, 60);
                 nge.WebUpdateEventRaiser(e);
             Thread.Sleep(1000);
+                e.UpdateProgress(GlobalEnumerations.WebUpdateStages.WU_DOWNLOADING_UPDATE_INFORMATION, 80);
                 nge.WebUpdateEventRaiser(e);
             Thread.Sleep(1000);
+                e.UpdateProgress(GlobalEnumerations.WebUpdateStages.WU_DOWNLOADING_UPDATE_INFORMATION, 100);
                 nge.WebUpdateEventRaiser(e);
             Thread.Sleep(1000);
 
             //Update information processing and tranforming
             for (int i = 0; i < 100; i++)
                 {
+                    e.UpdateProgress(GlobalEnumerations.WebUpdateStages.WU_TRANSFORMING_UPDATE_INFORMATION, i);
                     nge.WebUpdateEventRaiser(e);
                     Thread.Sleep(100);
                 }
+            e.UpdateProgress(GlobalEnumerations.WebUpdateStages.WU_TRANSFORMING_UPDATE_INFORMATION, 100);
             nge.WebUpdateEventRaiser(e);
             Thread.Sleep(1000);    //If you didn’t slept, this stage will be done in a moment
 
