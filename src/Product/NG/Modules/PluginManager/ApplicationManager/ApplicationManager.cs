@@ -599,7 +599,7 @@ namespace NGApplicationManager
             }
             catch (Exception)
             {
-                synapseCode = "";
+                throw;
             }
             return synapseCode;
         }
