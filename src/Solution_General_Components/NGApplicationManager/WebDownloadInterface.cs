@@ -93,7 +93,8 @@ namespace NGApplicationManager
             nge.WebUpdateEventRaiser(e);
             Thread.Sleep(1000);    //If you didn’t slept, this stage will be done in a moment
 
-            NGEvents.GetManager().WebUpdateCompleteEventRaiser(new WebUpdateCompleteEventArgs(GlobalEnumerations.WebUpdateCompleteReturnCodes.WU_SUCCESS)); //This is just like the call back, it doesnt realy means completed
+            if (!_IsCanceled)
+                NGEvents.GetManager().WebUpdateCompleteEventRaiser(new WebUpdateCompleteEventArgs(GlobalEnumerations.WebUpdateCompleteReturnCodes.WU_SUCCESS)); //This is just like the call back, it doesnt realy means completed
         }
 
         public void StopWebDownload()
