@@ -45,7 +45,7 @@ namespace NGApplicationManager.Tests
             return library;
         }
 
-        #region Jobs 54-57: the rule library
+        #region The rule library
 
         [Fact]
         public void NewRuleTakesATakenNameChanged()
@@ -143,7 +143,7 @@ namespace NGApplicationManager.Tests
 
         #endregion
 
-        #region Job 26: ADF buffers (RefreshScannerHexBuffers)
+        #region ADF buffers (RefreshScannerHexBuffers)
 
         // DS9908: parameters 392, 235, 98/104, 99/105, 100/106; ADF 1.1, buffer 16 bytes, 6 action bytes a rule, prefix/suffix required
         private static Scanner AdfScanner()

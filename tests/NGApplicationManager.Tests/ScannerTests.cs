@@ -202,7 +202,7 @@ namespace NGApplicationManager.Tests
             Assert.Equal(System.IO.Ports.SerialPort.GetPortNames().OrderBy(p => p), manager.GetCOMPortList());
         }
 
-        #region Jobs that read through a plug-in
+        #region Configurations read through a plug-in
 
         /// <summary>Installs the plug-ins of Data/Scanners and plugs in the scanners of Imagers.xml: DS2208 A, B (R0003's firmware), C (older firmware), a DS4308, two RS-232 scanners.</summary>
         private List<RSMScanner> ConnectImagers()
