@@ -386,18 +386,15 @@ namespace NGApplicationManager
                                     tempRuleSet.Name = RuleSets[i].Attributes["name"].Value;
                                     if (RuleSets[i].Attributes["custom-name"] != null)
                                     {
-                                        string temp1 = RuleSets[i].Attributes["custom-name"].Value;
-                                        tempRuleSet.CustomName = MDFCodec.ConvertHexBytesToString(temp1);
+                                        tempRuleSet.CustomName = MDFCodec.ConvertHexBytesToString(RuleSets[i].Attributes["custom-name"].Value);
                                     }
                                     if (RuleSets[i].Attributes["prefix"] != null)
                                     {
-                                        string temp2 = RuleSets[i].Attributes["prefix"].Value;
-                                        tempRuleSet.Prefix = MDFCodec.ConvertHexBytesToString(temp2);
+                                        tempRuleSet.Prefix = MDFCodec.ConvertHexBytesToString(RuleSets[i].Attributes["prefix"].Value);
                                     }
                                     if (RuleSets[i].Attributes["suffix"] != null)
                                     {
-                                        string temp3 = RuleSets[i].Attributes["suffix"].Value;
-                                        tempRuleSet.Suffix = MDFCodec.ConvertHexBytesToString(temp3);
+                                        tempRuleSet.Suffix = MDFCodec.ConvertHexBytesToString(RuleSets[i].Attributes["suffix"].Value);
                                     }
                                 }
 
