@@ -366,7 +366,7 @@ namespace NGApplicationManager
                             ScannerObject.RawParameterDictionary["834"].SetCurrentValue(mdfBuffer);
 
                             if (ScannerObject.RawParameterDictionary["881"].CurrentValue.Value == _MINUS_ONE ||
-                                ScannerObject.RawParameterDictionary["881"].CurrentValue.Value == "1")
+                                ScannerObject.RawParameterDictionary["881"].CurrentValue.Value == _ONE)
                             {
                                 ScannerObject.RawParameterDictionary["881"].SetCurrentValue(
                                     (ScannerObject.MDFParameterCat.PreferredSymbol.IsEnabled ?
@@ -392,7 +392,7 @@ namespace NGApplicationManager
                                 ScannerObject.RawParameterDictionary["880"].SetCurrentValue("1");
 
                                 if (ScannerObject.RawParameterDictionary["881"].CurrentValue.Value == _MINUS_ONE ||
-                                ScannerObject.RawParameterDictionary["881"].CurrentValue.Value == "1")
+                                ScannerObject.RawParameterDictionary["881"].CurrentValue.Value == _ONE)
                                 {
                                     ScannerObject.RawParameterDictionary["881"].SetCurrentValue(
                                         (ScannerObject.MDFParameterCat.PreferredSymbol.IsEnabled ?

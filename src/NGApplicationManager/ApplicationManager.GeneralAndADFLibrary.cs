@@ -714,7 +714,7 @@ namespace NGApplicationManager
                 {
                     // get an instance of current running process
                     Process p = Process.GetCurrentProcess();
-                    if (p.WorkingSet64 > (100 * 1024 * 1024))
+                    if (p.WorkingSet64 > (100 * megaByte))
                     {
                         if (reduce)
                         {
