@@ -314,9 +314,8 @@ namespace NGApplicationManager
                 {
                 }
 
-                string para1 = "";
-                string para2 = "";
-                string para3 = "";
+                string attribQuery = "";
+                string attribReply = "";
                 List<string> normalPara = new List<string>();
                 List<string> safeArrPara = new List<string>();
                 RSMStatus result = RSMStatus.RSM_NO_RESPONSE_FAILED;
@@ -348,22 +347,22 @@ namespace NGApplicationManager
                         else
                         {
                             if (!isRSMAttribSupported || (isRSMAttribSupported && parameterList.Contains(para.ID)))
-                                para1 = para1 + para.ID + ",";
+                                attribQuery = attribQuery + para.ID + ",";
                         }
                     }
                 }
-                if (para1.Length > 0)
+                if (attribQuery.Length > 0)
                 {
-                    string attributeList = @"<attrib_list>" + para1.Substring(0, para1.Length - 1) + @"</attrib_list>";
+                    string attributeList = @"<attrib_list>" + attribQuery.Substring(0, attribQuery.Length - 1) + @"</attrib_list>";
                     rsmControl.EnterPrivilegeModeWhenProgramming = false;
-                    result = rsmControl.GetScannerAttributes(ConnectedScanner, attributeList, out para2);
+                    result = rsmControl.GetScannerAttributes(ConnectedScanner, attributeList, out attribReply);
                     if (result != RSMStatus.RSM_SUCCESS)
                     {
                         if (result == RSMStatus.RSM_INV_ATTRIBUTE)
                         {
-                            attributeList = @"<attrib_list>" + 533 + "," + para1.Substring(0, para1.Length - 1) + @"</attrib_list>";
+                            attributeList = @"<attrib_list>" + 533 + "," + attribQuery.Substring(0, attribQuery.Length - 1) + @"</attrib_list>";
                             rsmControl.EnterPrivilegeModeWhenProgramming = false;
-                            result = rsmControl.GetScannerAttributes(ConnectedScanner, attributeList, out para2);
+                            result = rsmControl.GetScannerAttributes(ConnectedScanner, attributeList, out attribReply);
                         }
                         if (result != RSMStatus.RSM_SUCCESS)
                         {
@@ -372,23 +371,23 @@ namespace NGApplicationManager
                         }
                     }
 
-                    readAttribList(tempScanner, para2, true);
+                    readAttribList(tempScanner, attribReply, true);
                 }
 
                 if (tempScanner.RawParameterDictionary.ContainsKey("616"))
                 {
                     //copy the current config name to the scanner personality
-                    para1 = "<attrib_list>" + "616" + "</attrib_list>";
+                    attribQuery = "<attrib_list>" + "616" + "</attrib_list>";
                     rsmControl.EnterPrivilegeModeWhenProgramming = false;
-                    result = rsmControl.GetScannerAttributes(ConnectedScanner, para1, out para2);
+                    result = rsmControl.GetScannerAttributes(ConnectedScanner, attribQuery, out attribReply);
                     if (result == RSMStatus.RSM_SUCCESS)
                     {
-                        if (string.IsNullOrEmpty(para2.Trim()) || string.Compare(para2.Trim(), @"<attrib_list><attribute></attribute></attrib_list>") == 0)
+                        if (string.IsNullOrEmpty(attribReply.Trim()) || string.Compare(attribReply.Trim(), @"<attrib_list><attribute></attribute></attrib_list>") == 0)
                         {
-                            result = ReCheckGetAttributes(ConnectedScanner, "616", false, out para2);
+                            result = ReCheckGetAttributes(ConnectedScanner, "616", false, out attribReply);
                             if (result == RSMStatus.RSM_SUCCESS)
                             {
-                                readAttribList(tempScanner, para2, true);
+                                readAttribList(tempScanner, attribReply, true);
                                 tempScanner.ConfigName = tempScanner.RawParameterDictionary["616"].CurrentValue.Value.Trim();
                             }
                             else
@@ -398,16 +397,16 @@ namespace NGApplicationManager
                         }
                         else
                         {
-                            readAttribList(tempScanner, para2, true);
+                            readAttribList(tempScanner, attribReply, true);
                             tempScanner.ConfigName = tempScanner.RawParameterDictionary["616"].CurrentValue.Value.Trim();
                         }
                     }
                     else
                     {
-                        result = ReCheckGetAttributes(ConnectedScanner, "616", false, out para2);
+                        result = ReCheckGetAttributes(ConnectedScanner, "616", false, out attribReply);
                         if (result == RSMStatus.RSM_SUCCESS)
                         {
-                            readAttribList(tempScanner, para2, true);
+                            readAttribList(tempScanner, attribReply, true);
                             tempScanner.ConfigName = tempScanner.RawParameterDictionary["616"].CurrentValue.Value.Trim();
                         }
                         else
@@ -426,26 +425,26 @@ namespace NGApplicationManager
                 {
 
                     safeArrPara.Sort(compareStringAsInt);
-                    string safeArrPara1 = "";
-                    safeArrPara1 = safeArrPara.Aggregate(safeArrPara1, (current, safePara) => current + (safePara + ","));
+                    string safeArrParaIDs = "";
+                    safeArrParaIDs = safeArrPara.Aggregate(safeArrParaIDs, (current, safePara) => current + (safePara + ","));
 
                     if (safeArrPara.Count == 1)
                     {
-                        para1 = "<attrib_list>" + safeArrPara1.Substring(0, safeArrPara1.Length - 1) + "</attrib_list>";
+                        attribQuery = "<attrib_list>" + safeArrParaIDs.Substring(0, safeArrParaIDs.Length - 1) + "</attrib_list>";
                         rsmControl.EnterPrivilegeModeWhenProgramming = true;
-                        result = rsmControl.GetScannerAttributes(ConnectedScanner, para1, out para2);
+                        result = rsmControl.GetScannerAttributes(ConnectedScanner, attribQuery, out attribReply);
                         if (result != RSMStatus.RSM_SUCCESS)
                         {
-                            result = ReCheckGetAttributes(ConnectedScanner, safeArrPara1.Substring(0, safeArrPara1.Length - 1), true, out para2);
+                            result = ReCheckGetAttributes(ConnectedScanner, safeArrParaIDs.Substring(0, safeArrParaIDs.Length - 1), true, out attribReply);
                             if (result != RSMStatus.RSM_SUCCESS)
                             {
                                 tempScanner.State = GlobalEnumerations.ScannerObjectStates.PARAM_RETREVE_FAILED;
                                 return tempScanner;
                             }
                         }
-                        else if ((string.IsNullOrEmpty(para2.Trim())) || (string.Compare(para2.Trim(), @"<attrib_list><attribute></attribute></attrib_list>") == 0))
+                        else if ((string.IsNullOrEmpty(attribReply.Trim())) || (string.Compare(attribReply.Trim(), @"<attrib_list><attribute></attribute></attrib_list>") == 0))
                         {
-                            result = ReCheckGetAttributes(ConnectedScanner, safeArrPara1.Substring(0, safeArrPara1.Length - 1), true, out para2);
+                            result = ReCheckGetAttributes(ConnectedScanner, safeArrParaIDs.Substring(0, safeArrParaIDs.Length - 1), true, out attribReply);
                             if (result != RSMStatus.RSM_SUCCESS)
                             {
                                 tempScanner.State = GlobalEnumerations.ScannerObjectStates.PARAM_RETREVE_FAILED;
@@ -455,16 +454,16 @@ namespace NGApplicationManager
                     }
                     else
                     {
-                        para1 = "<attrib_list>" + safeArrPara1.Substring(0, safeArrPara1.Length - 1) + "</attrib_list>";
+                        attribQuery = "<attrib_list>" + safeArrParaIDs.Substring(0, safeArrParaIDs.Length - 1) + "</attrib_list>";
                         rsmControl.EnterPrivilegeModeWhenProgramming = true;
-                        result = rsmControl.GetScannerAttributes(ConnectedScanner, para1, out para2);
+                        result = rsmControl.GetScannerAttributes(ConnectedScanner, attribQuery, out attribReply);
                         if (result != RSMStatus.RSM_SUCCESS)
                         {
                             tempScanner.State = GlobalEnumerations.ScannerObjectStates.PARAM_RETREVE_FAILED;
                             return tempScanner;
                         }
                     }
-                    readAttribList(tempScanner, para2, true);
+                    readAttribList(tempScanner, attribReply, true);
                 }
 
                 //when null strings are tried to be read the output buffer becomes too large so reading null strings seperately
@@ -483,57 +482,57 @@ namespace NGApplicationManager
                         {
                             if (para.ParaValues.ContainsKey(GlobalEnumerations.ScanToneParameterOptions.STATUS_PARAMETER))
                             {
-                                para1 = "<attrib_list>" + para.ParaValues[GlobalEnumerations.ScanToneParameterOptions.STATUS_PARAMETER].Caption + "</attrib_list>";
-                                result = rsmControl.GetScannerAttributes(ConnectedScanner, para1, out para2);
-                                if (result == RSMStatus.RSM_SUCCESS && (para2.Contains(">2<") || para2.Contains(">1<")))
+                                attribQuery = "<attrib_list>" + para.ParaValues[GlobalEnumerations.ScanToneParameterOptions.STATUS_PARAMETER].Caption + "</attrib_list>";
+                                result = rsmControl.GetScannerAttributes(ConnectedScanner, attribQuery, out attribReply);
+                                if (result == RSMStatus.RSM_SUCCESS && (attribReply.Contains(">2<") || attribReply.Contains(">1<")))
                                 {
-                                    para1 = "<attrib_list>" + paraID + "</attrib_list>";
-                                    result = rsmControl.GetScannerAttributes(ConnectedScanner, para1, out para2);
+                                    attribQuery = "<attrib_list>" + paraID + "</attrib_list>";
+                                    result = rsmControl.GetScannerAttributes(ConnectedScanner, attribQuery, out attribReply);
                                     if (result != RSMStatus.RSM_SUCCESS)
                                     {
-                                        result = ReCheckGetAttributes(ConnectedScanner, paraID, false, out para2);
+                                        result = ReCheckGetAttributes(ConnectedScanner, paraID, false, out attribReply);
                                         if (result != RSMStatus.RSM_SUCCESS)
                                         {
                                             tempScanner.State = GlobalEnumerations.ScannerObjectStates.PARAM_RETREVE_FAILED;
                                             return tempScanner;
                                         }
                                     }
-                                    else if ((string.IsNullOrEmpty(para2.Trim())) || (string.Compare(para2.Trim(), @"<attrib_list><attribute></attribute></attrib_list>") == 0))
+                                    else if ((string.IsNullOrEmpty(attribReply.Trim())) || (string.Compare(attribReply.Trim(), @"<attrib_list><attribute></attribute></attrib_list>") == 0))
                                     {
-                                        result = ReCheckGetAttributes(ConnectedScanner, paraID, false, out para2);
+                                        result = ReCheckGetAttributes(ConnectedScanner, paraID, false, out attribReply);
                                         if (result != RSMStatus.RSM_SUCCESS)
                                         {
                                             tempScanner.State = GlobalEnumerations.ScannerObjectStates.PARAM_RETREVE_FAILED;
                                             return tempScanner;
                                         }
                                     }
-                                    readAttribList(tempScanner, para2, true);
+                                    readAttribList(tempScanner, attribReply, true);
                                 }
                             }
                         }
                         else
                         {
-                            para1 = "<attrib_list>" + paraID + "</attrib_list>";
-                            result = rsmControl.GetScannerAttributes(ConnectedScanner, para1, out para2);
+                            attribQuery = "<attrib_list>" + paraID + "</attrib_list>";
+                            result = rsmControl.GetScannerAttributes(ConnectedScanner, attribQuery, out attribReply);
                             if (result != RSMStatus.RSM_SUCCESS)
                             {
-                                result = ReCheckGetAttributes(ConnectedScanner, paraID, false, out para2);
+                                result = ReCheckGetAttributes(ConnectedScanner, paraID, false, out attribReply);
                                 if (result != RSMStatus.RSM_SUCCESS && paraID != "614")
                                 {
                                     tempScanner.State = GlobalEnumerations.ScannerObjectStates.PARAM_RETREVE_FAILED;
                                     return tempScanner;
                                 }
                             }
-                            else if ((string.IsNullOrEmpty(para2.Trim())) || (string.Compare(para2.Trim(), @"<attrib_list><attribute></attribute></attrib_list>") == 0))
+                            else if ((string.IsNullOrEmpty(attribReply.Trim())) || (string.Compare(attribReply.Trim(), @"<attrib_list><attribute></attribute></attrib_list>") == 0))
                             {
-                                result = ReCheckGetAttributes(ConnectedScanner, paraID, false, out para2);
+                                result = ReCheckGetAttributes(ConnectedScanner, paraID, false, out attribReply);
                                 if (result != RSMStatus.RSM_SUCCESS && paraID != "614")
                                 {
                                     tempScanner.State = GlobalEnumerations.ScannerObjectStates.PARAM_RETREVE_FAILED;
                                     return tempScanner;
                                 }
                             }
-                            readAttribList(tempScanner, para2, true);
+                            readAttribList(tempScanner, attribReply, true);
                         }
                     }
                 }
@@ -655,9 +654,9 @@ namespace NGApplicationManager
                         }
                     }
                 }
-                int id1 = (ConnectedScanner.BluetoothState == 2 && ConnectedScanner.SecondaryScanner != null) ? ConnectedScanner.SecondaryScanner.Id : ConnectedScanner.Id;
+                int assetInfoScannerID = (ConnectedScanner.BluetoothState == 2 && ConnectedScanner.SecondaryScanner != null) ? ConnectedScanner.SecondaryScanner.Id : ConnectedScanner.Id;
                 string cableType;
-                bool isBarSupported = rsmControl.GetExtendedAssetInfo(id1, out cableType);
+                bool isBarSupported = rsmControl.GetExtendedAssetInfo(assetInfoScannerID, out cableType);
                 KeyValuePair<string, Parameter> cableParameter = tempScanner.RawParameterDictionary.SingleOrDefault(o => o.Key == "45001");
                 if (isBarSupported && !string.IsNullOrEmpty(cableType))
                 {
