@@ -50,9 +50,9 @@ namespace NGApplicationManager
 
             // Method actions:
 
-            foreach (ScannerFamily S1 in list)
+            foreach (ScannerFamily family in list)
             {
-                foreach (ScannerPlugIn plugIn in S1.ScannerPlugInList)
+                foreach (ScannerPlugIn plugIn in family.ScannerPlugInList)
                 {
                     pluginCount++;
                     sbAllPlugins.AppendLine(Environment.NewLine + "------------------------------------------------------------------------------------------");
@@ -142,9 +142,9 @@ namespace NGApplicationManager
             sb.AppendLine();
             sb.Append("Supported Scanner Models : ");
 
-            foreach (string sN1 in scanner.Plugin.Models)
+            foreach (string model in scanner.Plugin.Models)
             {
-                sb.Append(sN1 + Environment.NewLine + "                           ");
+                sb.Append(model + Environment.NewLine + "                           ");
             }
 
             sb.AppendLine();
@@ -182,10 +182,10 @@ namespace NGApplicationManager
                 RawParamGrpCopyDicKey++;
             }
 
-            foreach (var S1 in RawParamGrpCopyDic.Values)
+            foreach (var paramGroup in RawParamGrpCopyDic.Values)
             {
                 sb.AppendLine("".PadRight(headerStr.Length, '-'));
-                string groupName = " Section " + sectionCount.ToString() + " : " + S1.Title;
+                string groupName = " Section " + sectionCount.ToString() + " : " + paramGroup.Title;
                 sb.AppendLine(groupName);
                 sectionCount++;
                 sb.AppendLine("".PadRight(headerStr.Length, '-'));
@@ -193,27 +193,27 @@ namespace NGApplicationManager
                 StringBuilder tempStrBuilder = new StringBuilder();
                 SortedDictionary<int, string> tempStrDictionary = new SortedDictionary<int, string>();
 
-                foreach (var S2 in S1.Parameters)
+                foreach (var param in paramGroup.Parameters)
                 {
-                    if (int.TryParse(S2.ID, out tempIntValue) && S2.ValueType != "A")
+                    if (int.TryParse(param.ID, out tempIntValue) && param.ValueType != "A")
                     {
-                        if (!(S2.ID.StartsWith("45") && S2.ID.Length > 4))
+                        if (!(param.ID.StartsWith("45") && param.ID.Length > 4))
                         {
                             tempStrBuilder.Clear();
-                            tempStrBuilder.Append(" " + S2.ID.PadRight(14) + " " + S2.Name.PadRight(40) + " " + S2.ValueType.PadRight(6) + " " + S2.DefaultValue.Value.PadRight(15));
+                            tempStrBuilder.Append(" " + param.ID.PadRight(14) + " " + param.Name.PadRight(40) + " " + param.ValueType.PadRight(6) + " " + param.DefaultValue.Value.PadRight(15));
 
-                            if (S2.UIType == "RANGE")
+                            if (param.UIType == "RANGE")
                             {
-                                tempStrBuilder.AppendLine("Min  - " + S2.SpinnerMin.ToString());
-                                tempStrBuilder.AppendLine("".PadRight(headerStr.Length - 40) + "Max  - " + S2.SpinnerMax.ToString());
-                                tempStrBuilder.AppendLine("".PadRight(headerStr.Length - 40) + "Step - " + S2.SpinnerStep.ToString());
+                                tempStrBuilder.AppendLine("Min  - " + param.SpinnerMin.ToString());
+                                tempStrBuilder.AppendLine("".PadRight(headerStr.Length - 40) + "Max  - " + param.SpinnerMax.ToString());
+                                tempStrBuilder.AppendLine("".PadRight(headerStr.Length - 40) + "Step - " + param.SpinnerStep.ToString());
                                 tempStrBuilder.AppendLine();
                             }
                             else
                             {
-                                foreach (var S3 in S2.ParaValues.Values)
+                                foreach (var paraValue in param.ParaValues.Values)
                                 {
-                                    tempStrBuilder.AppendLine(("[" + S3.Value + "] - " + S3.Caption).PadRight(40));
+                                    tempStrBuilder.AppendLine(("[" + paraValue.Value + "] - " + paraValue.Caption).PadRight(40));
                                     tempStrBuilder.Append("".PadRight(headerStr.Length - 40));
                                 }
 
@@ -225,9 +225,9 @@ namespace NGApplicationManager
                     }
                 }
 
-                foreach (var S3 in tempStrDictionary.Values)
+                foreach (var paramText in tempStrDictionary.Values)
                 {
-                    sb.Append(S3);
+                    sb.Append(paramText);
                 }
             }
 
@@ -315,31 +315,31 @@ namespace NGApplicationManager
                             Capability cap = (Capability)CaPItem;
                             if (cap.ID == "ADF")
                             {
-                                foreach (var gg in cap.Attributes)
+                                foreach (var AdfAttr in cap.Attributes)
                                 {
-                                    if (gg is NGSolutionGlobals.Attribute)
+                                    if (AdfAttr is NGSolutionGlobals.Attribute)
                                     {
-                                        NGSolutionGlobals.Attribute A1 = (NGSolutionGlobals.Attribute)gg;
+                                        NGSolutionGlobals.Attribute attrString = (NGSolutionGlobals.Attribute)AdfAttr;
 
-                                        switch (A1.ID)
+                                        switch (attrString.ID)
                                         {
                                             case "ADF-VERSION":
-                                                defaultADFVersion = A1.Value.Substring(0, 3);
+                                                defaultADFVersion = attrString.Value.Substring(0, 3);
                                                 break;
                                             case "BUFF-SIZE":
-                                                int.TryParse(A1.Value, out ADFBuffSize);
+                                                int.TryParse(attrString.Value, out ADFBuffSize);
                                                 break;
                                             case "ACTION-BUFF-SIZE-PER-RULE":
-                                                int.TryParse(A1.Value, out defaultADFMemChunkSize);
+                                                int.TryParse(attrString.Value, out defaultADFMemChunkSize);
                                                 break;
                                             case "CRITERIA-BUFF-SIZE-PER-RULE":
-                                                int.TryParse(A1.Value, out defaultADFCriteriaMemChunkSize);
+                                                int.TryParse(attrString.Value, out defaultADFCriteriaMemChunkSize);
                                                 break;
                                             case "SIMPLE-DATA-FORMAT":
-                                                useSimpleDataFormat = A1.Value == "true" ? true : false;
+                                                useSimpleDataFormat = attrString.Value == "true" ? true : false;
                                                 break;
                                             case "SUPPORT-SUFFIX2":
-                                                supportSuffix2 = A1.Value == "true" ? true : false;
+                                                supportSuffix2 = attrString.Value == "true" ? true : false;
                                                 break;
                                         }
                                     }
@@ -468,11 +468,11 @@ namespace NGApplicationManager
                 // Search for Scanner ADF Capabilities
                 if (tempScanner.Capabilities.ContainsKey(GlobalEnumerations.NGScannerCapabilities.ADF))
                 {
-                    foreach (var S1 in tempScanner.Capabilities[GlobalEnumerations.NGScannerCapabilities.ADF].Capabilities)
+                    foreach (var AdfCap in tempScanner.Capabilities[GlobalEnumerations.NGScannerCapabilities.ADF].Capabilities)
                     {
-                        if (S1 is Capability)
+                        if (AdfCap is Capability)
                         {
-                            Capability cap = (Capability)S1;
+                            Capability cap = (Capability)AdfCap;
                             supportedADFCapabilityIDs.Add(cap.ID);
                         }
                     }
@@ -671,15 +671,15 @@ namespace NGApplicationManager
             if (tempScanner.RawParameterDictionary.ContainsKey("1755"))
             {
                 tempScanner.DecodeImageConfiguration = new DecodeImageConfig();
-                foreach (var S1 in tempScanner.RawParameterDictionary["1755"].ParaValues)
+                foreach (var codeOption in tempScanner.RawParameterDictionary["1755"].ParaValues)
                 {
-                    if (S1.Key != GlobalEnumerations.SlowestDecodeImageConfigFileOptions.SLOWEST_DECODE_IMAGE_CODETYPE_COUNT)
+                    if (codeOption.Key != GlobalEnumerations.SlowestDecodeImageConfigFileOptions.SLOWEST_DECODE_IMAGE_CODETYPE_COUNT)
                     {
                         DecodeImageType tempDecodeImgTypeItem = new DecodeImageType()
                         {
-                            ID = S1.Key,
-                            BarcodeType = S1.Value.Caption,
-                            Dec_ID = GetDecimalID(S1.Key)
+                            ID = codeOption.Key,
+                            BarcodeType = codeOption.Value.Caption,
+                            Dec_ID = GetDecimalID(codeOption.Key)
                         };
                         tempScanner.DecodeImageConfiguration.AddDecodeImage(tempDecodeImgTypeItem);
                     }
