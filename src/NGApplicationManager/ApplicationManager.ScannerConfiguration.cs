@@ -253,10 +253,10 @@ namespace NGApplicationManager
         {
             try
             {
-                XmlDocument scannerPlugInFile = new XmlDocument();
-                scannerPlugInFile.XmlResolver = null;
-                scannerPlugInFile.Load(filePath);
-                XmlElement root = scannerPlugInFile.DocumentElement;
+                XmlDocument scannerConfig = new XmlDocument();
+                scannerConfig.XmlResolver = null;
+                scannerConfig.Load(filePath);
+                XmlElement root = scannerConfig.DocumentElement;
                 string scannerPlugin = root.SelectSingleNode("metadata/plug-in").InnerText;
                 ScannerPlugInVersion scannerPlugInObject;
                 GlobalEnumerations.PluginStates pluginState = GetPlugin(scannerPlugin, out scannerPlugInObject);
