@@ -946,7 +946,6 @@ namespace NGApplicationManager
         public GlobalEnumerations.IOReturnCodes ImportADFRule(string FilePath, bool Overwrite, out Dictionary<int, ADFRule> NewRuleLibrary)
         {
             NewRuleLibrary = new Dictionary<int, ADFRule>();
-            Dictionary<int, ADFRule> OldRuleLibrary = new Dictionary<int, ADFRule>();
             GlobalEnumerations.IOReturnCodes stat = GetFileStatus(FilePath, false, 0);
 
             if (stat != GlobalEnumerations.IOReturnCodes.Success)
