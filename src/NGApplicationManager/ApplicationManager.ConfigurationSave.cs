@@ -231,7 +231,7 @@ namespace NGApplicationManager
 
                 #region Disassemble ADF Buffers 8
 
-                bool noMatchingPrefix = false;
+                bool keyCodeFound = false;
                 int ascii = 0;
 
                 if (isPrefixSupported)
@@ -254,15 +254,15 @@ namespace NGApplicationManager
                             if (keyCode.KeyCodeASCII == ascii)
                             {
                                 ScannerObject.ADFParameterCat.Prefix = keyCode;
-                                noMatchingPrefix = true;
+                                keyCodeFound = true;
                                 break;
                             }
                         }
 
-                        if (noMatchingPrefix) break;
+                        if (keyCodeFound) break;
                     }
 
-                    noMatchingPrefix = false;
+                    keyCodeFound = false;
                 }
 
                 if (isSuffixSupported)
@@ -285,15 +285,15 @@ namespace NGApplicationManager
                             if (keyCode.KeyCodeASCII == ascii)
                             {
                                 ScannerObject.ADFParameterCat.Suffix1 = keyCode;
-                                noMatchingPrefix = true;
+                                keyCodeFound = true;
                                 break;
                             }
                         }
 
-                        if (noMatchingPrefix) break;
+                        if (keyCodeFound) break;
                     }
 
-                    noMatchingPrefix = false;
+                    keyCodeFound = false;
                 }
 
                 if (isSuffix2Supported && ScannerObject.ADFParameterCat.SupportSuffix2)
@@ -316,12 +316,12 @@ namespace NGApplicationManager
                             if (keyCode.KeyCodeASCII == ascii)
                             {
                                 ScannerObject.ADFParameterCat.Suffix2 = keyCode;
-                                noMatchingPrefix = true;
+                                keyCodeFound = true;
                                 break;
                             }
                         }
 
-                        if (noMatchingPrefix) break;
+                        if (keyCodeFound) break;
                     }
                 }
 
