@@ -153,8 +153,7 @@ namespace NGApplicationManager
                                     {
                                         if (rule.IsValid)
                                         {
-                                            ADFRule tmpRule = rule;
-                                            filteredRuleSets[id].Rules.Add(tmpRule);
+                                            filteredRuleSets[id].Rules.Add(rule);
                                         }
                                     }
                                 }
