@@ -579,17 +579,17 @@ namespace NGApplicationManager
         {
             if (spciScanner.Firmware.Trim().Length >= 8)
             {
-                string firmware2 = ScannerObject.Plugin.Firmware;
+                string pluginFirmware = ScannerObject.Plugin.Firmware;
 
                 if (ScannerObject.Plugin.Firmware.StartsWith(
                     spciScanner.Firmware.Substring(0, 5)))
                 {
-                    firmware2 = ScannerObject.Plugin.Firmware;
+                    pluginFirmware = ScannerObject.Plugin.Firmware;
                 }
                 else if (ScannerObject.Plugin.CombinedFirmware.StartsWith(
                     spciScanner.Firmware.Substring(0, 5)))
                 {
-                    firmware2 = ScannerObject.Plugin.CombinedFirmware;
+                    pluginFirmware = ScannerObject.Plugin.CombinedFirmware;
                 }
                 else
                 {
@@ -598,22 +598,22 @@ namespace NGApplicationManager
                         if (component.StartsWith(
                             spciScanner.Firmware.Substring(0, 5)))
                         {
-                            firmware2 = component;
+                            pluginFirmware = component;
                             break;
                         }
                     }
                 }
 
 
-                if (spciScanner.Firmware.Substring(0, 5) == firmware2.Substring(0, 5))
+                if (spciScanner.Firmware.Substring(0, 5) == pluginFirmware.Substring(0, 5))
                 {
-                    if (firmware2.Substring(5, 3) == "***")
+                    if (pluginFirmware.Substring(5, 3) == "***")
                     {
                         return GlobalEnumerations.ConfigurationCompatibilities.Same_Will_be_Uploaded;
                     }
                     else
                     {
-                        if (string.Compare(spciScanner.Firmware.Substring(5, 3), firmware2.Substring(5, 3)) >= 0)
+                        if (string.Compare(spciScanner.Firmware.Substring(5, 3), pluginFirmware.Substring(5, 3)) >= 0)
                         {
                             return GlobalEnumerations.ConfigurationCompatibilities.Same_Will_be_Uploaded;
                         }
