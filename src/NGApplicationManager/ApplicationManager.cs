@@ -379,8 +379,8 @@ namespace NGApplicationManager {
                     XmlElement multicodesElement = CreateMulticodeXmlElemnt(objXmlDocument, objScanner.MDFParameterCat);
                     objXmlRootElement.AppendChild(multicodesElement);
                 } else if (objScanner.IsUDISupported && objScanner.UdiParameterCat != null && !objScanner.UdiParameterCat.IsDefault) {
-                    XmlElement multicodesElement = CreateUdiXmlElemnt(objXmlDocument, objScanner.UdiParameterCat);
-                    objXmlRootElement.AppendChild(multicodesElement);
+                    XmlElement udiElement = CreateUdiXmlElemnt(objXmlDocument, objScanner.UdiParameterCat);
+                    objXmlRootElement.AppendChild(udiElement);
                 }
                 // Save the raw parameters
                 XmlElement objXmlAttributesListElement = objXmlDocument.CreateElement("attrib_list");
