@@ -72,8 +72,7 @@ namespace NGApplicationManager {
                     if (doc.FirstChild.ChildNodes[i].Name == "attribute") {
                         string id = doc.FirstChild.ChildNodes[i]["id"].InnerText;
                         if (parameterID == id) {
-                            string val = doc.FirstChild.ChildNodes[i]["value"].InnerText;
-                            return val;
+                            return doc.FirstChild.ChildNodes[i]["value"].InnerText;
                         }
                     }
                 }
