@@ -457,8 +457,7 @@ namespace NGApplicationManager
 
                         if (scannerEntryNode["id"].InnerText.Trim() == "616")
                         {
-                            string configName = scannerEntryNode["value"].InnerText;
-                            scanner.ConfigName = configName;
+                            scanner.ConfigName = scannerEntryNode["value"].InnerText;
                             return RSMStatus.OK;
                         }
 
