@@ -250,8 +250,7 @@ namespace NGApplicationManager
             {
                 string strAttribList = "<attrib_list>533," + attribList + "</attrib_list>";
                 rsmControl.EnterPrivilegeModeWhenProgramming = IsPrivilageMode;
-                RSMStatus status = rsmControl.GetScannerAttributes(ConnScanner, strAttribList, out Output);
-                return status;
+                return rsmControl.GetScannerAttributes(ConnScanner, strAttribList, out Output);
             }
             catch (Exception)
             {
