@@ -494,14 +494,14 @@ namespace NGApplicationManager
                     tempScanner.ADFParameterCat.SupportSuffix2 = supportSuffix2;
                     tempScanner.ADFParameterCat.PrefixSuffixSetting = GlobalEnumerations.PrefixSuffixSettings.CONCATENATION;
 
-                    bool validPrefix = tempScanner.RawParameterDictionary.ContainsKey("98") && tempScanner.RawParameterDictionary.ContainsKey("104");
-                    bool validSuffix1 = tempScanner.RawParameterDictionary.ContainsKey("100") && tempScanner.RawParameterDictionary.ContainsKey("106");
-                    bool validDefault = tempScanner.RawParameterDictionary.ContainsKey("99") && tempScanner.RawParameterDictionary.ContainsKey("105");
+                    bool validSuffix1 = tempScanner.RawParameterDictionary.ContainsKey("98") && tempScanner.RawParameterDictionary.ContainsKey("104");
+                    bool validSuffix2 = tempScanner.RawParameterDictionary.ContainsKey("100") && tempScanner.RawParameterDictionary.ContainsKey("106");
+                    bool validPrefix = tempScanner.RawParameterDictionary.ContainsKey("99") && tempScanner.RawParameterDictionary.ContainsKey("105");
 
                     // Setting of the default Prefix
                     int keyCodeASCII;
                     bool isFound = false;
-                    if (validDefault)
+                    if (validPrefix)
                     {
                         try
                         {
@@ -530,7 +530,7 @@ namespace NGApplicationManager
                     }
 
                     // Setting of the Suffix #1
-                    if (validPrefix)
+                    if (validSuffix1)
                     {
                         try
                         {
@@ -559,7 +559,7 @@ namespace NGApplicationManager
                     }
 
                     // Setting of the SUffix #2
-                    if (validSuffix1 && tempScanner.ADFParameterCat.SupportSuffix2)
+                    if (validSuffix2 && tempScanner.ADFParameterCat.SupportSuffix2)
                     {
                         try
                         {
