@@ -512,9 +512,9 @@ namespace NGApplicationManager
                             keyCodeASCII = 7013;
                         }
 
-                        foreach (ADFKeyCodeGroup global in tempScanner.ADFParameterCat.GlobalData.KeyCodeGroups.Values)
+                        foreach (ADFKeyCodeGroup group in tempScanner.ADFParameterCat.GlobalData.KeyCodeGroups.Values)
                         {
-                            foreach (ADFKeyCode keyCode in global.KeyCodes.Values)
+                            foreach (ADFKeyCode keyCode in group.KeyCodes.Values)
                             {
                                 if (keyCode.KeyCodeASCII == keyCodeASCII)
                                 {
@@ -541,9 +541,9 @@ namespace NGApplicationManager
                             keyCodeASCII = 7013;
                         }
 
-                        foreach (ADFKeyCodeGroup global in tempScanner.ADFParameterCat.GlobalData.KeyCodeGroups.Values)
+                        foreach (ADFKeyCodeGroup group in tempScanner.ADFParameterCat.GlobalData.KeyCodeGroups.Values)
                         {
-                            foreach (ADFKeyCode keyCode in global.KeyCodes.Values)
+                            foreach (ADFKeyCode keyCode in group.KeyCodes.Values)
                             {
                                 if (keyCode.KeyCodeASCII == keyCodeASCII)
                                 {
@@ -570,9 +570,9 @@ namespace NGApplicationManager
                             keyCodeASCII = 7013;
                         }
 
-                        foreach (ADFKeyCodeGroup global in tempScanner.ADFParameterCat.GlobalData.KeyCodeGroups.Values)
+                        foreach (ADFKeyCodeGroup group in tempScanner.ADFParameterCat.GlobalData.KeyCodeGroups.Values)
                         {
-                            foreach (ADFKeyCode keyCode in global.KeyCodes.Values)
+                            foreach (ADFKeyCode keyCode in group.KeyCodes.Values)
                             {
                                 if (keyCode.KeyCodeASCII == keyCodeASCII)
                                 {
