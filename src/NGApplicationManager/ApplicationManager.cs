@@ -72,8 +72,7 @@ namespace NGApplicationManager {
                     if (doc.FirstChild.ChildNodes[i].Name == "attribute") {
                         string id = doc.FirstChild.ChildNodes[i]["id"].InnerText;
                         if (parameterID == id) {
-                            string val = doc.FirstChild.ChildNodes[i]["value"].InnerText;
-                            return val;
+                            return doc.FirstChild.ChildNodes[i]["value"].InnerText;
                         }
                     }
                 }
@@ -379,8 +378,8 @@ namespace NGApplicationManager {
                     XmlElement multicodesElement = CreateMulticodeXmlElemnt(objXmlDocument, objScanner.MDFParameterCat);
                     objXmlRootElement.AppendChild(multicodesElement);
                 } else if (objScanner.IsUDISupported && objScanner.UdiParameterCat != null && !objScanner.UdiParameterCat.IsDefault) {
-                    XmlElement multicodesElement = CreateUdiXmlElemnt(objXmlDocument, objScanner.UdiParameterCat);
-                    objXmlRootElement.AppendChild(multicodesElement);
+                    XmlElement udiElement = CreateUdiXmlElemnt(objXmlDocument, objScanner.UdiParameterCat);
+                    objXmlRootElement.AppendChild(udiElement);
                 }
                 // Save the raw parameters
                 XmlElement objXmlAttributesListElement = objXmlDocument.CreateElement("attrib_list");

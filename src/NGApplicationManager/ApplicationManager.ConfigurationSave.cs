@@ -153,8 +153,7 @@ namespace NGApplicationManager
                                     {
                                         if (rule.IsValid)
                                         {
-                                            ADFRule tmpRule = rule;
-                                            filteredRuleSets[id].Rules.Add(tmpRule);
+                                            filteredRuleSets[id].Rules.Add(rule);
                                         }
                                     }
                                 }
@@ -231,7 +230,7 @@ namespace NGApplicationManager
 
                 #region Disassemble ADF Buffers 8
 
-                bool noMatchingPrefix = false;
+                bool keyCodeFound = false;
                 int ascii = 0;
 
                 if (isPrefixSupported)
@@ -254,15 +253,15 @@ namespace NGApplicationManager
                             if (keyCode.KeyCodeASCII == ascii)
                             {
                                 ScannerObject.ADFParameterCat.Prefix = keyCode;
-                                noMatchingPrefix = true;
+                                keyCodeFound = true;
                                 break;
                             }
                         }
 
-                        if (noMatchingPrefix) break;
+                        if (keyCodeFound) break;
                     }
 
-                    noMatchingPrefix = false;
+                    keyCodeFound = false;
                 }
 
                 if (isSuffixSupported)
@@ -285,15 +284,15 @@ namespace NGApplicationManager
                             if (keyCode.KeyCodeASCII == ascii)
                             {
                                 ScannerObject.ADFParameterCat.Suffix1 = keyCode;
-                                noMatchingPrefix = true;
+                                keyCodeFound = true;
                                 break;
                             }
                         }
 
-                        if (noMatchingPrefix) break;
+                        if (keyCodeFound) break;
                     }
 
-                    noMatchingPrefix = false;
+                    keyCodeFound = false;
                 }
 
                 if (isSuffix2Supported && ScannerObject.ADFParameterCat.SupportSuffix2)
@@ -316,12 +315,12 @@ namespace NGApplicationManager
                             if (keyCode.KeyCodeASCII == ascii)
                             {
                                 ScannerObject.ADFParameterCat.Suffix2 = keyCode;
-                                noMatchingPrefix = true;
+                                keyCodeFound = true;
                                 break;
                             }
                         }
 
-                        if (noMatchingPrefix) break;
+                        if (keyCodeFound) break;
                     }
                 }
 
@@ -366,7 +365,7 @@ namespace NGApplicationManager
                             ScannerObject.RawParameterDictionary["834"].SetCurrentValue(mdfBuffer);
 
                             if (ScannerObject.RawParameterDictionary["881"].CurrentValue.Value == _MINUS_ONE ||
-                                ScannerObject.RawParameterDictionary["881"].CurrentValue.Value == "1")
+                                ScannerObject.RawParameterDictionary["881"].CurrentValue.Value == _ONE)
                             {
                                 ScannerObject.RawParameterDictionary["881"].SetCurrentValue(
                                     (ScannerObject.MDFParameterCat.PreferredSymbol.IsEnabled ?
@@ -392,7 +391,7 @@ namespace NGApplicationManager
                                 ScannerObject.RawParameterDictionary["880"].SetCurrentValue("1");
 
                                 if (ScannerObject.RawParameterDictionary["881"].CurrentValue.Value == _MINUS_ONE ||
-                                ScannerObject.RawParameterDictionary["881"].CurrentValue.Value == "1")
+                                ScannerObject.RawParameterDictionary["881"].CurrentValue.Value == _ONE)
                                 {
                                     ScannerObject.RawParameterDictionary["881"].SetCurrentValue(
                                         (ScannerObject.MDFParameterCat.PreferredSymbol.IsEnabled ?
@@ -580,17 +579,17 @@ namespace NGApplicationManager
         {
             if (spciScanner.Firmware.Trim().Length >= 8)
             {
-                string firmware2 = ScannerObject.Plugin.Firmware;
+                string pluginFirmware = ScannerObject.Plugin.Firmware;
 
                 if (ScannerObject.Plugin.Firmware.StartsWith(
                     spciScanner.Firmware.Substring(0, 5)))
                 {
-                    firmware2 = ScannerObject.Plugin.Firmware;
+                    pluginFirmware = ScannerObject.Plugin.Firmware;
                 }
                 else if (ScannerObject.Plugin.CombinedFirmware.StartsWith(
                     spciScanner.Firmware.Substring(0, 5)))
                 {
-                    firmware2 = ScannerObject.Plugin.CombinedFirmware;
+                    pluginFirmware = ScannerObject.Plugin.CombinedFirmware;
                 }
                 else
                 {
@@ -599,22 +598,22 @@ namespace NGApplicationManager
                         if (component.StartsWith(
                             spciScanner.Firmware.Substring(0, 5)))
                         {
-                            firmware2 = component;
+                            pluginFirmware = component;
                             break;
                         }
                     }
                 }
 
 
-                if (spciScanner.Firmware.Substring(0, 5) == firmware2.Substring(0, 5))
+                if (spciScanner.Firmware.Substring(0, 5) == pluginFirmware.Substring(0, 5))
                 {
-                    if (firmware2.Substring(5, 3) == "***")
+                    if (pluginFirmware.Substring(5, 3) == "***")
                     {
                         return GlobalEnumerations.ConfigurationCompatibilities.Same_Will_be_Uploaded;
                     }
                     else
                     {
-                        if (string.Compare(spciScanner.Firmware.Substring(5, 3), firmware2.Substring(5, 3)) >= 0)
+                        if (string.Compare(spciScanner.Firmware.Substring(5, 3), pluginFirmware.Substring(5, 3)) >= 0)
                         {
                             return GlobalEnumerations.ConfigurationCompatibilities.Same_Will_be_Uploaded;
                         }
