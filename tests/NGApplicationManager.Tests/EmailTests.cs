@@ -6,8 +6,9 @@ using Xunit;
 namespace NGApplicationManager.Tests
 {
     /// <summary>
-    /// E-mail (jobs 70, 72, 73; 71 and 74 need WPF): each test points the mail stand-in at an outbox of its own and reads
-    /// back what was sent. A package that cannot be saved is not mailed, and the call answers false.
+    /// E-mail of configurations, SMS and staging packages (statistics and programming barcodes need WPF): each test
+    /// points the mail stand-in at an outbox of its own and reads back what was sent. A package that cannot be saved
+    /// is not mailed, and the call answers false.
     /// </summary>
     public class EmailTests : IDisposable
     {

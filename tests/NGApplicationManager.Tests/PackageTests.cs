@@ -55,7 +55,7 @@ namespace NGApplicationManager.Tests
             return parameters;
         }
 
-        #region Job 58: SMS package
+        #region SMS package
 
         [Fact]
         public void SMSPackageSavedAndReopenedHasTheSameRulesWithTheirPluginsResolved()
@@ -98,7 +98,7 @@ namespace NGApplicationManager.Tests
 
         #endregion
 
-        #region Job 59: SMS package as configuration
+        #region SMS package as configuration
 
         [Fact]
         public void EveryRowOfAnSMSPackageIsReachableFromItsParameterTree()
@@ -121,7 +121,7 @@ namespace NGApplicationManager.Tests
 
         #endregion
 
-        #region Job 60: staging package
+        #region Staging package
 
         [Fact]
         public void StagingPackageSavedToAFileAndReopenedHasTheSameRules()
@@ -205,7 +205,7 @@ namespace NGApplicationManager.Tests
 
         #endregion
 
-        #region Job 61: staging package as configuration
+        #region Staging package as configuration
 
         [Fact]
         public void EveryDeviceGroupOfAStagingPackageIsReachableFromItsParameterTree()
@@ -222,7 +222,7 @@ namespace NGApplicationManager.Tests
 
         #endregion
 
-        #region Job 62: browse a staging drive
+        #region Browse a staging drive
 
         [Fact]
         public void StagingFolderGivesOneRootWithTheOtherConfigurationsAsItsChildren()
@@ -298,7 +298,7 @@ namespace NGApplicationManager.Tests
 
         #endregion
 
-        #region Job 17: staging scanner lists
+        #region Staging scanner lists
 
         [Fact]
         public void ExceptionScannersJoinTheUnsupportedStagingListWhenTheRegistrySaysSo()

@@ -43,7 +43,7 @@ namespace NGApplicationManager.Tests
             return copy;
         }
 
-        #region Job 14: import
+        #region Import
 
         [Fact]
         public void DiscontinuedPluginIsNotImported()
@@ -130,7 +130,7 @@ namespace NGApplicationManager.Tests
 
         #endregion
 
-        #region Job 15: discontinued and compatible versions
+        #region Discontinued and compatible versions
 
         [Fact]
         public void DiscontinuedAndCompatibleVersionsAreTheSettingsOnEveryRead()
@@ -144,7 +144,7 @@ namespace NGApplicationManager.Tests
 
         #endregion
 
-        #region Job 16: find a plug-in
+        #region Find a plug-in
 
         [Fact]
         public void FirmwareFindsItsVersionOfTheModelsPlugin()
@@ -213,7 +213,7 @@ namespace NGApplicationManager.Tests
 
         #endregion
 
-        #region Job 17: family lists
+        #region Family lists
 
         [Fact]
         public void FamiliesComeBackSortedWithDS1001LastAndSplitForStaging()
@@ -299,7 +299,7 @@ namespace NGApplicationManager.Tests
 
         #endregion
 
-        #region Job 18: text reports
+        #region Text reports
 
         [Fact]
         public void PluginListReportListsEveryPlugin()
@@ -349,7 +349,7 @@ namespace NGApplicationManager.Tests
 
         #endregion
 
-        #region Job 19: new configuration from a plug-in
+        #region New configuration from a plug-in
 
         [Fact]
         public void NewConfigurationHasThePluginsParametersAndCapabilities()
@@ -399,7 +399,7 @@ namespace NGApplicationManager.Tests
 
         #endregion
 
-        #region Job 24: plug-in against configuration
+        #region Plug-in against configuration
 
         [Fact]
         public void ConfigurationIsCompatibleWithItsPluginUpToItsRevision()

@@ -14,7 +14,7 @@ using InstallStates = NGSolutionGlobals.GlobalEnumerations.InstallStates;
 namespace NGApplicationManager.Tests
 {
     /// <summary>
-    /// Web updates (jobs 63-69) against the catalogue in Data/Web, which the web-service stand-in serves:
+    /// Web updates against the catalogue in Data/Web, which the web-service stand-in serves:
     /// DS9908-WEB-R0002 updates DS9908-WEB-R0001 (installed by the tests that need it), DS3678 and LI4278 are new
     /// (DS9908-WEB-R0002 and DS3678 of plug-in schema 1.1);
     /// the application update brings Readme.txt and Notes.txt, the latter with a wrong checksum.
