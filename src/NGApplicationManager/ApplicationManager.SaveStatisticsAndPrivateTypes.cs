@@ -51,7 +51,7 @@ namespace NGApplicationManager
                 //Create the scanner statistics XML file
                 XmlDocument ScannerStatXML = new XmlDocument();
                 XmlDeclaration Declaration = ScannerStatXML.CreateXmlDeclaration("1.0", null, null);
-                ScannerStatXML.AppendChild((XmlNode)Declaration);
+                ScannerStatXML.AppendChild(Declaration);
                 XmlElement RootElement = ScannerStatXML.CreateElement("scanner-statistics");
                 ScannerStatXML.AppendChild(RootElement);
 

@@ -166,8 +166,8 @@ namespace NGApplicationManager
                     configReader.Close();
                 }
 
-                _Settings = (XmlElement)_AppConfig.DocumentElement["settings"];
-                _SettingsInternal = (XmlElement)_AppConfigInternal.DocumentElement["settings"];
+                _Settings = _AppConfig.DocumentElement["settings"];
+                _SettingsInternal = _AppConfigInternal.DocumentElement["settings"];
 
                 _ParameterModifer = new ParaModifier(this._AppConfigInternal.SelectSingleNode("/appconfig/settings/preference/parameter-mods"));
             }
@@ -317,7 +317,7 @@ namespace NGApplicationManager
             //Document Path macro substitution
             if (setting.Contains(@"%DOCUMENTPATH%"))
             {
-                setting = setting.Replace(@"%DOCUMENTPATH%", (Environment.OSVersion.Version.Major == 5 ? Environment.GetEnvironmentVariable("ALLUSERSPROFILE") + (string)@"\Documents" : Environment.GetEnvironmentVariable("PUBLIC") + (string)@"\Documents"));
+                setting = setting.Replace(@"%DOCUMENTPATH%", (Environment.OSVersion.Version.Major == 5 ? Environment.GetEnvironmentVariable("ALLUSERSPROFILE") + @"\Documents" : Environment.GetEnvironmentVariable("PUBLIC") + @"\Documents"));
             }
 
             return setting;
@@ -353,7 +353,7 @@ namespace NGApplicationManager
             //Document Path macro substitution
             if (setting.Contains(@"%DOCUMENTPATH%"))
             {
-                setting = setting.Replace(@"%DOCUMENTPATH%", (Environment.OSVersion.Version.Major == 5 ? Environment.GetEnvironmentVariable("ALLUSERSPROFILE") + (string)@"\Documents" : Environment.GetEnvironmentVariable("PUBLIC") + (string)@"\Documents"));
+                setting = setting.Replace(@"%DOCUMENTPATH%", (Environment.OSVersion.Version.Major == 5 ? Environment.GetEnvironmentVariable("ALLUSERSPROFILE") + @"\Documents" : Environment.GetEnvironmentVariable("PUBLIC") + @"\Documents"));
             }
 
             return setting;
@@ -393,7 +393,7 @@ namespace NGApplicationManager
                     //Document Path macro substitution
                     if (node.InnerText.Contains(@"%DOCUMENTPATH%"))
                     {
-                        node.InnerText = node.InnerText.Replace(@"%DOCUMENTPATH%", (Environment.OSVersion.Version.Major == 5 ? Environment.GetEnvironmentVariable("ALLUSERSPROFILE") + (string)@"\Documents" : Environment.GetEnvironmentVariable("PUBLIC") + (string)@"\Documents"));
+                        node.InnerText = node.InnerText.Replace(@"%DOCUMENTPATH%", (Environment.OSVersion.Version.Major == 5 ? Environment.GetEnvironmentVariable("ALLUSERSPROFILE") + @"\Documents" : Environment.GetEnvironmentVariable("PUBLIC") + @"\Documents"));
                     }
                 }
             }           
@@ -480,7 +480,7 @@ namespace NGApplicationManager
         {
             try
             {
-                XmlTextWriter xmlwritter = new XmlTextWriter(Paths.App + (string)@"\AppConfig.xml", System.Text.Encoding.UTF8);
+                XmlTextWriter xmlwritter = new XmlTextWriter(Paths.App + @"\AppConfig.xml", System.Text.Encoding.UTF8);
 
                 //Give a little bit formatting to the file if possible
                 xmlwritter.Formatting = System.Xml.Formatting.Indented;
