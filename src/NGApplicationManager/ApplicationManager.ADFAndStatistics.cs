@@ -397,13 +397,13 @@ namespace NGApplicationManager
                 }
                 ScannerObject.Filename = orgiFileName;
                 EmailClient client = new EmailClient();
-                System.Collections.ArrayList al = new System.Collections.ArrayList();
-                al.Add(ToSaveFileName);
+                System.Collections.ArrayList attachments = new System.Collections.ArrayList();
+                attachments.Add(ToSaveFileName);
 
                 client.SendEmail(
                     new System.Collections.ArrayList(),
                     ScannerObject.Model + " - " + ScannerObject.SerialNumber + " - " + ScannerObject.TimeStamp.ToString() + " " + NGApplicationManagerRes.ScannerStatistics,
-                    al,
+                    attachments,
                     strEmailMessage);
 
                 return true;

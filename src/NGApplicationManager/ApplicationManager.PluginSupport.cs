@@ -315,10 +315,10 @@ namespace NGApplicationManager
         {
             Dictionary<LS2208ScannerTypes, ScannerFamily> scannerTypes = new Dictionary<LS2208ScannerTypes, ScannerFamily>();
             ScannerFamily bCode = new ScannerFamily("LS2208");
-            ScannerFamily tFishCode = new ScannerFamily("LS2208");
+            ScannerFamily tFastCode = new ScannerFamily("LS2208");
 
             // Add List of plug-ins with 2 different categories
-            scannerTypes.Add(LS2208ScannerTypes.TFASTCode, tFishCode);
+            scannerTypes.Add(LS2208ScannerTypes.TFASTCode, tFastCode);
             scannerTypes.Add(LS2208ScannerTypes.BCode, bCode);
 
             List<ScannerPlugIn> plugInList = this.pluginManager.GetLocalPluginListByModel("LS2208");
@@ -327,7 +327,7 @@ namespace NGApplicationManager
             {
                 if (itemScannerPlugIn.LatestPlugIn.Firmware.Length > 8)
                 {
-                    tFishCode.ScannerPlugInList.Add(itemScannerPlugIn);
+                    tFastCode.ScannerPlugInList.Add(itemScannerPlugIn);
                 }
                 else
                 {

@@ -23,7 +23,7 @@ namespace NGApplicationManager
         /// </summary>
         public SMSPackage GetSFDPackage(string Filepath, bool UpdateRecentFileList)
         {
-            string xmlString;
+            string importedPluginName;
             SMSPackage returnPackage = sfdManager.GetSDFPackage(Filepath);
             if (returnPackage.Status != GlobalEnumerations.SMSPackageStates.NO_ERROR)
                 return returnPackage;
@@ -42,7 +42,7 @@ namespace NGApplicationManager
                         if (File.Exists(rule.PluginFilename))
                         {
                             NGSolutionGlobals.GlobalEnumerations.IOReturnCodes retcode =
-                                this.ImportPlugin(rule.PluginFilename, out xmlString);
+                                this.ImportPlugin(rule.PluginFilename, out importedPluginName);
                             tmpPluginState = GetPlugin(rule.PluginFullname, out tmpPlugin);
                             if (retcode == GlobalEnumerations.IOReturnCodes.PluginDiscontinued)
                             {
@@ -316,7 +316,7 @@ namespace NGApplicationManager
 
             int tmpCount = 1;
             tmpSCN.RawParameterGroups.Add("SYMBOLOGIES", new RawParameterGroup("SYMBOLOGY", Properties.NGApplicationManagerRes.DeviceGroups));
-            List<string> tmpQuarantineList = new List<string>();
+            List<string> groupTitles = new List<string>();
 
             foreach (SMSRule rule in Package.Rules)
             {
@@ -325,7 +325,7 @@ namespace NGApplicationManager
 
                 ParameterGroup newSymbology = new ParameterGroup();
                 newSymbology.Title = Properties.NGApplicationManagerRes.DeviceGroup + " " + tmpCount.ToString();
-                tmpQuarantineList.Add(newSymbology.Title + Environment.NewLine);
+                groupTitles.Add(newSymbology.Title + Environment.NewLine);
                 newSymbology.ShowTitle = true;
                 newSymbology.UIType = "DEFAULT";
 

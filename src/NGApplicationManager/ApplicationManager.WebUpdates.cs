@@ -96,13 +96,13 @@ namespace NGApplicationManager
             }
             else if (updates.IsValid == false && state.WebQueryError == true)
             {
-                CheckForUpdatesCompleteEventArgs cancelledEventArgs = new CheckForUpdatesCompleteEventArgs(GlobalEnumerations.CheckForUpdatesReturnCodes.InternetError);
-                NGEvents.GetManager().CheckForUpdateCompleteEventRaiser(cancelledEventArgs);
+                CheckForUpdatesCompleteEventArgs errorEventArgs = new CheckForUpdatesCompleteEventArgs(GlobalEnumerations.CheckForUpdatesReturnCodes.InternetError);
+                NGEvents.GetManager().CheckForUpdateCompleteEventRaiser(errorEventArgs);
             }
             else if (updates.IsValid == false)
             {
-                CheckForUpdatesCompleteEventArgs cancelledEventArgs = new CheckForUpdatesCompleteEventArgs(GlobalEnumerations.CheckForUpdatesReturnCodes.UnknownError);
-                NGEvents.GetManager().CheckForUpdateCompleteEventRaiser(cancelledEventArgs);
+                CheckForUpdatesCompleteEventArgs errorEventArgs = new CheckForUpdatesCompleteEventArgs(GlobalEnumerations.CheckForUpdatesReturnCodes.UnknownError);
+                NGEvents.GetManager().CheckForUpdateCompleteEventRaiser(errorEventArgs);
             }
 
             state.ResetWebQueryState();

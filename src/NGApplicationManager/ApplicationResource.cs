@@ -229,8 +229,8 @@ namespace NGApplicationManager
         public void InitializePreferences(PluginManager pluginManager)
         {
             //read data in.
-            XmlNodeList appPreMasterMaster = this._AppConfigInternal.SelectNodes("child::appconfig/child::settings/child::app-preferences-master/child::*");
-            _Preferences = pluginManager.ReadParameters(appPreMasterMaster);
+            XmlNodeList appPreferencesMaster = this._AppConfigInternal.SelectNodes("child::appconfig/child::settings/child::app-preferences-master/child::*");
+            _Preferences = pluginManager.ReadParameters(appPreferencesMaster);
             this.readParametersToList(this._Preferences);
 
             XmlNodeList userSettings = this._AppConfig.SelectNodes(@"/appconfig/settings/app-preferences/child::*");
