@@ -274,8 +274,7 @@ namespace NGApplicationManager
 
         public NGOptions GetOptionsSettings()
         {
-	        NGOptions optSettings = new NGOptions();
-            return optSettings;
+            return new NGOptions();
         }
 
         public bool SaveOptionsSettings(NGOptions OptionsSettings)
