@@ -135,7 +135,7 @@ namespace NGApplicationManager.Tests
         }
 
         [Fact]
-        public void OptionsAreAsTheFirstCommitWritesThem()
+        public void OptionsReadCanBeSavedBack()
         {
             Assert.True(Manager.Resources.SaveOptionsSettings(Manager.Resources.GetOptionsSettings()));
         }
