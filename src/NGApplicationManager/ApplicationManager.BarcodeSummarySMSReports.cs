@@ -44,7 +44,7 @@ namespace NGApplicationManager
 
                 //build resource info and assign to under reporting related dlls
 
-                ResourceInfo ResourceObj = (ResourceInfo)BarcodeReportObj.GetResourceInfo();
+                ResourceInfo ResourceObj = BarcodeReportObj.GetResourceInfo();
 
             
                 BarcodeGenerator BarcodeObj = new BarcodeGenerator();
@@ -275,16 +275,16 @@ namespace NGApplicationManager
                 double margin;
 
                 if (double.TryParse(ScannerObj.ConfigOptionsDictionary["100103"].CurrentValue.Value, out margin)) barcodeLM = margin;
-                PrintObject.LeftMargin = (double)barcodeLM / 100;
+                PrintObject.LeftMargin = barcodeLM / 100;
 
                 if (double.TryParse(ScannerObj.ConfigOptionsDictionary["100104"].CurrentValue.Value, out margin)) barcodeRM = margin;
-                PrintObject.RightMargin = (double)barcodeRM / 100;
+                PrintObject.RightMargin = barcodeRM / 100;
 
                 if (double.TryParse(ScannerObj.ConfigOptionsDictionary["100101"].CurrentValue.Value, out margin)) barcodeTM = margin;
-                PrintObject.TopMargin = (double)barcodeTM / 100;
+                PrintObject.TopMargin = barcodeTM / 100;
 
                 if (double.TryParse(ScannerObj.ConfigOptionsDictionary["100102"].CurrentValue.Value, out margin)) barcodeBM = margin;
-                PrintObject.BottomMargin = (double)barcodeBM / 100;
+                PrintObject.BottomMargin = barcodeBM / 100;
 
                 int landscape = 0;
                 int.TryParse(ScannerObj.ConfigOptionsDictionary["100105"].CurrentValue.Value, out landscape);
@@ -535,7 +535,7 @@ namespace NGApplicationManager
                 }
 
                 SummaryReportObj.InitSummaryReport();
-                ResourceInfo ResourceObj = (ResourceInfo)SummaryReportObj.GetResourceInfo();
+                ResourceInfo ResourceObj = SummaryReportObj.GetResourceInfo();
 
                 ResourceObj.Hyperlink = GetManager()._AppResource.GetSettingNode("/appconfig/settings/reporter/hyperlink");
 
@@ -563,16 +563,16 @@ namespace NGApplicationManager
                 double margin;
 
                 if (double.TryParse(ScannerObj.ConfigOptionsDictionary["100103"].CurrentValue.Value, out margin)) barcodeLM = margin;
-                PrintObject.LeftMargin = (double)barcodeLM / 100;
+                PrintObject.LeftMargin = barcodeLM / 100;
 
                 if (double.TryParse(ScannerObj.ConfigOptionsDictionary["100104"].CurrentValue.Value, out margin)) barcodeRM = margin;
-                PrintObject.RightMargin = (double)barcodeRM / 100;
+                PrintObject.RightMargin = barcodeRM / 100;
 
                 if (double.TryParse(ScannerObj.ConfigOptionsDictionary["100101"].CurrentValue.Value, out margin)) barcodeTM = margin;
-                PrintObject.TopMargin = (double)barcodeTM / 100;
+                PrintObject.TopMargin = barcodeTM / 100;
 
                 if (double.TryParse(ScannerObj.ConfigOptionsDictionary["100102"].CurrentValue.Value, out margin)) barcodeBM = margin;
-                PrintObject.BottomMargin = (double)barcodeBM / 100;
+                PrintObject.BottomMargin = barcodeBM / 100;
 
                 byte paperIndex = 0;
                 byte.TryParse(ScannerObj.ConfigOptionsDictionary["100100"].CurrentValue.Value, out paperIndex);
@@ -616,7 +616,7 @@ namespace NGApplicationManager
             try
             {
                 SMSReportObj.InitSMSReport();
-                ResourceInfo ResourceObj = (ResourceInfo)SMSReportObj.GetResourceInfo();
+                ResourceInfo ResourceObj = SMSReportObj.GetResourceInfo();
 
                 ResourceObj.Hyperlink = GetManager()._AppResource.GetSettingNode("/appconfig/settings/reporter/hyperlink");
 
@@ -643,16 +643,16 @@ namespace NGApplicationManager
                 double margin;
 
                 if (double.TryParse(GetManager().Resources.PreferenceGet("100103"), out margin)) barcodeLM = margin;
-                PrintObject.LeftMargin = (double)barcodeLM / 100;
+                PrintObject.LeftMargin = barcodeLM / 100;
 
                 if (double.TryParse(GetManager().Resources.PreferenceGet("100104"), out margin)) barcodeRM = margin;
-                PrintObject.RightMargin = (double)barcodeRM / 100;
+                PrintObject.RightMargin = barcodeRM / 100;
 
                 if (double.TryParse(GetManager().Resources.PreferenceGet("100101"), out margin)) barcodeTM = margin;
-                PrintObject.TopMargin = (double)barcodeTM / 100;
+                PrintObject.TopMargin = barcodeTM / 100;
 
                 if (double.TryParse(GetManager().Resources.PreferenceGet("100102"), out margin)) barcodeBM = margin;
-                PrintObject.BottomMargin = (double)barcodeBM / 100;
+                PrintObject.BottomMargin = barcodeBM / 100;
 
                 byte paperIndex = 0;
                 byte.TryParse(GetManager().Resources.PreferenceGet("100100"), out paperIndex);

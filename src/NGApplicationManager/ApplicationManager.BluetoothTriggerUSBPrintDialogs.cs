@@ -32,7 +32,7 @@ namespace NGApplicationManager
                 PairingSPPMasterBarcodeReportObj.TopMargin = (int)(PrintObject.TopMargin * 100);
                 PairingSPPMasterBarcodeReportObj.BottomMargin = (int)(PrintObject.BottomMargin * 100);
                 PairingSPPMasterBarcodeReportObj.PageOrientation = PrintObject.Landscape ? 1 : 0;
-                PairingSPPMasterBarcodeReportObj.PaperSizeIndex = (int)PrintObject.PageSizeListIndex;
+                PairingSPPMasterBarcodeReportObj.PaperSizeIndex = PrintObject.PageSizeListIndex;
                 PairingSPPMasterBarcodeReportObj.IncludeCaptions = PrintObject.BarcodeLayoutCaptions;
                 string barcodePrefix = GetManager()._AppResource.GetSettingNode("/appconfig/settings/reporter/pairing-barcode-report-cradle/pairing-barcode-prefix");
                 string barcodeTitle = PairingSPPMasterBarcodeReportObj.GetReportResource("pairing-barcode-report-spp-master/pairing-barcode-caption");
@@ -139,7 +139,7 @@ namespace NGApplicationManager
                 PairingSPPSlaveBarcodeReportObj.TopMargin = (int)(PrintObject.TopMargin * 100);
                 PairingSPPSlaveBarcodeReportObj.BottomMargin = (int)(PrintObject.BottomMargin * 100);
                 PairingSPPSlaveBarcodeReportObj.PageOrientation = PrintObject.Landscape ? 1 : 0;
-                PairingSPPSlaveBarcodeReportObj.PaperSizeIndex = (int)PrintObject.PageSizeListIndex;
+                PairingSPPSlaveBarcodeReportObj.PaperSizeIndex = PrintObject.PageSizeListIndex;
                 PairingSPPSlaveBarcodeReportObj.IncludeCaptions = PrintObject.BarcodeLayoutCaptions;
                 string barcodePrefix = GetManager()._AppResource.GetSettingNode("/appconfig/settings/reporter/pairing-barcode-report-cradle/pairing-barcode-prefix");
                 string barcodeTitle = PairingSPPSlaveBarcodeReportObj.GetReportResource("pairing-barcode-report-spp-slave/pairing-barcode-caption");
@@ -329,7 +329,7 @@ namespace NGApplicationManager
                 PairingCradleBarcodeReportObj.TopMargin = (int)(PrintObject.TopMargin * 100);
                 PairingCradleBarcodeReportObj.BottomMargin = (int)(PrintObject.BottomMargin * 100);
                 PairingCradleBarcodeReportObj.PageOrientation = PrintObject.Landscape ? 1 : 0;
-                PairingCradleBarcodeReportObj.PaperSizeIndex = (int)PrintObject.PageSizeListIndex;
+                PairingCradleBarcodeReportObj.PaperSizeIndex = PrintObject.PageSizeListIndex;
                 PairingCradleBarcodeReportObj.IncludeCaptions = PrintObject.BarcodeLayoutCaptions;
                 string barcodePrefix = GetManager()._AppResource.GetSettingNode("/appconfig/settings/reporter/pairing-barcode-report-cradle/pairing-barcode-prefix");
                 string barcodeTitle = PairingCradleBarcodeReportObj.GetReportResource("pairing-barcode-report-cradle/pairing-barcode-caption");
@@ -435,7 +435,7 @@ namespace NGApplicationManager
                 PairingHIDPSlaveBarcodeReportObj.TopMargin = (int)(PrintObject.TopMargin * 100);
                 PairingHIDPSlaveBarcodeReportObj.BottomMargin = (int)(PrintObject.BottomMargin * 100);
                 PairingHIDPSlaveBarcodeReportObj.PageOrientation = PrintObject.Landscape ? 1 : 0;
-                PairingHIDPSlaveBarcodeReportObj.PaperSizeIndex = (int)PrintObject.PageSizeListIndex;
+                PairingHIDPSlaveBarcodeReportObj.PaperSizeIndex = PrintObject.PageSizeListIndex;
                 PairingHIDPSlaveBarcodeReportObj.IncludeCaptions = PrintObject.BarcodeLayoutCaptions;
                 string barcodePrefix = GetManager()._AppResource.GetSettingNode("/appconfig/settings/reporter/pairing-barcode-report-cradle/pairing-barcode-prefix");
                 string barcodeTitle = PairingHIDPSlaveBarcodeReportObj.GetReportResource("pairing-barcode-report-hidp-slave/pairing-barcode-caption");
@@ -542,7 +542,7 @@ namespace NGApplicationManager
                 USBCommBarcodeReportObj.TopMargin = (int)(PrintObject.TopMargin * 100);
                 USBCommBarcodeReportObj.BottomMargin = (int)(PrintObject.BottomMargin * 100);
                 USBCommBarcodeReportObj.PageOrientation = PrintObject.Landscape ? 1 : 0;
-                USBCommBarcodeReportObj.PaperSizeIndex = (int)PrintObject.PageSizeListIndex;
+                USBCommBarcodeReportObj.PaperSizeIndex = PrintObject.PageSizeListIndex;
                 USBCommBarcodeReportObj.IncludeCaptions = PrintObject.BarcodeLayoutCaptions;
                 string barcodePrefix = GetManager()._AppResource.GetSettingNode("/appconfig/settings/reporter/single-barcode-report-USB/barcode-data");
                 string barcodeTitle = USBCommBarcodeReportObj.GetReportResource("single-barcode-report-USB/barcode-caption");

@@ -188,7 +188,7 @@ namespace NGApplicationManager
                 summaryinfo.FooterBitmap = VendorInfo.GetImage("PrintFooterLogo");
                 DataViewReportObj.SetDataViewReportInfo(info);
                 DataViewReportObj.SetSummaryInfo(summaryinfo);
-                DataViewReportObj.PaperSizeIndex = (int)PrintObject.PageSizeListIndex;
+                DataViewReportObj.PaperSizeIndex = PrintObject.PageSizeListIndex;
 
                 PrintObject.Document = null;
                 PrintObject.Document = DataViewReportObj.GenerateFixedDocumentReport();
@@ -233,18 +233,18 @@ namespace NGApplicationManager
 
                 if (!double.TryParse(GetManager().Resources.PreferenceGet("100103"), out leftMarg))
                     leftMarg = 100;
-                PrintObject.LeftMargin = (double)leftMarg / 100;
+                PrintObject.LeftMargin = leftMarg / 100;
                 if (!double.TryParse(GetManager().Resources.PreferenceGet("100104"), out RightMarg))
                     RightMarg = 100;
-                PrintObject.RightMargin = (double)RightMarg / 100;
+                PrintObject.RightMargin = RightMarg / 100;
                 if (!double.TryParse(GetManager().Resources.PreferenceGet("100101"), out TopMarg))
                     TopMarg = 100;
-                PrintObject.TopMargin = (double)TopMarg / 100;
+                PrintObject.TopMargin = TopMarg / 100;
                 if (!double.TryParse(GetManager().Resources.PreferenceGet("100102"), out BottomMarg))
                     BottomMarg = 100;
-                PrintObject.BottomMargin = (double)BottomMarg / 100;
+                PrintObject.BottomMargin = BottomMarg / 100;
 
-                byte PageSizeIndex = (byte)0;
+                byte PageSizeIndex = 0;
                 byte.TryParse(GetManager().Resources.PreferenceGet("100100"), out PageSizeIndex);
                 PrintObject.PageSizeListIndex = PageSizeIndex;
 
@@ -276,7 +276,7 @@ namespace NGApplicationManager
                 DataViewReportObj.RightMargin = (int)(PrintObject.RightMargin * 100);
                 DataViewReportObj.TopMargin = (int)(PrintObject.TopMargin * 100);
                 DataViewReportObj.BottomMargin = (int)(PrintObject.BottomMargin * 100);
-                DataViewReportObj.PaperSizeIndex = (int)PrintObject.PageSizeListIndex;
+                DataViewReportObj.PaperSizeIndex = PrintObject.PageSizeListIndex;
             }
             DataViewReportObj.PrintReport();
         }
@@ -350,18 +350,18 @@ namespace NGApplicationManager
 
                 if (!double.TryParse(GetManager().Resources.PreferenceGet("100103"), out leftMarg))
                     leftMarg = 100;
-                PrintObject.LeftMargin = (double)leftMarg / 100;
+                PrintObject.LeftMargin = leftMarg / 100;
                 if (!double.TryParse(GetManager().Resources.PreferenceGet("100104"), out RightMarg))
                     RightMarg = 100;
-                PrintObject.RightMargin = (double)RightMarg / 100;
+                PrintObject.RightMargin = RightMarg / 100;
                 if (!double.TryParse(GetManager().Resources.PreferenceGet("100101"), out TopMarg))
                     TopMarg = 100;
-                PrintObject.TopMargin = (double)TopMarg / 100;
+                PrintObject.TopMargin = TopMarg / 100;
                 if (!double.TryParse(GetManager().Resources.PreferenceGet("100102"), out BottomMarg))
                     BottomMarg = 100;
-                PrintObject.BottomMargin = (double)BottomMarg / 100;
+                PrintObject.BottomMargin = BottomMarg / 100;
 
-                byte PageSizeIndex = (byte)0;
+                byte PageSizeIndex = 0;
                 byte.TryParse(GetManager().Resources.PreferenceGet("100100"), out PageSizeIndex);
                 PrintObject.PageSizeListIndex = PageSizeIndex;
 
@@ -413,7 +413,7 @@ namespace NGApplicationManager
                 DLParsingReportObj.BottomMargin = (int)(PrintObject.BottomMargin * 100);
 
                 DLParsingReportObj.PageOrientation = PrintObject.Landscape ? ReportOrientation.LANDSCAPE : ReportOrientation.PORTRAIT;
-                DLParsingReportObj.PaperSizeIndex = (int)PrintObject.PageSizeListIndex;
+                DLParsingReportObj.PaperSizeIndex = PrintObject.PageSizeListIndex;
 
                 PrintObject.Document = null;
                 PrintObject.Document = DLParsingReportObj.GenerateFixedDocumentReport();
@@ -448,7 +448,7 @@ namespace NGApplicationManager
                 DLParsingReportObj.RightMargin = (int)(PrintObject.RightMargin * 100);
                 DLParsingReportObj.TopMargin = (int)(PrintObject.TopMargin * 100);
                 DLParsingReportObj.BottomMargin = (int)(PrintObject.BottomMargin * 100);
-                DLParsingReportObj.PaperSizeIndex = (int)PrintObject.PageSizeListIndex;
+                DLParsingReportObj.PaperSizeIndex = PrintObject.PageSizeListIndex;
             }
             DLParsingReportObj.PrintReport();
         }
@@ -486,18 +486,18 @@ namespace NGApplicationManager
 
                 if (!double.TryParse(GetManager().Resources.PreferenceGet("100103"), out leftMarg))
                     leftMarg = 100;
-                PrintObject.LeftMargin = (double)leftMarg / 100;
+                PrintObject.LeftMargin = leftMarg / 100;
                 if (!double.TryParse(GetManager().Resources.PreferenceGet("100104"), out RightMarg))
                     RightMarg = 100;
-                PrintObject.RightMargin = (double)RightMarg / 100;
+                PrintObject.RightMargin = RightMarg / 100;
                 if (!double.TryParse(GetManager().Resources.PreferenceGet("100101"), out TopMarg))
                     TopMarg = 100;
-                PrintObject.TopMargin = (double)TopMarg / 100;
+                PrintObject.TopMargin = TopMarg / 100;
                 if (!double.TryParse(GetManager().Resources.PreferenceGet("100102"), out BottomMarg))
                     BottomMarg = 100;
-                PrintObject.BottomMargin = (double)BottomMarg / 100;
+                PrintObject.BottomMargin = BottomMarg / 100;
 
-                byte PageSizeIndex = (byte)0;
+                byte PageSizeIndex = 0;
                 byte.TryParse(GetManager().Resources.PreferenceGet("100100"), out PageSizeIndex);
                 PrintObject.PageSizeListIndex = PageSizeIndex;
 
@@ -552,7 +552,7 @@ namespace NGApplicationManager
                 UDIParsingReportObj.BottomMargin = (int)(PrintObject.BottomMargin * 100);
 
                 UDIParsingReportObj.PageOrientation = PrintObject.Landscape ? ReportOrientation.LANDSCAPE : ReportOrientation.PORTRAIT;
-                UDIParsingReportObj.PaperSizeIndex = (int)PrintObject.PageSizeListIndex;
+                UDIParsingReportObj.PaperSizeIndex = PrintObject.PageSizeListIndex;
 
                 PrintObject.Document = null;
                 PrintObject.Document = UDIParsingReportObj.GenerateFixedDocumentReport();
@@ -587,7 +587,7 @@ namespace NGApplicationManager
                 UDIParsingReportObj.RightMargin = (int)(PrintObject.RightMargin * 100);
                 UDIParsingReportObj.TopMargin = (int)(PrintObject.TopMargin * 100);
                 UDIParsingReportObj.BottomMargin = (int)(PrintObject.BottomMargin * 100);
-                UDIParsingReportObj.PaperSizeIndex = (int)PrintObject.PageSizeListIndex;
+                UDIParsingReportObj.PaperSizeIndex = PrintObject.PageSizeListIndex;
             }
             UDIParsingReportObj.PrintReport();
         }
@@ -626,18 +626,18 @@ namespace NGApplicationManager
 
                 if (!double.TryParse(GetManager().Resources.PreferenceGet("100103"), out leftMarg))
                     leftMarg = 100;
-                PrintObject.LeftMargin = (double)leftMarg / 100;
+                PrintObject.LeftMargin = leftMarg / 100;
                 if (!double.TryParse(GetManager().Resources.PreferenceGet("100104"), out RightMarg))
                     RightMarg = 100;
-                PrintObject.RightMargin = (double)RightMarg / 100;
+                PrintObject.RightMargin = RightMarg / 100;
                 if (!double.TryParse(GetManager().Resources.PreferenceGet("100101"), out TopMarg))
                     TopMarg = 100;
-                PrintObject.TopMargin = (double)TopMarg / 100;
+                PrintObject.TopMargin = TopMarg / 100;
                 if (!double.TryParse(GetManager().Resources.PreferenceGet("100102"), out BottomMarg))
                     BottomMarg = 100;
-                PrintObject.BottomMargin = (double)BottomMarg / 100;
+                PrintObject.BottomMargin = BottomMarg / 100;
 
-                byte PageSizeIndex = (byte)0;
+                byte PageSizeIndex = 0;
                 byte.TryParse(GetManager().Resources.PreferenceGet("100100"), out PageSizeIndex);
                 PrintObject.PageSizeListIndex = PageSizeIndex;
 
@@ -680,7 +680,7 @@ namespace NGApplicationManager
                 BiOpticReportObj.BottomMargin = (int)(PrintObject.BottomMargin * 100);
 
                 BiOpticReportObj.PageOrientation = PrintObject.Landscape ? ReportOrientation.LANDSCAPE : ReportOrientation.PORTRAIT;
-                BiOpticReportObj.PaperSizeIndex = (int)PrintObject.PageSizeListIndex;
+                BiOpticReportObj.PaperSizeIndex = PrintObject.PageSizeListIndex;
 
                 PrintObject.Document = null;
                 PrintObject.Document = BiOpticReportObj.GenerateFixedDocumentReport();
@@ -715,7 +715,7 @@ namespace NGApplicationManager
                 BiOpticReportObj.RightMargin = (int)(PrintObject.RightMargin * 100);
                 BiOpticReportObj.TopMargin = (int)(PrintObject.TopMargin * 100);
                 BiOpticReportObj.BottomMargin = (int)(PrintObject.BottomMargin * 100);
-                BiOpticReportObj.PaperSizeIndex = (int)PrintObject.PageSizeListIndex;
+                BiOpticReportObj.PaperSizeIndex = PrintObject.PageSizeListIndex;
             }
             BiOpticReportObj.PrintReport();
         }

@@ -159,7 +159,7 @@ namespace NGApplicationManager
                 report.TopMargin = (int)(PrintObject.TopMargin * 100);
                 report.BottomMargin = (int)(PrintObject.BottomMargin * 100);
                 report.PageOrientation = PrintObject.Landscape ? 1 : 0;
-                report.PaperSizeIndex = (int)PrintObject.PageSizeListIndex;
+                report.PaperSizeIndex = PrintObject.PageSizeListIndex;
                 report.IncludeCaptions = PrintObject.BarcodeLayoutCaptions;
 
                 report.BarcodeData = barcodeData;

@@ -201,7 +201,7 @@ namespace NGApplicationManager
                 SingleBarcodeReportObj.PageOrientation = (PrintObject.Landscape ? 1 : 0);
                 SingleBarcodeReportObj.SetSummaryInfo(ss);
 
-                SingleBarcodeReportObj.PaperSizeIndex = (int) PrintObject.PageSizeListIndex;
+                SingleBarcodeReportObj.PaperSizeIndex = PrintObject.PageSizeListIndex;
             
                 SingleBarcodeReportObj.IncludeCaptions = PrintObject.BarcodeLayoutCaptions;
                 SingleBarcodeReportObj.SetMilSize(PrintObject.MilSizeListIndex);
@@ -283,20 +283,20 @@ namespace NGApplicationManager
                 double margin;
 
                 if (double.TryParse(GetManager().Resources.PreferenceGet("100103"), out margin)) left = margin;
-                PrintObject.LeftMargin = (double) left/100;
+                PrintObject.LeftMargin = left/100;
 
                 if (double.TryParse(GetManager().Resources.PreferenceGet("100104"), out margin)) right = margin;
-                PrintObject.RightMargin = (double) right/100;
+                PrintObject.RightMargin = right/100;
 
                 if (double.TryParse(GetManager().Resources.PreferenceGet("100101"), out margin)) top = margin;
-                PrintObject.TopMargin = (double) top/100;
+                PrintObject.TopMargin = top/100;
 
                 if (double.TryParse(GetManager().Resources.PreferenceGet("100102"), out margin)) bottom = margin;
-                PrintObject.BottomMargin = (double) bottom/100;
+                PrintObject.BottomMargin = bottom/100;
                     
                 byte page = 0;
                 byte.TryParse(GetManager().Resources.PreferenceGet("100100"), out page);
-                PrintObject.PageSizeListIndex = (byte) page;
+                PrintObject.PageSizeListIndex = page;
             }
             catch (System.Exception e)
             {
@@ -317,7 +317,7 @@ namespace NGApplicationManager
                 SingleBarcodeReportObj.TopMargin = (int)(PrintObject.TopMargin * 100);
                 SingleBarcodeReportObj.BottomMargin = (int)(PrintObject.BottomMargin * 100);
                 SingleBarcodeReportObj.PageOrientation = (PrintObject.Landscape ? 1 : 0);
-                SingleBarcodeReportObj.PaperSizeIndex = (int)PrintObject.PageSizeListIndex;
+                SingleBarcodeReportObj.PaperSizeIndex = PrintObject.PageSizeListIndex;
                 SingleBarcodeReportObj.IncludeCaptions = PrintObject.BarcodeLayoutCaptions;
                 SingleBarcodeReportObj.BarcodeTypeSelection = NGReporter.BarcodeTypes.Image;
                 SingleBarcodeReportObj.BarcodeImage = barcodeImageData;
@@ -369,20 +369,20 @@ namespace NGApplicationManager
                 double margin;
 
                 if (double.TryParse(GetManager().Resources.PreferenceGet("100103"), out margin)) left = margin;
-                PrintObject.LeftMargin = (double)left / 100;
+                PrintObject.LeftMargin = left / 100;
 
                 if (double.TryParse(GetManager().Resources.PreferenceGet("100104"), out margin)) right = margin;
-                PrintObject.RightMargin = (double)right / 100;
+                PrintObject.RightMargin = right / 100;
 
                 if (double.TryParse(GetManager().Resources.PreferenceGet("100101"), out margin)) top = margin;
-                PrintObject.TopMargin = (double)top / 100;
+                PrintObject.TopMargin = top / 100;
 
                 if (double.TryParse(GetManager().Resources.PreferenceGet("100102"), out margin)) bottom = margin;
-                PrintObject.BottomMargin = (double)bottom / 100;
+                PrintObject.BottomMargin = bottom / 100;
                 
                 byte page = 0;
                 byte.TryParse(GetManager().Resources.PreferenceGet("100100"), out page);
-                PrintObject.PageSizeListIndex = (byte)page;
+                PrintObject.PageSizeListIndex = page;
 
                 rs.LogoBitmap = NGVendor.VendorInfo.GetImage("PrintLogo");
                 SingleBarcodeReportObj.SetResourceInfo(rs);
@@ -409,7 +409,7 @@ namespace NGApplicationManager
                 PairingHostBarcodeReportObj.TopMargin = (int)(PrintObject.TopMargin * 100);
                 PairingHostBarcodeReportObj.BottomMargin = (int)(PrintObject.BottomMargin * 100);
                 PairingHostBarcodeReportObj.PageOrientation = (PrintObject.Landscape ? 1 : 0);
-                PairingHostBarcodeReportObj.PaperSizeIndex = (int)PrintObject.PageSizeListIndex;
+                PairingHostBarcodeReportObj.PaperSizeIndex = PrintObject.PageSizeListIndex;
 
                 PairingHostBarcodeReportObj.IncludeCaptions = PrintObject.BarcodeLayoutCaptions;
                 string barcodePrefix = GetManager()._AppResource.GetSettingNode("/appconfig/settings/reporter/pairing-barcode-report-host/pairing-barcode-prefix");
@@ -481,20 +481,20 @@ namespace NGApplicationManager
                 double margin;
 
                 if (double.TryParse(GetManager().Resources.PreferenceGet("100103"), out margin)) left = margin;
-                PrintObject.LeftMargin = (double)left / 100;
+                PrintObject.LeftMargin = left / 100;
 
                 if (double.TryParse(GetManager().Resources.PreferenceGet("100104"), out margin)) right = margin;
-                PrintObject.RightMargin = (double)right / 100;
+                PrintObject.RightMargin = right / 100;
 
                 if (double.TryParse(GetManager().Resources.PreferenceGet("100101"), out margin)) top = margin;
-                PrintObject.TopMargin = (double)top / 100;
+                PrintObject.TopMargin = top / 100;
 
                 if (double.TryParse(GetManager().Resources.PreferenceGet("100102"), out margin)) bottom = margin;
-                PrintObject.BottomMargin = (double)bottom / 100;
+                PrintObject.BottomMargin = bottom / 100;
                 
                 byte page = 0;
                 byte.TryParse(GetManager().Resources.PreferenceGet("100100"), out page);
-                PrintObject.PageSizeListIndex = (byte)page;
+                PrintObject.PageSizeListIndex = page;
 
             }
             catch (System.Exception e)
@@ -515,7 +515,7 @@ namespace NGApplicationManager
                 PairingCradleBarcodeReportObj.TopMargin = (int)(PrintObject.TopMargin * 100);
                 PairingCradleBarcodeReportObj.BottomMargin = (int)(PrintObject.BottomMargin * 100);
                 PairingCradleBarcodeReportObj.PageOrientation = (PrintObject.Landscape ? 1 : 0);
-                PairingCradleBarcodeReportObj.PaperSizeIndex = (int)PrintObject.PageSizeListIndex;
+                PairingCradleBarcodeReportObj.PaperSizeIndex = PrintObject.PageSizeListIndex;
 
                 PairingCradleBarcodeReportObj.IncludeCaptions = PrintObject.BarcodeLayoutCaptions;
                 string barcodePrefix = GetManager()._AppResource.GetSettingNode("/appconfig/settings/reporter/pairing-barcode-report-cradle/pairing-barcode-prefix");
@@ -545,7 +545,7 @@ namespace NGApplicationManager
                 TriggerBarcodeReportObj.TopMargin = (int)(PrintObject.TopMargin * 100);
                 TriggerBarcodeReportObj.BottomMargin = (int)(PrintObject.BottomMargin * 100);
                 TriggerBarcodeReportObj.PageOrientation = (PrintObject.Landscape ? 1 : 0);
-                TriggerBarcodeReportObj.PaperSizeIndex = (int)PrintObject.PageSizeListIndex;
+                TriggerBarcodeReportObj.PaperSizeIndex = PrintObject.PageSizeListIndex;
 
                 TriggerBarcodeReportObj.IncludeCaptions = PrintObject.BarcodeLayoutCaptions;
                 string barcodeCaption = "";
@@ -626,20 +626,20 @@ namespace NGApplicationManager
                 double margin;
 
                 if (double.TryParse(GetManager().Resources.PreferenceGet("100103"), out margin)) left = margin;
-                PrintObject.LeftMargin = (double)left / 100;
+                PrintObject.LeftMargin = left / 100;
 
                 if (double.TryParse(GetManager().Resources.PreferenceGet("100104"), out margin)) right = margin;
-                PrintObject.RightMargin = (double)right / 100;
+                PrintObject.RightMargin = right / 100;
 
                 if (double.TryParse(GetManager().Resources.PreferenceGet("100101"), out margin)) top = margin;
-                PrintObject.TopMargin = (double)top / 100;
+                PrintObject.TopMargin = top / 100;
 
                 if (double.TryParse(GetManager().Resources.PreferenceGet("100102"), out margin)) bottom = margin;
-                PrintObject.BottomMargin = (double)bottom / 100;
+                PrintObject.BottomMargin = bottom / 100;
                 
                 byte page = 0;
                 byte.TryParse(GetManager().Resources.PreferenceGet("100100"), out page);
-                PrintObject.PageSizeListIndex = (byte)page;
+                PrintObject.PageSizeListIndex = page;
 
             }
             catch (System.Exception e)

@@ -71,16 +71,16 @@ namespace NGApplicationManager
 
                 if (!Double.TryParse(GetManager().Resources.PreferenceGet("100103"), out left))
                     left = 100;
-                PrintObject.LeftMargin = (Double)(left / 100);
+                PrintObject.LeftMargin = left / 100;
                 if (!Double.TryParse(GetManager().Resources.PreferenceGet("100104"), out right))
                     right = 100;
-                PrintObject.RightMargin = (Double)(right / 100);
+                PrintObject.RightMargin = right / 100;
                 if (!Double.TryParse(GetManager().Resources.PreferenceGet("100101"), out top))
                     top = 100;
-                PrintObject.TopMargin = (Double)(top / 100);
+                PrintObject.TopMargin = top / 100;
                 if (!Double.TryParse(GetManager().Resources.PreferenceGet("100102"), out bottom))
                     bottom = 100;
-                PrintObject.BottomMargin = (Double)(bottom / 100);
+                PrintObject.BottomMargin = bottom / 100;
                 
                 byte paperIndex = 0;
                 byte.TryParse(GetManager().Resources.PreferenceGet("100100"), out paperIndex);
@@ -139,16 +139,16 @@ namespace NGApplicationManager
 
                 if (!Double.TryParse(GetManager().Resources.PreferenceGet("100103"), out left))
                     left = 100;
-                PrintObject.LeftMargin = (Double)(left / 100);
+                PrintObject.LeftMargin = left / 100;
                 if (!Double.TryParse(GetManager().Resources.PreferenceGet("100104"), out right))
                     right = 100;
-                PrintObject.RightMargin = (Double)(right / 100);
+                PrintObject.RightMargin = right / 100;
                 if (!Double.TryParse(GetManager().Resources.PreferenceGet("100101"), out top))
                     top = 100;
-                PrintObject.TopMargin = (Double)(top / 100);
+                PrintObject.TopMargin = top / 100;
                 if (!Double.TryParse(GetManager().Resources.PreferenceGet("100102"), out bottom))
                     bottom = 100;
-                PrintObject.BottomMargin = (Double)(bottom / 100);
+                PrintObject.BottomMargin = bottom / 100;
                 byte paperIndex = 0;
                 byte.TryParse(GetManager().Resources.PreferenceGet("100100"), out paperIndex);
                 PrintObject.PageSizeListIndex = paperIndex;
@@ -206,7 +206,7 @@ namespace NGApplicationManager
                 StatisticsReportObj.TopMargin = (int)(PrintObject.TopMargin * 100);
                 StatisticsReportObj.BottomMargin = (int)(PrintObject.BottomMargin * 100);
                 StatisticsReportObj.PageOrientation = PrintObject.Landscape ? 1 : 0;
-                StatisticsReportObj.PaperSizeIndex = (int)PrintObject.PageSizeListIndex;
+                StatisticsReportObj.PaperSizeIndex = PrintObject.PageSizeListIndex;
                 //Regenerate the FixedDocument - FixedDocument objects cannot be reused once printed
                 PrintObject.Document = null;
                 PrintObject.Document = StatisticsReportObj.GenerateStatFixedDocumentReport(statData.StatScanner);
@@ -242,7 +242,7 @@ namespace NGApplicationManager
                 StatisticsReportObj.RightMargin = (int)(PrintObject.RightMargin * 100);
                 StatisticsReportObj.TopMargin = (int)(PrintObject.TopMargin * 100);
                 StatisticsReportObj.BottomMargin = (int)(PrintObject.BottomMargin * 100);
-                StatisticsReportObj.PaperSizeIndex = (int)PrintObject.PageSizeListIndex;
+                StatisticsReportObj.PaperSizeIndex = PrintObject.PageSizeListIndex;
             }
             StatisticsReportObj.PrintReport();
         }
