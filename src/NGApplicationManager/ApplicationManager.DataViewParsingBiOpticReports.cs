@@ -25,11 +25,11 @@ namespace NGApplicationManager
         {
             try
             {
-                bool RTFReport = false;
+                bool XPSReport = false;
                 switch (SingleBarcodeReportType)
                 {
                     case BarcodeTypes.PAIRING:
-                        if (RTFReport)
+                        if (XPSReport)
                         {
                             PairingHostBarcodeReportObj.SaveXPSReport(fileName);
                         }
@@ -39,7 +39,7 @@ namespace NGApplicationManager
                         }
                         break;
                     case BarcodeTypes.PAIRING_SSI:
-                        if (RTFReport)
+                        if (XPSReport)
                         {
                             PairingCradleBarcodeReportObj.SaveXPSReport(fileName);
                         }
@@ -49,7 +49,7 @@ namespace NGApplicationManager
                         }
                         break;
                     case BarcodeTypes.USB_COMMS:
-                        if (RTFReport)
+                        if (XPSReport)
                         {
                             USBCommBarcodeReportObj.SaveXPSReport(fileName);
                         }
@@ -59,7 +59,7 @@ namespace NGApplicationManager
                         }
                         break;
                     case BarcodeTypes.PAIRING_SPPMASTER:
-                        if (RTFReport)
+                        if (XPSReport)
                         {
                             PairingSPPMasterBarcodeReportObj.SaveXPSReport(fileName);
                         }
@@ -69,7 +69,7 @@ namespace NGApplicationManager
                         }
                         break;
                     case BarcodeTypes.PAIRING_SPPSLAVE:
-                        if (RTFReport)
+                        if (XPSReport)
                         {
                             PairingSPPSlaveBarcodeReportObj.SaveXPSReport(fileName);
                         }
@@ -79,7 +79,7 @@ namespace NGApplicationManager
                         }
                         break;
                     case BarcodeTypes.PAIRING_HIDPSLAVE:
-                        if (RTFReport)
+                        if (XPSReport)
                         {
                             PairingHIDPSlaveBarcodeReportObj.SaveXPSReport(fileName);
                         }
@@ -89,7 +89,7 @@ namespace NGApplicationManager
                         }
                         break;
                     case BarcodeTypes.SPCI:
-                        if (RTFReport)
+                        if (XPSReport)
                         {
                             SPCIBarcodeReportObj.SaveXPSReport(fileName);
                         }
@@ -99,7 +99,7 @@ namespace NGApplicationManager
                         }
                         break;
                     case BarcodeTypes.REBOOTSCANNER:
-                        if (RTFReport)
+                        if (XPSReport)
                         {
                             RebootScannerBarcodeReportObj.SaveXPSReport(fileName);
                         }
@@ -109,7 +109,7 @@ namespace NGApplicationManager
                         }
                         break;
                     case BarcodeTypes.DEFAULTS:
-                        if (RTFReport)
+                        if (XPSReport)
                         {
                             DefaultsBarcodeReportObj.SaveXPSReport(fileName);
                         }
@@ -119,7 +119,7 @@ namespace NGApplicationManager
                         }
                         break;
                     case BarcodeTypes.TRIGGER:
-                        if (RTFReport)
+                        if (XPSReport)
                         {
                             TriggerBarcodeReportObj.SaveXPSReport(fileName);
                         }

@@ -265,9 +265,9 @@ namespace NGApplicationManager
                 }
 
                 // Set Paper Size & Margins 
-                int portrait = 0;
-                int.TryParse(GetManager().Resources.PreferenceGet("100105"), out portrait);
-                if (portrait == 1)
+                int landscape = 0;
+                int.TryParse(GetManager().Resources.PreferenceGet("100105"), out landscape);
+                if (landscape == 1)
                 {
                     PrintObject.Landscape = true;
                 }
@@ -351,9 +351,9 @@ namespace NGApplicationManager
                 }
 
                 // Set Paper Size & Margins 
-                int portrait = 0;
-                int.TryParse(GetManager().Resources.PreferenceGet("100105"), out portrait);
-                if (portrait == 1)
+                int landscape = 0;
+                int.TryParse(GetManager().Resources.PreferenceGet("100105"), out landscape);
+                if (landscape == 1)
                 {
                     PrintObject.Landscape = true;
                 }
@@ -463,9 +463,9 @@ namespace NGApplicationManager
                 }
 
                 // Set Paper Size & Margins 
-                int portrait = 0;
-                int.TryParse(GetManager().Resources.PreferenceGet("100105"), out portrait);
-                if (portrait == 1)
+                int landscape = 0;
+                int.TryParse(GetManager().Resources.PreferenceGet("100105"), out landscape);
+                if (landscape == 1)
                 {
                     PrintObject.Landscape = true;
                 }
@@ -608,9 +608,9 @@ namespace NGApplicationManager
                 }
 
                 // Set Paper Size & Margins 
-                int portrait = 0;
-                int.TryParse(GetManager().Resources.PreferenceGet("100105"), out portrait);
-                if (portrait == 1)
+                int landscape = 0;
+                int.TryParse(GetManager().Resources.PreferenceGet("100105"), out landscape);
+                if (landscape == 1)
                 {
                     PrintObject.Landscape = true;
                 }
