@@ -291,7 +291,7 @@ namespace NGReporter
         /// </summary>
         private protected override void AddBody(ReportContent content)
         {
-            bool landscape = PageOrientation == 1;
+            bool landscape = PageOrientation == (int)ReportOrientation.LANDSCAPE;
             int perPage = Math.Max(1, BarcodesPerPage);
 
             int limit;

@@ -74,8 +74,8 @@ namespace NGReporter
         protected void GetPageSize(int paperSizeIndex, int pageOrientation, out double width, out double height)
         {
             PaperType paper = paperSizes[paperSizeIndex >= 0 && paperSizeIndex < paperSizes.Length ? paperSizeIndex : 0];
-            width = pageOrientation == 1 ? paper.Height : paper.Width;
-            height = pageOrientation == 1 ? paper.Width : paper.Height;
+            width = pageOrientation == (int)ReportOrientation.LANDSCAPE ? paper.Height : paper.Width;
+            height = pageOrientation == (int)ReportOrientation.LANDSCAPE ? paper.Width : paper.Height;
         }
 
         /// <summary>
@@ -124,7 +124,7 @@ namespace NGReporter
                 RightMargin = RightMargin,
                 TopMargin = TopMargin,
                 BottomMargin = BottomMargin,
-                Landscape = PageOrientation == 1
+                Landscape = PageOrientation == (int)ReportOrientation.LANDSCAPE
             };
 
             foreach (string line in new[] { resources.FooterTextLine1, resources.FooterTextLine2, resources.Hyperlink })
