@@ -17,7 +17,7 @@ namespace NGApplicationManager.Tests
     /// which Mono lacks, so each test fills the manager's report object as the dialog's Initialize and Refresh do,
     /// then saves through the manager.
     /// </summary>
-    public class Reports2Tests
+    public class ScannerReportTests
     {
         private static ApplicationManager Manager
         {
@@ -31,7 +31,7 @@ namespace NGApplicationManager.Tests
 
         private static string NewFile(string extension)
         {
-            string folder = Path.Combine(TestEnvironment.Root, "Reports2");
+            string folder = Path.Combine(TestEnvironment.Root, "ScannerReports");
             Directory.CreateDirectory(folder);
             return Path.Combine(folder, Guid.NewGuid().ToString("N") + extension);
         }
@@ -49,7 +49,7 @@ namespace NGApplicationManager.Tests
         }
 
         /// <summary>
-        /// A staging session of two USB scanners (connected from Data/Reports2/Staging.xml, their configuration names read
+        /// A staging session of two USB scanners (connected from Data/ScannerReports/Staging.xml, their configuration names read
         /// off them) and one RS-232 scanner, taken as the staging dialogs take them: an RS-232 scanner has no family,
         /// host, serial number or model.
         /// </summary>
@@ -57,7 +57,7 @@ namespace NGApplicationManager.Tests
         {
             TestEnvironment.ImportPlugin("DS4308-1.scnplg");
             TestEnvironment.ImportPlugin("DS4308-2.scnplg");
-            ScannerSimulation.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "Reports2", "Staging.xml"));
+            ScannerSimulation.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "ScannerReports", "Staging.xml"));
             List<RSMScanner> usb = Manager.RSMControl.GetLocalScanners();
             SPCIScanner rs232 = new SPCIScanner { DateOfManufacture = "03Jan16", Firmware = "NBRMSAAX", ConfigName = "Serial", ConfigFileVersion = "1", Activity = "Configuration", Status = "Done" };
             StagingReportInfo info = report.GetStagingReportInfo();
@@ -246,7 +246,7 @@ namespace NGApplicationManager.Tests
         {
             TestEnvironment.ImportPlugin("DS4308-1.scnplg");
             string file = NewFile(".scnstc");
-            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "Reports2", "Lane4.scnstc"), file);
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "ScannerReports", "Lane4.scnstc"), file);
             Validator.AddSelfHash(file);
             StatScanner scanner;
             Assert.Equal(GlobalEnumerations.ScannerObjectStates.SUCCESS, Manager.GetScannerStatistics(file, out scanner));
