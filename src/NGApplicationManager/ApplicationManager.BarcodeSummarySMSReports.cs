@@ -47,7 +47,6 @@ namespace NGApplicationManager
                 ResourceInfo ResourceObj = BarcodeReportObj.GetResourceInfo();
 
             
-                BarcodeGenerator BarcodeObj = new BarcodeGenerator();
 
                 ParamBarcodes.LegacyScanner = true;
 

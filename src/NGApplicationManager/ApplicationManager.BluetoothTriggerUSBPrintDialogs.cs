@@ -74,7 +74,6 @@ namespace NGApplicationManager
 
                 PrintObject.PairingBarcode = barcodeData;
 
-                BarcodeGenerator barcodeGenerator = new BarcodeGenerator();
                 Dictionary<string, object> barcodeFormats = PairingSPPMasterBarcodeReportObj.GetBarcodeFormats();
                 for (int i = 0; i < barcodeFormats.Count; i++)
                 {
@@ -180,7 +179,6 @@ namespace NGApplicationManager
 
                 PrintObject.PairingBarcode = barcodeData;
 
-                BarcodeGenerator barcodeGenerator = new BarcodeGenerator();
                 Dictionary<string, object> barcodeFormats = PairingSPPSlaveBarcodeReportObj.GetBarcodeFormats();
                 for (int i = 0; i < barcodeFormats.Count; i++)
                 {
@@ -261,7 +259,6 @@ namespace NGApplicationManager
 
                 PrintObject.PairingBarcode = barcodeData;
 
-                BarcodeGenerator barcodeGenerator = new BarcodeGenerator();
                 Dictionary<string, object> barcodeFormats = TriggerBarcodeReportObj.GetBarcodeFormats();
                 for (int i = 0; i < barcodeFormats.Count; i++)
                 {
@@ -370,7 +367,6 @@ namespace NGApplicationManager
 
                 PrintObject.PairingBarcode = barcodeData;
 
-                BarcodeGenerator barcodeGenerator = new BarcodeGenerator();
                 Dictionary<string, object> barcodeFormats = PairingCradleBarcodeReportObj.GetBarcodeFormats();
                 for (int i = 0; i < barcodeFormats.Count; i++)
                 {
@@ -476,7 +472,6 @@ namespace NGApplicationManager
 
                 PrintObject.PairingBarcode = barcodeData;
 
-                BarcodeGenerator barcodeGenerator = new BarcodeGenerator();
                 Dictionary<string, object> barcodeFormats = PairingHIDPSlaveBarcodeReportObj.GetBarcodeFormats();
                 for (int i = 0; i < barcodeFormats.Count; i++)
                 {
@@ -582,7 +577,6 @@ namespace NGApplicationManager
 
                 PrintObject.PairingBarcode = barcodeData;
 
-                BarcodeGenerator barcodeGenerator = new BarcodeGenerator();
                 Dictionary<string, object> barcodeFormats = USBCommBarcodeReportObj.GetBarcodeFormats();
                 for (int i = 0; i < barcodeFormats.Count; i++)
                 {

@@ -250,7 +250,6 @@ namespace NGApplicationManager
                 SingleBarcodeReportObj.SetResourceInfo(rs);
 
                 // Load Barcode Sizes
-                NGReporter.BarcodeGenerator bobj = new NGReporter.BarcodeGenerator();
                 Dictionary<string, Object> milsizeList = SingleBarcodeReportObj.GetBarcodeFormats();
                 for (int i = 0; i < milsizeList.Count; i++)
                 {
@@ -446,7 +445,6 @@ namespace NGApplicationManager
                 PrintObject.BarcodeLayoutCaptions = PairingHostBarcodeReportObj.IncludeCaptions;
 
                 // Load Barcode Sizes
-                NGReporter.BarcodeGenerator bobj = new NGReporter.BarcodeGenerator();
                 barcodeData = GetManager()._AppResource.GetSettingNode("/appconfig/settings/reporter/pairing-barcode-report-host/pairing-barcode-data");
                 PrintObject.PairingBarcode = barcodeData;
                 Dictionary<string, Object> milsizeList = PairingHostBarcodeReportObj.GetBarcodeFormats();
@@ -593,7 +591,6 @@ namespace NGApplicationManager
                 barcodeData = GetManager()._AppResource.GetSettingNode("/appconfig/settings/reporter/pairing-barcode-report-cradle/pairing-barcode-data");
                 PrintObject.PairingBarcode = barcodeData;
 
-                NGReporter.BarcodeGenerator bobj = new NGReporter.BarcodeGenerator();
                 Dictionary<string, Object> milsizeList = PairingCradleBarcodeReportObj.GetBarcodeFormats();
                 for (int i = 0; i < milsizeList.Count; i++)
                 {

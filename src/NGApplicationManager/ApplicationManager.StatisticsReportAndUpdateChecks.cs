@@ -40,7 +40,6 @@ namespace NGApplicationManager
                 DefaultsBarcodeReportObj.SetResourceInfo(resources);
                 PrintObject.BarcodeLayoutCaptions = DefaultsBarcodeReportObj.IncludeCaptions;
 
-                NGReporter.BarcodeGenerator generator = new NGReporter.BarcodeGenerator();
                 Dictionary<string, object> barlist = DefaultsBarcodeReportObj.GetBarcodeFormats();
                 for (int indx = 0; indx < barlist.Count; indx++)
                 {
