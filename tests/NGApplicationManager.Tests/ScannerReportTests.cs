@@ -17,7 +17,7 @@ namespace NGApplicationManager.Tests
     /// which Mono lacks, so each test fills the manager's report object as the dialog's Initialize and Refresh do,
     /// then saves through the manager.
     /// </summary>
-    public class Reports2Tests
+    public class ScannerReportTests
     {
         private static ApplicationManager Manager
         {
@@ -31,7 +31,7 @@ namespace NGApplicationManager.Tests
 
         private static string NewFile(string extension)
         {
-            string folder = Path.Combine(TestEnvironment.Root, "Reports2");
+            string folder = Path.Combine(TestEnvironment.Root, "ScannerReports");
             Directory.CreateDirectory(folder);
             return Path.Combine(folder, Guid.NewGuid().ToString("N") + extension);
         }
