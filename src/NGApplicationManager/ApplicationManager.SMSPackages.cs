@@ -19,7 +19,6 @@ using NGSynapseCodec;
 using NGVendor;
 using NGWebServiceManager;
 using Microsoft.Win32;
-using Synapse = NGSynapseCodec.Synapse;
 using System.Collections;
 #endregion //USING_DIRECTIVES
 namespace NGApplicationManager

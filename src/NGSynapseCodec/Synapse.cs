@@ -1,8 +1,0 @@
-using System;
-
-namespace NGSynapseCodec
-{
-    public class Synapse
-    {
-    }
-}
