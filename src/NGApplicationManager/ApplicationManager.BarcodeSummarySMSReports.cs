@@ -190,7 +190,7 @@ namespace NGApplicationManager
 
                     if (SupportedBarcodesDictionary.ContainsKey("PBC-CODE128"))
                     {
-                        maxBarcodesPerPage = (int)SupportedBarcodesDictionary["PBC-CODE128"].MaxBarcodesPerPage;
+                        maxBarcodesPerPage = SupportedBarcodesDictionary["PBC-CODE128"].MaxBarcodesPerPage;
                         plugInMaxBarcodesPerPage = maxBarcodesPerPage;
                     }
                     else 

@@ -250,7 +250,7 @@ namespace NGApplicationManager
                                   select new { index = (int)c.Attribute("index"), 
                                                codeType = c.Element("CodeType").Value, 
                                                textID = (int)c.Element("CodeType").Attribute("text-id") ,
-                                               name = GetValueFromResourceFile((XElement)c.Element("CodeType"),(string)c.Element("CodeType").Attribute("name").Value),
+                                               name = GetValueFromResourceFile(c.Element("CodeType"),c.Element("CodeType").Attribute("name").Value),
                                                mdfvalue = c.Element("MDFValue") !=null? c.Element("MDFValue").Value :"",
                                                adfvalue = Convert.ToInt32(c.Element("ADFValue").Value, 16),
                                                barcode = c.Element("Barcode").Value
